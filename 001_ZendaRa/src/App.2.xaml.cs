@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace ZendaRa
+{
+    public partial class App : Application
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+using ZendaRa.Models;
+using ZendaRa.ViewModel;
+
+namespace ZendaRa.Controllers
+{
+    public partial class ConfiguracionTemas : ContentPage
+    {
+        /// <summary>
+        /// Binding context is the ThemeSelectionViewModel created in XAML, not here.
+        /// </summary>
+        public ConfiguracionTemas()
+        {
+            InitializeComponent();
+        }
+    }
+}

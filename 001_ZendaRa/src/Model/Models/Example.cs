@@ -1,0 +1,7 @@
+namespace ZendaRa.Model.Models
+{
+    public class Example
+    {
+        public Data data { get; set; }
+    }
+}
