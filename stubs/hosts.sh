@@ -14,7 +14,7 @@ if [ ! -f $DIR/standin.pfx ]; then
     openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=demo-config.example" \
         -addext "subjectAltName=DNS:demo-config.example,DNS:mail.empresa.example" \
         -addext "basicConstraints=critical,CA:TRUE" \
-        -keyout $DIR/standin.key -out $DIR/standin.crt
+        -keyout $DIR/standin.key -out $DIR/standin.crt 2>/dev/null
     openssl pkcs12 -export -out $DIR/standin.pfx -inkey $DIR/standin.key -in $DIR/standin.crt -passout pass:
 fi
 if ! cmp -s $DIR/standin.crt /usr/local/share/ca-certificates/zendara-standin.crt; then
