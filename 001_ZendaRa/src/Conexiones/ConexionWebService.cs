@@ -16,7 +16,7 @@ namespace ZendaRa.Conexiones
         /// Returns the response body on success, the exception text on any failure, and null when
         /// offline, so callers cannot rely on getting valid JSON.
         /// </summary>
-        public async Task<string> ObtieneDatos(string MetodoWS, FormUrlEncodedContent Formcontent, string Titulo)
+        public async Task<string> ObtieneDatos(string MetodoWS, HttpContent Formcontent, string Titulo)
         {
             if (CrossConnectivity.Current.IsConnected)
             {

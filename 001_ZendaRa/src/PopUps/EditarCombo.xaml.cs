@@ -43,7 +43,7 @@ namespace ZendaRa.PopUps
             CloseAllPopup();
         }
 
-        private void comboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void comboBox_SelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
         {
             ValorSeleccionado = comboBox.SelectedItem.ToString();
         }
