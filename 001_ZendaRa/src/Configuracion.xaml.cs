@@ -52,7 +52,7 @@ namespace ZendaRa
             }; 
         }
 
-        private void comboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void comboBox_SelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
         {
             if (comboBox.SelectedIndex == 0)
             {

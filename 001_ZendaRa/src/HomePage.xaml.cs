@@ -1,6 +1,5 @@
 using ZendaRa.Conexiones;
 using ZendaRa.Controllers;
-using ZendaRa.ControlesBindables.OrganizacionesArbol;
 using ZendaRa.Model;
 using ZendaRa.PopUps;
 using ZendaRa.Tabs;

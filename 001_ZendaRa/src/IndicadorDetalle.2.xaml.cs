@@ -1,4 +1,3 @@
-using ZendaRa.Clases;
 
 using System;
 using Xamarin.Forms;

@@ -1,13 +1,11 @@
 using ZendaRa.Conexiones;
 using ZendaRa.PopUps;
 using ZendaRa.ViewModel;
-using ZendaRa.Views;
 using Rg.Plugins.Popup.Extensions;
 using Syncfusion.ListView.XForms;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
-using Ventajas;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

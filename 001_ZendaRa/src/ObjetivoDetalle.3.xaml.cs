@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ZendaRa
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ObjetivoDetalle : ContentPage
     {
         public ObjetivoDetalle()

@@ -274,10 +274,5 @@ namespace ZendaRa
             base.OnAppearing();
         }
 
-        public ObjetivoDetalle()
-        {
-            InitializeComponent();
-
-        }
     }
 }

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using ZendaRa.Models;
 using ZendaRa.ViewModel;
 
 namespace ZendaRa.Controllers

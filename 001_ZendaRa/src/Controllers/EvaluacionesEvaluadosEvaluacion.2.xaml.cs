@@ -1,5 +1,3 @@
-using Welretro.ExtensionMethods;
-using Welretro.Models;
 using Newtonsoft.Json;
 using Shiny;
 using Shiny.Notifications;
@@ -11,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ZendaRa.Controllers
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EvaluacionesEvaluadosEvaluacion : ContentPage
     {
         public EvaluacionesEvaluadosEvaluacion ()

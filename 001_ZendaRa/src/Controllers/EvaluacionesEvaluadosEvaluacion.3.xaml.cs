@@ -1,5 +1,3 @@
-using ZendaRa.BaseDatos;
-using ZendaRa.Clases;
 using IconApp;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
@@ -13,13 +11,8 @@ using Label = Xamarin.Forms.Label;
 
 namespace ZendaRa.Controllers
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EvaluacionesEvaluadosEvaluacion : ContentPage
     {
-        public EvaluacionesEvaluadosEvaluacion()
-        {
-            InitializeComponent();
-        }
 
         private DataTemplate CrearPlantillaInformacion()
         {

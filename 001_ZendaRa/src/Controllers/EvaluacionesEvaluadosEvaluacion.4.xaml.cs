@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ZendaRa.Controllers
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 
     public partial class EvaluacionesEvaluadosEvaluacion : ContentPage
     {

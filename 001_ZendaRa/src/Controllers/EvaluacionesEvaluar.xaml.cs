@@ -1,5 +1,4 @@
 using ZendaRa.Conexiones;
-using ZendaRa.Controllers.Principal;
 using ZendaRa.Model;
 using ZendaRa.PopUps;
 using ZendaRa.ViewModel;

@@ -204,28 +204,6 @@ namespace ZendaRa.Controllers
         }
 
         #region Eventos
-        /// <summary>
-        /// Resets the indicator to busy and hides the error message and retry button before
-        /// reloading.
-        /// </summary>
-        private async void sfReintentar_Clicked(object sender, EventArgs e)
-        {
-            BusyIndicator.IsBusy = true;
-            BusyIndicator.IsVisible = true;
-            Mensaje.IsVisible = false;
-            sfReintentar.IsVisible = false;
-
-            // Waits at most 15 seconds for the load, then continues whether or not it finished; a
-            // slower load keeps running in the background.
-            await Task.WhenAny(CargarPeriodos(), Task.Delay(15000));
-
-            // Assumes ItemsSource is a List of PeriodosEvaluacion; a null source or another
-            // collection type throws here.
-            if (((List<PeriodosEvaluacion>)listaEvaluaciones.ItemsSource).Count == 0)
-            {
-                await CargarPeriodos();
-            }
-        }
         #endregion
     }
 }

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.CommunityToolkit.Extensions;
 
 using Xamarin.Essentials;
-using ZendaRa.Controles;
 using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.ComboBox;
 using IconApp;

@@ -1,22 +1,11 @@
-using ZendaRa.Classes;
-using ZendaRa.ViewModels;
 using Syncfusion.SfListView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ZendaRa.Controllers
 {
-    [XamlFilePath("Controllers/EvaluacionesPeriodos.xaml")]
     public partial class EvaluacionesPeriodos : ContentPage
     {
-        public EvaluacionesPeriodosVM vmActual;
-        public EvaluacionesPeriodos()
-        {
-            this.InitializeComponent();
-            // The same instance is kept in vmActual and used as BindingContext, so code that
-            // reaches it through the field works on what the page binds to.
-            this.BindingContext = vmActual = new EvaluacionesPeriodosVM();
-        }
 
         private DataTemplate CrearPlantillaEncabezadoGrupo()
         {

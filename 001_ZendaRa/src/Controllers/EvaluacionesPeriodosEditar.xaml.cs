@@ -1,5 +1,3 @@
-using ZendaRa.Classes;
-using ZendaRa.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -2,7 +2,7 @@ using Xamarin.Forms;
 using System.Net.Http;
 using Syncfusion.TreeView.Engine;
 using ZendaRa.Model;
-using ZendaRa.Model.EvaluacionesporEvaluadorModel;
+using static ZendaRa.Model.EvaluacionesporEvaluadorModel;
 using System.Collections.ObjectModel;
 using ZendaRa.Conexiones;
 using System.Linq;
@@ -304,7 +304,7 @@ namespace ZendaRa.Controllers
         /// Tipo "1" is an evaluation: tapping it opens its periods. Any other tipo is a category
         /// and loads or expands its children.
         /// </summary>
-        private async void TreeView_ItemTapped(object sender, ItemTappedEventArgs e)
+        private async void TreeView_ItemTapped(object sender, Syncfusion.XForms.TreeView.ItemTappedEventArgs e)
         {
             var arbolinfo = e.Node.Content as ItemsArbolSync;
             switch (arbolinfo.Tipo)

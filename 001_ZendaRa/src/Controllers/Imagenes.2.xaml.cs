@@ -1,7 +1,6 @@
 using ZendaRa.Conexiones;
 using ZendaRa.Model;
 using ZendaRa.PopUps;
-using ZendaRa.Utility;
 using ZendaRa.ViewModel;
 using ExifLib;
 using FFImageLoading.Forms;

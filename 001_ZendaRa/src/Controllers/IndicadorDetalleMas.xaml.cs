@@ -1,6 +1,5 @@
 using ZendaRa;
 using ZendaRa.Model;
-using ZendaRa.Services;
 using ZendaRa.ViewModel;
 using Syncfusion.ListView.XForms;
 using System;

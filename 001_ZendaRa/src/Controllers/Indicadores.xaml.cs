@@ -250,7 +250,7 @@ namespace ZendaRa.Controllers
         /// Tipo "1" marks an indicator, which opens its detail tabs. Any other type is treated as a
         /// category and has its children loaded.
         /// </summary>
-        private async void TreeView_ItemTapped(object sender, ItemTappedEventArgs e)
+        private async void TreeView_ItemTapped(object sender, Syncfusion.XForms.TreeView.ItemTappedEventArgs e)
         {
             var ind = e.Node.Content as ItemsArbolSync;
             if (Equals(ind.Tipo, "1"))

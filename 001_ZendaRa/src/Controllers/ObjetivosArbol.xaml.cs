@@ -257,7 +257,7 @@ namespace ZendaRa.Controllers
             return ordquery;
         }
 
-        async void TreeView_ItemTapped(object sender ,ItemTappedEventArgs e)
+        async void TreeView_ItemTapped(object sender ,Syncfusion.XForms.TreeView.ItemTappedEventArgs e)
         {
             var conforigen = e.Node.Content as ItemsArbolSync;
             // Hijos "0" marks a node with no children. Tapping it opens the detail tabs, while

@@ -247,7 +247,7 @@ namespace ZendaRa.Controllers
         /// Only indicator rows navigate; tapping a model header only records its "-1" reference as
         /// the selected id.
         /// </summary>
-        async void TreeView_ItemTapped(object sender, ItemTappedEventArgs e)
+        async void TreeView_ItemTapped(object sender, Syncfusion.XForms.TreeView.ItemTappedEventArgs e)
         {
             var node = e.Node.Content as ItemsArbolSync;
             idSeleccionado = node.idReferenciaVinculado;

@@ -227,7 +227,7 @@ namespace ZendaRa.Controllers
             return collection;
         }
 
-        private async void TreeView_ItemTapped(object sender, ItemTappedEventArgs e)
+        private async void TreeView_ItemTapped(object sender, Syncfusion.XForms.TreeView.ItemTappedEventArgs e)
         {
             ItemsArbolSync infoMenu = e.Node.Content as ItemsArbolSync;
             // The tapped id is stored so that, when the page appears again and the tree is

@@ -198,7 +198,7 @@ namespace ZendaRa.Controllers
             return filteredSoruce;
         }
 
-        private async void TreeView_ItemTapped(object sender, ItemTappedEventArgs e)
+        private async void TreeView_ItemTapped(object sender, Syncfusion.XForms.TreeView.ItemTappedEventArgs e)
         {
             var itemTapped = e.Node.Content as ItemsArbolSync;
 

@@ -16,7 +16,6 @@ using ZendaRa.Conexiones;
 using ZendaRa.Model;
 using ZendaRa.ViewModel;
 using Rg.Plugins.Popup.Services;
-using ZendaRa.Popups;
 using Syncfusion.XForms.Buttons;
 using ZendaRa.Tabs;
 

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using ZendaRa.Services;
 using ZendaRa.Helpers;
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Pages;
@@ -11,10 +10,6 @@ namespace ZendaRa.Controllers
 	[Xamarin.Forms.Xaml.XamlFilePath("Controllers/PlanesDetalle.xaml")]
 	public partial class PlanesDetalle : ContentPage
 	{
-		public PlanesDetalle()
-		{
-			InitializeComponent();
-		}
 
 		private DataTemplate CreateTreeItemTemplate()
 		{

@@ -32,7 +32,7 @@ namespace ZendaRa.Controllers
         public bool PermiteBorrar { get; set; }
         public bool PermiteCrear { get; set; }
 
-        private async void List_ItemTapped(object sender, ItemTappedEventArgs e)
+        private async void List_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
         {
             // ItemData is cast with "as", so a non-PopUpItems item becomes null and reading its Id
             // throws.

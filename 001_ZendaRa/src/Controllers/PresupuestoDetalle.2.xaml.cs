@@ -2,7 +2,6 @@ namespace ZendaRa.Controllers
 {
     #region
 
-    using ZendaRa.Datos_Clases.Presupuestos;
     using ZendaRa.ThemeResources;
     using IconApp;
     using Plugin.Connectivity;

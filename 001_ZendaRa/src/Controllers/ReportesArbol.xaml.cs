@@ -270,7 +270,7 @@ namespace ZendaRa.Controllers
             return new ObservableCollection<ItemsArbolSync>(SubMenuInfo.OrderBy(i => i.ItemName));
         }
 
-        private async void TreeView_ItemTapped(object sender, ItemTappedEventArgs e)
+        private async void TreeView_ItemTapped(object sender, Syncfusion.XForms.TreeView.ItemTappedEventArgs e)
         {
             var selectedItem = e.Node.Content as ItemsArbolSync;
 

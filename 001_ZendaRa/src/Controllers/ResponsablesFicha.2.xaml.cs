@@ -1,5 +1,3 @@
-using ZendaRa.Connectivity;
-using ZendaRa.Connectivity.Tasks;
 using ZendaRa.PopUps;
 using ZendaRa.ViewModel;
 using Rg.Plugins.Popup.Extensions;

@@ -18,8 +18,6 @@ using IconApp;
 
 using ZendaRa.Converters;
 using ZendaRa.Helpers;
-using ZendaRa.Models;
-using ZendaRa.Models.Entity;
 using ZendaRa.Controllers;
 
 namespace ZendaRa.Controllers

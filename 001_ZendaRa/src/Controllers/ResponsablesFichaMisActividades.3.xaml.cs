@@ -4,7 +4,6 @@ using Syncfusion.XForms.ComboBox;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static ZendaRa.Entities.GenericFunctions;
 
 namespace ZendaRa.Controllers
 {

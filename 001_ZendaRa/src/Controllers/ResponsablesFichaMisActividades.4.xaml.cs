@@ -5,24 +5,14 @@ using Syncfusion.XForms.ComboBox;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
-using ZendaRa.ToolsWelretro;
 using System.Threading;
-using IconFonts;
 using IconApp;
 using ImageCircle.Forms.Plugin.Abstractions;
 using Syncfusion.SfPullToRefresh.XForms;
 using System.Data;
-using ZendaRa.ToolsWelretro.Controles;
 using System.Net.Http;
-using Term.Controllers;
 using Newtonsoft.Json.Linq;
-using ZendaRa.GestionDocumental;
-using ZendaRa.Data.ToolsWelretro;
-using ZendaRa.Controllers.ControlCalidad;
-using ZendaRa.ToolsWelretro.Seguridad;
 using Syncfusion.XForms.ListView;
-using ZendaRa.ToolsWelretro.BaseDatos;
-using ZendaRa.ToolsWelretro.Hilos;
 
 namespace ZendaRa.Controllers
 {

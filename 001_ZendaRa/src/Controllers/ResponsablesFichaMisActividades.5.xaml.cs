@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ZendaRa.Controllers
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResponsablesFichaMisActividades : ContentPage
     {
         /// <summary>

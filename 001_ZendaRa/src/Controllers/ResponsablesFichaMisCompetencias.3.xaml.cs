@@ -1,12 +1,7 @@
-using API;
-using API.GraphQL;
-using APIExpoWelretro;
-using ZendaRa.Listas;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.Badge.Abstractions;
 using Plugin.Messaging;
-using Respositorios;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -20,7 +15,6 @@ using Plugin.Badge;
 
 namespace ZendaRa.Controllers
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResponsablesFichaMisCompetencias : ContentPage
     {
 		public static string G000_ESCALASMOSTRAR = "0";

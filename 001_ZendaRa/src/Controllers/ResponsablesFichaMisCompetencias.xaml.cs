@@ -44,7 +44,6 @@ namespace ZendaRa.Controllers
         public static string G000_VALORESCALA3;
         public static string G000_VALORESCALA4;
         public static string G000_VALORESCALA5;
-        public static string G000_ESCALASMOSTRAR;
         //Parámetros
         SearchBar searchBar = null;
         private bool Expandido;
@@ -56,7 +55,7 @@ namespace ZendaRa.Controllers
             return value;
         }
 
-        private async void Handle_ItemTapped(object sender, ItemTappedEventArgs e)
+        private async void Handle_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
         {
             if (e.ItemType != ItemType.LoadMore)
             {

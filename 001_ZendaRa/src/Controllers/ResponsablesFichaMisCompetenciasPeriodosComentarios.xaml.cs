@@ -16,7 +16,6 @@ using Xamarin.Forms.Xaml;
 
 using System.Net.Http.Headers;
 using Newtonsoft.Json;
-using ZendaRa.Controllers.CapturasDatos;
 using ZendaRa.PopUps;
 
 using Essentials = Xamarin.Essentials;

@@ -13,14 +13,6 @@ namespace ZendaRa.Controllers
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResponsablesFichaMisIndicadores : ContentPage
     {
-        /// <summary>
-        /// Page starts with the loading panel shown and the controls hidden; loading code elsewhere
-        /// is expected to swap their visibility.
-        /// </summary>
-        public ResponsablesFichaMisIndicadores()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds the page in code, registering the group converters before the list templates that

@@ -1,6 +1,3 @@
-using ZendaRa.Clases;
-using ZendaRa.Popups;
-using ZendaRa.ViewModels;
 using IconApp;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ZendaRa.Controllers
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ResponsablesFichaMisTareas : ContentPage
 	{
 		private static DataTemplate CrearPlantillaTarea()

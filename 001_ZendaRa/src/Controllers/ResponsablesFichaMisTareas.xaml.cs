@@ -49,7 +49,7 @@ namespace ZendaRa.Controllers
             return val;
         }
 
-        private async void Handle_ItemTapped(object sender, ItemTappedEventArgs e)
+        private async void Handle_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
         {
             if (e.ItemType != ItemType.GroupHeader)
             {

@@ -6,7 +6,6 @@ using ZendaRa.Conexiones;
 using ZendaRa.Model;
 using ZendaRa.Tabs;
 using ZendaRa.ViewModel;
-using ZendaRa.Views;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
