@@ -1,4 +1,5 @@
 using ZendaRa.Conexiones;
+using ZendaRa.Controllers;
 using ZendaRa.CustomRenders;
 using ZendaRa.Model;
 using ZendaRa.PopUps;
@@ -26,7 +27,7 @@ namespace ZendaRa
         public static ObservableCollection<IndicadoresDetalleViewModel> per { get; set; }
         public static ObservableCollection<IndicadoresViewModel> ind { get; set; }
 
-        public static ObservableCollection<CamposAdicionalesViewModel> Campos { get; set; }
+        public static ObservableCollection<EtiquetasValores> Campos { get; set; }
 
         public static ObservableCollection<RangosViewModel> rangos { get; set; }
 
@@ -106,7 +107,7 @@ namespace ZendaRa
             catch (Exception)
             {
                 BusyIndicator.IsVisible = false;
-                DisplayAlert display = new DisplayAlert();
+                AlertPage display = new AlertPage();
                 display.LblTitle.Text = "Rangos";
                 display.LblText.Text = "Ocurrió un problema al cargar los rangos.";
                 await Navigation.PushPopupAsync(display, true);

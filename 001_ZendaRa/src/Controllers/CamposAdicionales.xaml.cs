@@ -24,7 +24,7 @@ namespace ZendaRa.Controllers
     public partial class CamposAdicionales : ContentPage
     {
 
-        public static ObservableCollection<CamposAdicionalesViewModel> camp { get; set; }
+        public static ObservableCollection<EtiquetasValores> camp { get; set; }
         public string TipoObjeto;
         public string TipoObjeto2;
         public string IdRegistro;
@@ -91,7 +91,7 @@ namespace ZendaRa.Controllers
                 // The static collection is rebuilt on every load, so any index taken from the
                 // previous list (itemIndex) refers to the new one only if the order returned by
                 // the service is unchanged.
-                camp = new ObservableCollection<CamposAdicionalesViewModel>();
+                camp = new ObservableCollection<EtiquetasValores>();
                 int longitudEtiquetasValores = etiqueta.data.EtiquetasValores.Count;
                 if (longitudEtiquetasValores == 0) {
                     controles.IsVisible = false;
@@ -131,7 +131,7 @@ namespace ZendaRa.Controllers
                     { icono = "link.png"; visible = "true"; texto = "Visitar sitio web"; }
                     if (Equals(tipoDato, "6"))
                     { icono = "reloj.png"; visible = "true"; texto = "Visitar sitio web"; }
-                    camp.Add(new CamposAdicionalesViewModel()
+                    camp.Add(new EtiquetasValores()
                     {
                         IDEtiqueta = etiqueta.data.EtiquetasValores[i].IDEtiqueta,
                         Valor = valor,
@@ -203,7 +203,7 @@ namespace ZendaRa.Controllers
 
             // Case-insensitive substring match on the label only; a null Etiqueta would throw
             // here.
-            if ((obj as CamposAdicionalesViewModel).Etiqueta.ToLower().Contains(searchBar.Text.ToLower()))
+            if ((obj as EtiquetasValores).Etiqueta.ToLower().Contains(searchBar.Text.ToLower()))
                 return true;
             else
                 return false;
@@ -212,7 +212,7 @@ namespace ZendaRa.Controllers
         private async void Handle_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
         {
             // Function to get the tapped item data
-            var item = e.ItemData as CamposAdicionalesViewModel;
+            var item = e.ItemData as EtiquetasValores;
             // Remembered so the list can scroll back to this field after the next reload.
             idSeleccionado = item.IDEtiqueta.ToString();
             if (Equals(item.ETQ_TP_DATO, "4") && !string.IsNullOrEmpty(item.Valor?.Trim()))
@@ -286,7 +286,7 @@ namespace ZendaRa.Controllers
 
         private void listaCampos_SwipeEnded(object sender, Syncfusion.ListView.XForms.SwipeEndedEventArgs e)
         {
-            var data = e.ItemData as CamposAdicionalesViewModel;
+            var data = e.ItemData as EtiquetasValores;
             // Stores the position of the swiped row in the unfiltered collection; EditarCampo and
             // the date accept handler read the row through this index.
             var index = camp.IndexOf(camp.FirstOrDefault(itemData => itemData == data));

@@ -17,7 +17,7 @@ namespace ZendaRa.Controllers
             // signed out.
             if (Application.Current.Properties["SesionActiva"].ToString() == "FALSE")
             {
-                await PopupNavigation.PushAsync(new PopUps.DisplayAlert { LblTitle = { Text = "Cierre de Sesión"}, LblText = { Text = "No ha iniciado sesión"}}, true);
+                await PopupNavigation.PushAsync(new AlertPage { LblTitle = { Text = "Cierre de Sesión"}, LblText = { Text = "No ha iniciado sesión"}}, true);
             }
             else
             {
@@ -47,7 +47,7 @@ namespace ZendaRa.Controllers
                 // await.
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await PopupNavigation.PushAsync(new PopUps.DisplayAlert { LblTitle = { Text = "Cierre de Sesión" }, LblText = { Text = "No fue posible cerrar la sesión. Intente nuevamente" } }, true);
+                    await PopupNavigation.PushAsync(new AlertPage { LblTitle = { Text = "Cierre de Sesión" }, LblText = { Text = "No fue posible cerrar la sesión. Intente nuevamente" } }, true);
                 });
             }
         }

@@ -28,7 +28,7 @@ namespace ZendaRa.Controllers {
 
         SearchBar searchBar;
 
-        public static ObservableCollection<DocumentosViewModel> docs { get; set; }
+        public static ObservableCollection<DocumentosModel> docs { get; set; }
 
         public string TipoObjeto { get; set; } // guarda el tipo de objeto para las busquedas y referencias
         public string TipoObjeto2 { get; set; }
@@ -58,7 +58,7 @@ namespace ZendaRa.Controllers {
                 return true;
 
             // The filter is case-insensitive; an item with a null NOMBRE throws here.
-            if ((obj as DocumentosViewModel).NOMBRE.ToLower().Contains(searchBar.Text.ToLower()))
+            if ((obj as DocumentosModel).NOMBRE.ToLower().Contains(searchBar.Text.ToLower()))
                 return true;
 
             return false;
@@ -67,7 +67,7 @@ namespace ZendaRa.Controllers {
         async void listaDocumentos_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
         {
             /** Obtenemos el item del SFListView para enviar los datos: **/
-            DocumentosViewModel item = e.ItemData as DocumentosViewModel;
+            DocumentosModel item = e.ItemData as DocumentosModel;
             idSeleccionado = item.DOC_IDDOCUMENTO.ToString();
             try
             {
@@ -207,7 +207,7 @@ namespace ZendaRa.Controllers {
             {
                 // The static collection is replaced on every load, so the list is rebuilt from the
                 // server each time instead of being appended to.
-                docs = new ObservableCollection<DocumentosViewModel>();
+                docs = new ObservableCollection<DocumentosModel>();
 
                 var conexion = "/wswelretro/wswelretro.asmx/Obtiene_Documentos_App";
 
@@ -277,7 +277,7 @@ namespace ZendaRa.Controllers {
                         icono = "rtf.png";
                     }
 
-                    docs.Add(new DocumentosViewModel()
+                    docs.Add(new DocumentosModel()
                     {
                         DOC_IDDOCUMENTO = Conjunto.data.Documentos[i].DOC_IDDOCUMENTO,
                         RUTA = Conjunto.data.Documentos[i].RUTA,

@@ -56,6 +56,13 @@ namespace ZendaRa.Model
         {
             get; set;
         }
+        /// <summary>
+        /// Color de fondo del elemento en la lista.
+        /// </summary>
+        public string ColorHexa
+        {
+            get; set;
+        }
     }
 
     public class DocumentosData

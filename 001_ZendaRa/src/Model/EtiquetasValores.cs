@@ -32,6 +32,26 @@ namespace ZendaRa.Model
         {
             get; set;
         }
+        /// <summary>
+        /// Icono, color, visibilidad ("true"/"false") y texto de acción que la lista calcula
+        /// según ETQ_TP_DATO; no vienen en la respuesta.
+        /// </summary>
+        public string IconSource
+        {
+            get; set;
+        }
+        public string ColorHexa
+        {
+            get; set;
+        }
+        public string EsVisible
+        {
+            get; set;
+        }
+        public string Texto
+        {
+            get; set;
+        }
     }
 
     /// <summary>

@@ -125,7 +125,7 @@ namespace ZendaRa.PopUps
                 if (res.data.Responsables.Count.Equals(0))
                 {
                     // Crear la modal de notificación.
-                    DisplayAlert mostrarMensaje3 = new DisplayAlert();
+                    AlertPage mostrarMensaje3 = new AlertPage();
                     mostrarMensaje3.LblTitle.Text = "Ingreso al Panel de Responsable";
                     mostrarMensaje3.LblText.Text = "El usuario actual no se encuentra relacionado a un responsable en el modelo por defecto especificado, " +
                         "por lo que se cargará el árbol de organizaciones y modelos.";

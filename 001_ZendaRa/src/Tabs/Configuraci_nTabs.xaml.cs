@@ -167,7 +167,7 @@ namespace ZendaRa.Tabs
 
                 if (Equals(infoJson.data.Responsables.Count, 0))
                 {
-                    DisplayAlert alerta = new DisplayAlert();
+                    AlertPage alerta = new AlertPage();
                     alerta.LblTitle.Text = "Ingreso al Panel de Responsable";
                     alerta.LblText.Text = "El usuario actual no se encuentra relacionado a un responsable en el modelo por defecto especificado, por lo que se cargará el árbol de organizaciones y modelos.";
                     await Navigation.PushPopupAsync(alerta);
