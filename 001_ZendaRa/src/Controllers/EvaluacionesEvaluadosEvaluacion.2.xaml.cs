@@ -11,6 +11,17 @@ namespace ZendaRa.Controllers
 {
     public partial class EvaluacionesEvaluadosEvaluacion : ContentPage
     {
+        private ToolbarItem btnModelos;
+        private StackLayout controles, Observaciones, ActIndicadorEvaluados, EvaluadosView;
+        private Label nombre, lblPeriodo, lblFechaInicial, lblFechaFinal, lblDescripcion, MensajeEvaluados;
+        private SfButton btnExpand, btnGuardar, btnCancelar, btnReintentar;
+        private Image btnGrafico;
+        private Editor edtObservaciones;
+        private SfBusyIndicator BusyIndicatorEvaluados;
+        private SearchBar filterText;
+        private SfListView listaEvaluados;
+        private DataTemplate RightSwipeTemplate;
+
         public EvaluacionesEvaluadosEvaluacion ()
 		{
 			InitializeComponent ();
@@ -217,10 +228,10 @@ namespace ZendaRa.Controllers
             listaEvaluados.SwipeStarted += listaEvaluados_SwipeStarted;
             listaEvaluados.SwipeEnded += listaEvaluados_SwipeEnded;
 
-            RightSwipeTemplate = new DataTemplate(LoadRightSwipeTemplate);
+            RightSwipeTemplate = CrearPlantillaInformacion();
             listaEvaluados.RightSwipeTemplate = RightSwipeTemplate;
-            listaEvaluados.ItemTemplate = new DataTemplate(LoadItemTemplate);
-            listaEvaluados.GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate);
+            listaEvaluados.ItemTemplate = CreateEvaluadoItemTemplate();
+            listaEvaluados.GroupHeaderTemplate = new DataTemplate(new gc().LoadDataTemplate);
             gridEvaluados.Children.Add(listaEvaluados);
 
             EvaluadosView.Children.Add(gridEvaluados);
