@@ -15,6 +15,16 @@ namespace ZendaRa.Controllers
 {
     public partial class EvaluacionesPeriodos : ContentPage
     {
+        private ToolbarItem btnModelos;
+        private StackLayout controles, ActIndicador;
+        private Label nombre, mes, anno, SinPeriodos, Mensaje;
+        private SfButton btnAgregar, sfReintentar;
+        private SfComboBox comboBox;
+        private SearchBar filterText;
+        private SfListView listaEvaluaciones;
+        private SfBusyIndicator BusyIndicator;
+        private DataTemplate RightSwipeTemplate;
+
         public EvaluacionesPeriodos()
         {
             InitializeComponent();
@@ -155,10 +165,10 @@ namespace ZendaRa.Controllers
             listaEvaluaciones.ItemTapped += listaEvaluaciones_ItemTapped;
             listaEvaluaciones.SwipeStarted += listaEvaluaciones_SwipeStarted;
             listaEvaluaciones.SwipeEnded += listaEvaluaciones_SwipeEnded;
-            RightSwipeTemplate = new DataTemplate(CargarPlantillaDeslizamiento);
+            RightSwipeTemplate = CrearPlantillaDeslizarDerecha();
             listaEvaluaciones.RightSwipeTemplate = RightSwipeTemplate;
             listaEvaluaciones.ItemTemplate = new DataTemplate(CargarPlantillaElemento);
-            listaEvaluaciones.GroupHeaderTemplate = new DataTemplate(CargarPlantillaGrupo);
+            listaEvaluaciones.GroupHeaderTemplate = CrearPlantillaEncabezadoGrupo();
             controles.Children.Add(listaEvaluaciones);
 
             SinPeriodos = new Label

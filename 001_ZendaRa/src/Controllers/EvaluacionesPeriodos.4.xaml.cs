@@ -1,3 +1,4 @@
+using IconApp;
 using Syncfusion.SfListView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -30,6 +31,33 @@ namespace ZendaRa.Controllers
                 grid.Children.Add(etiqueta);
                 return new ViewCell { View = grid };
             });
+        }
+
+        private object CargarPlantillaElemento()
+        {
+            // The period row that EvaluacionesPeriodos.xaml held: icon, month, dates and state.
+            var grid = new Grid { Margin = new Thickness(0, 5, 0, 5) };
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(40) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            var fondo = new BoxView();
+            fondo.SetDynamicResource(VisualElement.StyleProperty, "BoxViewIconsStyle");
+            var icono = new IconView();
+            icono.SetDynamicResource(VisualElement.StyleProperty, "ListIconStyle");
+            icono.SetBinding(IconView.SourceProperty, "IconSource");
+            var contenedor = new StackLayout { HorizontalOptions = LayoutOptions.Start, Children = { new Grid { Children = { fondo, icono } } } };
+            Grid.SetRowSpan(contenedor, 2);
+            grid.Children.Add(contenedor);
+            string[] campos = { "G087_IDPERIODO", "G087_FECHAINICIO", "G087_FECHAFIN", "ESTADO" };
+            string[] formatos = { "Mes: {0}", "Fecha inicial: {0:dd/MM/yyyy}", "Fecha final: {0:dd/MM/yyyy}", "Estado: {0}" };
+            for (int i = 0; i < 4; i++)
+            {
+                grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                var etiqueta = new Label { LineBreakMode = i == 0 ? LineBreakMode.WordWrap : LineBreakMode.NoWrap };
+                etiqueta.SetDynamicResource(VisualElement.StyleProperty, i == 0 ? "ListItemLabelStyle" : "SubLabelStyle");
+                etiqueta.SetBinding(Label.TextProperty, campos[i], stringFormat: formatos[i]);
+                grid.Children.Add(etiqueta, 1, i);
+            }
+            return grid;
         }
     }
 }
