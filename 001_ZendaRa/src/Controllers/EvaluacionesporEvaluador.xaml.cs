@@ -158,7 +158,7 @@ namespace ZendaRa.Controllers
             {
                 (treeViewNode.Content as ItemsArbolSync).MatchingSearch = true;
                 var item = treeViewNode.Content;
-                treeView.BringIntoView(item, false, false, ScrollToPosition.MakeVisible);
+                treeView.BringIntoView(item, false, false, Syncfusion.XForms.TreeView.ScrollToPosition.MakeVisible);
             }
             else
             {
