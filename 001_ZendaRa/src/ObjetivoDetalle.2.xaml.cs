@@ -7,6 +7,15 @@ namespace ZendaRa
 {
     public partial class ObjetivoDetalle : ContentPage
     {
+        private StackLayout controles, MensajeIndicadores, indicadores, ActIndicador;
+        private Label Cumplimiento, Objetivo, Perspectiva, Peso, lblDescripcion, Indicadores, Mensaje;
+        private Syncfusion.XForms.Buttons.SfButton btnDescripcion, sfReintentar;
+        private SfLinearGauge lineargauge;
+        private BarPointer BarPointer;
+        private SearchBar filterText;
+        private Syncfusion.ListView.XForms.SfListView listaIndicadores;
+        private Syncfusion.SfBusyIndicator.XForms.SfBusyIndicator BusyIndicator;
+
         /// <summary>
         /// Builds the page in code; loading layer starts visible, the content layer stays hidden
         /// until shown.
@@ -210,7 +219,7 @@ namespace ZendaRa
             listaIndicadores.SelectionGesture = Syncfusion.ListView.XForms.TouchGesture.Tap;
             listaIndicadores.ItemTapped += Indicador_ItemTapped;
             listaIndicadores.MinimumHeightRequest = 200;
-            listaIndicadores.ItemTemplate = new DataTemplate(LoadDataTemplate);
+            listaIndicadores.ItemTemplate = CrearPlantillaIndicador();
             gridIndicadores.Children.Add(listaIndicadores);
 
             indicadores.Children.Add(gridIndicadores);
