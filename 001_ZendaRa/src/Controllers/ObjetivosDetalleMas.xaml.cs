@@ -122,11 +122,6 @@ namespace ZendaRa.Controllers
                 await Navigation.PushAsync(new Geolocalizacion());
             }
 
-            if (Equals(numeroSeleccionado.Id, "7"))
-            {
-                await Navigation.PushAsync(new NotasVoz());
-            }
-
             
         }
 
