@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using IconApp;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -9,21 +8,28 @@ namespace ZendaRa.Controllers
     [Xamarin.Forms.Xaml.XamlFilePath("Controllers/Imagenes.xaml")]
     public partial class Imagenes : ContentPage
     {
+        private StackLayout controles;
+        private Syncfusion.ListView.XForms.SfListView listaImagenes;
+        private Grid headerGrid;
+        private IconView shareImage;
+        private IconView deleteImage;
+        private Syncfusion.XForms.Buttons.SfSegmentedControl OrdenarPor;
+        private Grid OpcionesImagenes;
+        private Syncfusion.XForms.Buttons.SfButton btnSeleccionar;
+        private Syncfusion.XForms.Buttons.SfButton btnCamara;
+        private Syncfusion.XForms.Buttons.SfButton btnGaleria;
+        private Syncfusion.XForms.Buttons.SfButton btnMapa;
+        private StackLayout ActIndicador;
+        private Label Mensaje;
+        private Syncfusion.XForms.Buttons.SfButton sfReintentar;
+        private Syncfusion.SfBusyIndicator.XForms.SfBusyIndicator BusyIndicator;
+
         /// <summary>
-        /// Builds the page in code unless a XAML resource provider supplies it; controles starts
+        /// Builds the page in code; controles starts
         /// hidden while ActIndicador shows.
         /// </summary>
         private void InitializeComponent()
         {
-            if (Xamarin.Forms.Internals.ResourceLoader.IsEnabled && Xamarin.Forms.Internals.ResourceLoader.CanProvideContentFor(new Xamarin.Forms.Internals.ResourceLoader.ResourceLoadingQuery{AssemblyName = typeof(Imagenes).GetTypeInfo().Assembly.GetName(), ResourcePath = "Controllers/Imagenes.xaml", Instance = this})) {
-                __InitComponentRuntime();
-                return;
-            }
-            if (Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider != null && Xamarin.Forms.Xaml.Internals.XamlLoader.XamlFileProvider(base.GetType()) != null) {
-                __InitComponentRuntime();
-                return;
-            }
-
             controles = new StackLayout();
             listaImagenes = new Syncfusion.ListView.XForms.SfListView();
             headerGrid = new Grid();
@@ -91,19 +97,8 @@ namespace ZendaRa.Controllers
                 iOS = new OnIdiom<double> { Phone = 150, Tablet = 170 }
             };
 
-            var itemTemplate = new DataTemplate();
-            var itemTemplateLoader = new ItemTemplateLoader();
-            itemTemplateLoader.parentValues = new object[] { itemTemplate, listaImagenes, grid, controles, mainGrid, this };
-            itemTemplateLoader.root = this;
-            ((IDataTemplate)itemTemplate).LoadTemplate = itemTemplateLoader.LoadDataTemplate;
-            listaImagenes.ItemTemplate = itemTemplate;
-
-            var groupHeaderTemplate = new DataTemplate();
-            var groupHeaderTemplateLoader = new GroupHeaderTemplateLoader();
-            groupHeaderTemplateLoader.parentValues = new object[] { groupHeaderTemplate, listaImagenes, grid, controles, mainGrid, this };
-            groupHeaderTemplateLoader.root = this;
-            ((IDataTemplate)groupHeaderTemplate).LoadTemplate = groupHeaderTemplateLoader.LoadDataTemplate;
-            listaImagenes.GroupHeaderTemplate = groupHeaderTemplate;
+            listaImagenes.ItemTemplate = CreateImageItemTemplate();
+            listaImagenes.GroupHeaderTemplate = CrearPlantillaEncabezadoGrupo();
 
             grid.Children.Add(listaImagenes);
 
