@@ -148,7 +148,7 @@ namespace ZendaRa.Controllers
             {
                 (treeViewNode.Content as ItemsArbolSync).MatchingSearch = true;
                 var itemToScroll = treeViewNode.Content;
-                treeView.BringIntoView(itemToScroll, false, false, ScrollToPosition.MakeVisible);
+                treeView.BringIntoView(itemToScroll, false, false, Syncfusion.XForms.TreeView.ScrollToPosition.MakeVisible);
             }
             else
             {

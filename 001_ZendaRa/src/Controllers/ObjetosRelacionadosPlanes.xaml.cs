@@ -141,7 +141,7 @@ namespace ZendaRa.Controllers
                 {
                     (treeViewNode.Content as ItemsArbolSync).MatchingSearch = true;
                     var node = treeViewNode.Content;
-                    treeView.BringIntoView(node, false, false, ScrollToPosition.Start);
+                    treeView.BringIntoView(node, false, false, Syncfusion.XForms.TreeView.ScrollToPosition.Start);
                 }
                 else
                     (treeViewNode.Content as ItemsArbolSync).MatchingSearch = false;
@@ -262,7 +262,7 @@ namespace ZendaRa.Controllers
                     IdGrupo = IdGrupo,
                     Administrador = Administrador
                 };
-                await Navigation.PushAsync(new TabsDinamicos(infoNavegacion: infoNavegacion));
+                await Navigation.PushAsync(new TabsDinamicos(infoNavegacion));
                 // The tree is hidden before returning because OnAppearing reloads everything and
                 // shows the indicator until the new data is in place.
                 searchBar.IsVisible = false;
