@@ -11,6 +11,15 @@ namespace ZendaRa.Controllers
 {
     public partial class PlanesDetalle : ContentPage
     {
+        private StackLayout controles, ActIndicadorTareas, TareasView, ActIndicador;
+        private SfLinearGauge lineargauge;
+        private BarPointer BarPointer;
+        private Label Cumplimiento, Plan, Fechas, Peso, MensajeTareas, Mensaje;
+        private SfButton btnReintentarTareas, btnReintentar;
+        private SfBusyIndicator BusyIndicatorTareas, BusyIndicator;
+        private SearchBar searchBar;
+        private SfTreeView treeView;
+
         /// <summary>
         /// Builds the page in code; task list and page content start hidden while both loading
         /// overlays are visible, so callers must toggle them.
@@ -207,11 +216,7 @@ namespace ZendaRa.Controllers
             treeView.SetDynamicResource(SfTreeView.SelectionBackgroundColorProperty, "TransperantBackgroundColor");
             treeView.QueryNodeSize += TreeView_QueryNodeSize;
 
-            var itemTemplate = new DataTemplate();
-            var itemTemplateLoader = new mx { root = this };
-            itemTemplateLoader.parentValues = new object[] { itemTemplate, treeView, tareasGrid, TareasView, controles, mainGrid, this };
-            ((IDataTemplate)itemTemplate).LoadTemplate = itemTemplateLoader.LoadDataTemplate;
-            treeView.ItemTemplate = itemTemplate;
+            treeView.ItemTemplate = CreateTreeItemTemplate();
             tareasGrid.Children.Add(treeView);
 
             TareasView.Children.Add(tareasGrid);
