@@ -95,7 +95,7 @@ namespace ZendaRa.Controllers
                 Administrador = Administrador, //Planes
                 IdUsuario = IdUsuario, //Planes
             };
-            // Ids are compared as strings; an Id outside "1" to "6" opens nothing.
+            // Ids are compared as strings; an Id outside "1" to "5" opens nothing.
             if (Equals(item.Id, "1"))
             {
                  await Navigation.PushAsync(new ResponsablesFichaMisTareas(InfoModelo));
@@ -115,10 +115,6 @@ namespace ZendaRa.Controllers
             if (Equals(item.Id, "5"))//Evaluaciones por evaluador
             {
                 await Navigation.PushAsync(new EvaluacionesporEvaluador(InfoModelo));
-            }
-            if (Equals(item.Id, "6"))//Organización
-            {
-                await Navigation.PushAsync(new MiOrganizacion());
             }
         }
 

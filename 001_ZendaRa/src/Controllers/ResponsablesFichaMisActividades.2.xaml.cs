@@ -172,8 +172,8 @@ namespace ZendaRa.Controllers
             };
             listaActividades.SetDynamicResource(StyleProperty, "sfListViewPopUpStyle");
             listaActividades.ItemTapped += Handle_ItemTapped;
-            listaActividades.ItemTemplate = new DataTemplate(new ItemTemplateLoader { root = this }.LoadDataTemplate);
-            listaActividades.GroupHeaderTemplate = new DataTemplate(new GroupHeaderTemplateLoader { root = this }.LoadDataTemplate);
+            listaActividades.ItemTemplate = new DataTemplate(CrearPlantillaActividad);
+            listaActividades.GroupHeaderTemplate = CrearPlantillaEncabezadoGrupo();
 
             // Legend
             var legendGrid = new Grid

@@ -18,31 +18,6 @@ namespace ZendaRa.Controllers
 {
 	public partial class ResponsablesFichaMisActividades : ContentPage
 	{
-		DataTable dtDatosGlobales, dtDatosOriginal;
-
-		public ResponsablesFichaMisActividades (DataTable dtDatos)
-		{
-			InitializeComponent ();
-			dtDatosGlobales = dtDatos;
-			// Keep an untouched copy of the full data so that each new filter starts from every
-			// row, not from the result of the previous filter.
-			dtDatosOriginal = dtDatos.Copy();
-			CargarItems(dtDatos);
-		}
-
-		private void CargarItems(DataTable objDatos)
-		{
-			// With zero rows the list gets no source rather than an empty view.
-			if (objDatos.Rows.Count > 0)
-			{
-				lstActividades.ItemsSource = objDatos.DefaultView;
-			}
-			else
-			{
-				lstActividades.ItemsSource = null;
-			}
-		}
-
 		/// <summary>
 		/// Plantilla de cada actividad de la lista
 		/// </summary>
@@ -145,19 +120,6 @@ namespace ZendaRa.Controllers
 			return grdItem;
 		}
 
-		public static void RecargarListaObjetivos(object source)
-		{
-			// The source argument must be this page type, otherwise the cast throws.
-			ResponsablesFichaMisActividades formulario = (ResponsablesFichaMisActividades)source;
-
-			formulario.CargarItems(formulario.dtDatosGlobales);
-
-			// Clear the refreshing state once the items are set, so the pull indicator stops.
-			formulario.lstActividades.IsRefreshing = false;
-
-			formulario.lstActividades.StartRefreshingNotified -= formulario.LstActividades_Refresh;
-		}
-
 		/// <summary>
 		/// Escapa el texto para usarlo dentro de un filtro LIKE de DataTable
 		/// </summary>
@@ -186,88 +148,6 @@ namespace ZendaRa.Controllers
 			}
 
 			return sb.ToString();
-		}
-
-		private void LstActividades_Refresh(object sender, EventArgs e)
-		{
-			PullToRefreshLayout pull = (PullToRefreshLayout)sender;
-
-			pull.IsRefreshing = true;
-
-			// Apply the same filtering as typing, so a refresh keeps whatever the search box
-			// currently holds.
-			dtDatosGlobales = dtDatosOriginal.Copy();
-
-			if (!string.IsNullOrEmpty(newBuscar.Text))
-			{
-				DataRow[] foundRows;
-
-				string filtro = EscaparFiltro(newBuscar.Text);
-
-				foundRows = dtDatosGlobales.Select("Actividad LIKE '%" + filtro + "%' OR ColorTextoAdvertencia LIKE '%" + filtro + "%' OR PorcCumplimiento LIKE '%" + filtro + "%' OR CumplimientoResp LIKE '%" + filtro + "%' OR FechasComb LIKE '%" + filtro + "%'");
-
-				DataTable dtAux = dtDatosGlobales.Clone();
-
-				for (int i = 0; i < foundRows.Length; i++)
-				{
-					dtAux.ImportRow(foundRows[i]);
-				}
-
-				dtDatosGlobales = dtAux;
-			}
-
-			// Reloading is handed to RecargarListaObjetivos with this page passed as the thread
-			// argument.
-			Threading.BackgroundThread(new ParameterizedThreadStart(RecargarListaObjetivos), this);
-		}
-
-		/// <summary>
-		/// Metodo que se ejecuta para poder filtrar con la caja de texto.
-		/// Este evento salta en tiempo real al pulsar una tecla
-		/// </summary>
-		private void FiltroItems(object sender, EventArgs e)
-		{
-			// Start again from the full copy on every keystroke. Without this, deleting characters
-			// could never bring back rows that an earlier, longer text had removed.
-			dtDatosGlobales = dtDatosOriginal.Copy();
-
-			// An empty or null search text skips filtering, so the whole list is shown.
-			if (!string.IsNullOrEmpty(newBuscar.Text))
-			{
-				DataRow[] foundRows;
-
-				string filtro = EscaparFiltro(newBuscar.Text);
-
-				// The escaped text goes inside '%...%', so it matches anywhere in any of the five
-				// columns.
-				foundRows = dtDatosGlobales.Select("Actividad LIKE '%" + filtro + "%' OR ColorTextoAdvertencia LIKE '%" + filtro + "%' OR PorcCumplimiento LIKE '%" + filtro + "%' OR CumplimientoResp LIKE '%" + filtro + "%' OR FechasComb LIKE '%" + filtro + "%'");
-
-				// Clone copies only the schema. ImportRow then copies each matching row with its
-				// values into the new table.
-				DataTable dtAux = dtDatosGlobales.Clone();
-
-				for (int i = 0; i < foundRows.Length; i++)
-				{
-					dtAux.ImportRow(foundRows[i]);
-				}
-
-				dtDatosGlobales = dtAux;
-			}
-
-			CargarItems(dtDatosGlobales);
-
-		}
-
-		private void Down_Tapped(object sender, EventArgs e)
-		{
-			lstActividades.ScrollTo(0, ScrollToPosition.MakeVisible, true);
-		}
-
-		private void Up_Tapped(object sender, EventArgs e)
-		{
-			// The row index comes from the currently filtered table, so it follows what the list
-			// is showing.
-			lstActividades.ScrollTo(dtDatosGlobales.Rows.Count - 1, ScrollToPosition.MakeVisible, true);
 		}
 	}
 }

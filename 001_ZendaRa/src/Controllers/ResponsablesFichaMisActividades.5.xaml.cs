@@ -21,7 +21,7 @@ namespace ZendaRa.Controllers
                 // Background colour and padding both come from the group's Level through the same
                 // converter, so it must answer for either target type.
                 groupStack.SetBinding(VisualElement.BackgroundColorProperty, new Binding("Level", converter: (IValueConverter)Resources["groupHeaderConverter"]));
-                groupStack.SetBinding(Layout.PaddingProperty, new Binding("Level", converter: (IValueConverter)Resources["groupHeaderConverter"]));
+                groupStack.SetBinding(Xamarin.Forms.Layout.PaddingProperty, new Binding("Level", converter: (IValueConverter)Resources["groupHeaderConverter"]));
 
                 // A fixed 30-unit column keeps the icon in place while the title takes the
                 // remaining width.

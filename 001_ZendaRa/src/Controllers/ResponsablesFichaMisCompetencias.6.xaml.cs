@@ -26,7 +26,7 @@ namespace ZendaRa.Controllers
                 // Both bindings share one converter on Level, so it must return a Color for the
                 // background and a Thickness for the padding.
                 groupStack.SetBinding(VisualElement.BackgroundColorProperty, new Binding("Level", converter: groupHeaderConverter));
-                groupStack.SetBinding(Layout.PaddingProperty, new Binding("Level", converter: groupHeaderConverter));
+                groupStack.SetBinding(Xamarin.Forms.Layout.PaddingProperty, new Binding("Level", converter: groupHeaderConverter));
 
                 var grid = new Grid();
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(30) });

@@ -170,6 +170,8 @@ namespace ZendaRa.Controllers
         public ResponsablesFichaMisCompetencias()
         {
             InitializeComponent();
+            listaCompetencias.ItemTemplate = new DataTemplate(new MisCompetenciasTemplate().LoadDataTemplate);
+            listaCompetencias.GroupHeaderTemplate = CreateGroupHeaderTemplate();
             Expandido = true;
         }
 

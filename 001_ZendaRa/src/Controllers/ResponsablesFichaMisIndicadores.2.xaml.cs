@@ -13,6 +13,15 @@ namespace ZendaRa.Controllers
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResponsablesFichaMisIndicadores : ContentPage
     {
+        private StackLayout controles, ActIndicador;
+        private Syncfusion.SfGauge.XForms.SfLinearGauge lineargauge;
+        private Syncfusion.SfGauge.XForms.BarPointer BarPointer;
+        private Label Cumplimiento, objeto, Mensaje;
+        private Syncfusion.XForms.ComboBox.SfComboBox comboBox;
+        private SearchBar filterText;
+        private SfListView listaIndicadores;
+        private Syncfusion.XForms.Buttons.SfButton sfReintentar;
+        private Syncfusion.SfBusyIndicator.XForms.SfBusyIndicator BusyIndicator;
 
         /// <summary>
         /// Builds the page in code, registering the group converters before the list templates that
@@ -162,7 +171,7 @@ namespace ZendaRa.Controllers
             listaIndicadores.SetDynamicResource(StyleProperty, "sfListViewPopUpStyle");
             listaIndicadores.ItemTapped += Handle_ItemTapped;
             listaIndicadores.ItemTemplate = new DataTemplate(LoadItemTemplate);
-            listaIndicadores.GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate);
+            listaIndicadores.GroupHeaderTemplate = CreateGroupHeaderTemplate();
 
             // Pie: modelo
             var iconoModelo = new IconApp.IconView

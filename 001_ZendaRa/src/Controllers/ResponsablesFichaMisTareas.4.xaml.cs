@@ -19,7 +19,7 @@ namespace ZendaRa.Controllers
                 // converter must return a value suited to each target property.
                 groupStack.SetBinding(VisualElement.BackgroundColorProperty,
                     new Binding("Level", converter: FindResource("groupHeaderConverter") as IValueConverter));
-                groupStack.SetBinding(Layout.PaddingProperty,
+                groupStack.SetBinding(Xamarin.Forms.Layout.PaddingProperty,
                     new Binding("Level", converter: FindResource("groupHeaderConverter") as IValueConverter));
 
                 var grid = new Grid();

@@ -36,6 +36,8 @@ namespace ZendaRa.Controllers
         public ResponsablesFichaMisTareas(InfoNavegacion info)
         {
             InitializeComponent();
+            listaTareas.ItemTemplate = CrearPlantillaTarea();
+            listaTareas.GroupHeaderTemplate = new DataTemplate(new sc { parentValues = new object[] { this } }.LoadDataTemplate);
             IdModelo = info.IdModelo;
             IdResponsable = info.IdResponsable;
             IdModeloSeleccionado = info.IdModeloSeleccionado;
