@@ -5,8 +5,18 @@ namespace ZendaRa.Controllers {
     using Syncfusion.XForms.Buttons;
     using Xamarin.Forms;
     using Xamarin.Forms.Internals;
+    using SelectionMode = Syncfusion.ListView.XForms.SelectionMode;
 
     public partial class EvaluacionesEvaluar : ContentPage {
+        private ToolbarItem btnEditar, btnModelos;
+        private CircleImage xfImage;
+        private Label nombreEvaluado, Puesto, Mensaje;
+        private StackLayout CompetenciasView, ActIndicador;
+        private SearchBar filterText;
+        private SfListView listaCompetencias;
+        private DataTemplate RightSwipeTemplate;
+        private SfButton sfReintentar;
+        private SfBusyIndicator BusyIndicator;
 
         private void InitializeComponent() {
             SetDynamicResource(BackgroundColorProperty, "PageBackgroundColor");
@@ -150,6 +160,27 @@ namespace ZendaRa.Controllers {
             mainLayout.Children.Add(ActIndicador);
             pageGrid.Children.Add(mainLayout);
             Content = pageGrid;
+        }
+
+        private class gq {
+            public EvaluacionesEvaluar root;
+            public object[] parentValues;
+            public virtual object LoadDataTemplate() { return root.CrearPlantillaDeslizarDerecha(); }
+        }
+
+        private class gr : gq {
+            public override object LoadDataTemplate() { return root.CrearPlantillaEvaluacion(); }
+        }
+
+        private class gs : gq {
+            public override object LoadDataTemplate() {
+                var etiqueta = new Label { VerticalTextAlignment = TextAlignment.Center, Margin = new Thickness(3d, 5d, 3d, 5d) };
+                etiqueta.SetDynamicResource(VisualElement.StyleProperty, "EncabezadoGrupoLista");
+                etiqueta.SetBinding(Label.TextProperty, "Key");
+                var encabezado = new Grid { Children = { etiqueta } };
+                encabezado.SetDynamicResource(VisualElement.BackgroundColorProperty, "EncabezadoLista");
+                return encabezado;
+            }
         }
     }
 }

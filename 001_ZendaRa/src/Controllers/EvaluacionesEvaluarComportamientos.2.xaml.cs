@@ -1,6 +1,8 @@
+using IconApp;
 using ImageCircle.Forms.Plugin.Abstractions;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfBusyIndicator.XForms;
+using Syncfusion.SfRating.XForms;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;
 using Grid = Xamarin.Forms.Grid;
@@ -8,6 +10,16 @@ using Grid = Xamarin.Forms.Grid;
 namespace ZendaRa.Controllers {
     public partial class EvaluacionesEvaluarComportamientos : ContentPage
     {
+        private ToolbarItem btnEditar, btnModelos;
+        private CircleImage xfImage;
+        private Label nombreEvaluado, Puesto, Mensaje;
+        private StackLayout CompetenciasView, ActIndicador;
+        private SearchBar filterText;
+        private SfListView listaCompetencias;
+        private DataTemplate RightSwipeTemplate;
+        private SfButton sfReintentar;
+        private SfBusyIndicator BusyIndicator;
+
         /// <summary>
         /// Builds the page in code; list starts hidden while the busy indicator shows until loading
         /// finishes.
@@ -145,6 +157,57 @@ namespace ZendaRa.Controllers {
                 Content = new Grid { Children = { layoutVertical } };
             #endregion
 
+        }
+
+        private class RightSwipeTemplateLoader
+        {
+            public EvaluacionesEvaluarComportamientos root;
+            public object LoadDataTemplate()
+            {
+                return root.CrearPlantillaEncabezadoEscala().CreateContent();
+            }
+        }
+
+        /// <summary>
+        /// The behaviour row of the page's .xaml fragment (EvaluacionPorEscala): icon, behaviour name
+        /// and its rating, whose stars are the row's rating_sel1..5 / rating_unsel images.
+        /// </summary>
+        private class ItemTemplateLoader
+        {
+            public EvaluacionesEvaluarComportamientos root;
+            public object LoadDataTemplate()
+            {
+                Grid fila = new Grid { Margin = new Thickness(0, 5, 0, 5) };
+                fila.ColumnDefinitions.Add(new ColumnDefinition { Width = 40 });
+                fila.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+                BoxView caja = new BoxView();
+                caja.SetDynamicResource(VisualElement.StyleProperty, "BoxViewIconsStyle");
+                IconView icono = new IconView();
+                icono.SetDynamicResource(VisualElement.StyleProperty, "ListIconStyle");
+                StackLayout contenedorIcono = new StackLayout { HorizontalOptions = LayoutOptions.Start, Children = { new Grid { Children = { caja, icono } } } };
+                Grid.SetRowSpan(contenedorIcono, 2);
+                fila.Children.Add(contenedorIcono);
+
+                Label nombre = new Label();
+                nombre.SetDynamicResource(VisualElement.StyleProperty, "ListItemLabelStyle");
+                nombre.SetBinding(Label.TextProperty, "NOMBRECONDUCTA");
+                fila.Children.Add(nombre, 1, 0);
+
+                SfRating rating = new SfRating { EnableCustomView = true, ItemSize = 50, Items = new System.Collections.ObjectModel.ObservableCollection<SfRatingItem>() };
+                for (int i = 1; i <= 5; i++)
+                {
+                    Image seleccionada = new Image(), sinSeleccionar = new Image();
+                    seleccionada.SetBinding(Image.SourceProperty, "rating_sel" + i);
+                    sinSeleccionar.SetBinding(Image.SourceProperty, "rating_unsel");
+                    rating.Items.Add(new SfRatingItem { SelectedView = seleccionada, UnSelectedView = sinSeleccionar });
+                }
+                rating.SetBinding(SfRating.ItemCountProperty, "ESCALASMOSTRAR");
+                rating.SetBinding(SfRating.ValueProperty, "ESCALA");
+                rating.SetBinding(VisualElement.IsEnabledProperty, "Habilitado");
+                rating.ValueChanged += root.rating_ValueChanged;
+                fila.Children.Add(rating, 1, 1);
+                return fila;
+            }
         }
 
     }
