@@ -372,7 +372,7 @@ namespace ZendaRa
                     // demo key.
                     MensajeNotificacion mensajes = new MensajeNotificacion("S", "Bienvenido " + Preferences.Get("UserName", null) + "");
                     await Navigation.PushPopupAsync(mensajes);
-                    Application.Current.MainPage = new MenuPage {
+                    Xamarin.Forms.Application.Current.MainPage = new MenuPage {
                         Detail = new NavigationPage(new ResponsablesFichaTabs(info))
                     };
                 }
@@ -393,7 +393,7 @@ namespace ZendaRa
         {
             btnDefault.IsEnabled = true;
             btnConexion.IsEnabled = true;
-            Application.Current.MainPage = new MenuPage
+            Xamarin.Forms.Application.Current.MainPage = new MenuPage
             {
                 Detail = new NavigationPage(new OrganizacionesArbolSync())
             };

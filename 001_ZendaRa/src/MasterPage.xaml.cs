@@ -21,7 +21,7 @@ namespace ZendaRa
             items = new ObservableCollection<MenuItemsViewModel>();
             items.Add(new MenuItemsViewModel { Title = "Inicio", IconSource = "home.png", Foreground = "White", TargetType = typeof(HomePage) });
             items.Add(new MenuItemsViewModel { Title = "Configuración", IconSource = "config.png", Foreground = "White", TargetType = typeof(ConfiguraciónTabs) });
-            items.Add(new MenuItemsViewModel { Title = "Acerca de", IconSource = "acercade.png", Foreground = "White", TargetType = typeof(AcercaDe) });
+            items.Add(new MenuItemsViewModel { Title = "Acerca de", IconSource = "acercade.png", Foreground = "White", TargetType = typeof(Controllers.AcercaDe) });
             items.Add(new MenuItemsViewModel { Title = "Ayuda", IconSource = "tutorial.png", Foreground = "White", TargetType = typeof(Tutorial) });
             items.Add(new MenuItemsViewModel { Title = "Contáctenos", IconSource = "contactenosmp.png", Foreground = "White", TargetType = typeof(Contactenos) });
             // TargetType is null because sign out opens no page; whoever handles the selection

@@ -15,6 +15,7 @@ using Syncfusion.ListView.XForms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using myApp = ZendaRa.App;
 
 namespace ZendaRa.PopUps
 {    
@@ -120,7 +121,7 @@ namespace ZendaRa.PopUps
                             TipoObjeto = "0", Administrador = Administrador, IdGrupo = IdGrupo};
                         CloseAllPopup();
 
-                        myApp.Current.MainPage = new MenuPage { Detail = new NavigationPage(new Indicadores(navigateTo)) };
+                        myApp.Current.MainPage = new MenuPage { Detail = new NavigationPage(new ZendaRa.Controllers.Indicadores(navigateTo)) };
                     }
 
                     if (Equals(item.Id, "2") && Equals(cantIndicadoresHijos, "0"))
