@@ -1,9 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Android.StandIn;
 using AndroidDevice;
 using Servers;
+using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -29,6 +32,44 @@ namespace ZendaRa.Tests
 
         /// <summary>Taps the app's icon.</summary>
         protected Phone Inicia() => Telefono = Phone.Start();
+
+        /// <summary>
+        /// The connection data as the configuration page stores them, for one of the store's users.
+        /// </summary>
+        protected void Configura(string usuario = "admin")
+        {
+            var u = Servidor.Store["usuarios"].First(x => (string)x["login"] == usuario);
+            Preferences.Set("UserName", usuario);
+            Preferences.Set("Password", (string)u["password"]);
+            Preferences.Set("TipoConexionApp", "http://");
+            Preferences.Set("Server", "127.0.0.1");
+            Preferences.Set("Directory", "ZendaRa");
+            Preferences.Set("Configurado", true);
+        }
+
+        /// <summary>
+        /// Starts behind the licence check (the server stand-in always refuses a licence): stores what a
+        /// successful sign-in stores and opens what it opens, through HomePage.ArboldeOrganizaciones.
+        /// </summary>
+        protected Phone IniciaConSesion(string usuario = "admin")
+        {
+            Configura(usuario);
+            var u = Servidor.Store["usuarios"].First(x => (string)x["login"] == usuario);
+            var telefono = Inicia();
+            telefono.Run(() =>
+            {
+                Preferences.Set("ConexionPrueba", false);
+                Preferences.Set("idGrupo", (string)u["grupo"]);
+                Preferences.Set("Administrador", (string)u["administrador"]);
+                Preferences.Set("idUsuario", (string)u["id"]);
+                Preferences.Set("idPadre", "0");
+                Preferences.Set("idModeloDefecto", (string)u["modelo"]);
+                Preferences.Set("SesionActiva", true);
+                var menu = (MenuPage)Application.Current.MainPage;
+                ((HomePage)((NavigationPage)menu.Detail).CurrentPage).ArboldeOrganizaciones();
+            });
+            return telefono;
+        }
 
         public async Task DisposeAsync()
         {

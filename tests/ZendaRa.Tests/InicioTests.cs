@@ -20,5 +20,6 @@ namespace ZendaRa.Tests
             telefono.Tap("Acerca de");
             Assert.Equal("AcercaDe", telefono.CurrentPage.GetType().Name);
         }
+
     }
 }
