@@ -20,6 +20,5 @@ namespace ZendaRa.Tests
             telefono.Tap("Acerca de");
             Assert.Equal("AcercaDe", telefono.CurrentPage.GetType().Name);
         }
-
     }
 }
