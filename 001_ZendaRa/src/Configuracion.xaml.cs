@@ -37,7 +37,7 @@ namespace ZendaRa
             // time and handlers never pile up on one instance.
             codigoQR.BtnAceptar.Clicked += async (s, a) =>
             {
-                if(object.Equals(codigoQR.lblTipoconexion, "https://"))
+                if(object.Equals(codigoQR.lblTipoconexion.Text, "https://"))
                 {
                     comboBox.SelectedIndex = 0;
                 }

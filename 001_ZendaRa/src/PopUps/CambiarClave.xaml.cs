@@ -65,6 +65,7 @@ namespace ZendaRa.PopUps
                 Preferences.Set("Administrador", Administrador);
                 Preferences.Set("idUsuario", IdUsuario);
                 Preferences.Set("idPadre", "0");
+                Preferences.Set("idModeloDefecto", IdModeloDefecto);
                 Preferences.Set("Configurado", true);
                 Preferences.Set("SesionActiva", true);
                 // Si el dispositivo está configurado para mostrar la Ficha de Responsable, validar el usuario contra
@@ -149,7 +150,7 @@ namespace ZendaRa.PopUps
                         IdUsuario = Preferences.Get("idUsuario", default(string))
                     };
                     // Crear la modal de notificación.
-                    MensajeNotificacion mostrarMensaje4 = new MensajeNotificacion("S", "Bienvenido " + App.Current.Properties["UserName"].ToString());
+                    MensajeNotificacion mostrarMensaje4 = new MensajeNotificacion("S", "Bienvenido " + Preferences.Get("UserName", default(string)));
                     // Crear la animación de presentación.
                     await Navigation.PushPopupAsync(mostrarMensaje4);
                     // Cargar la ficha de responsable.
