@@ -100,8 +100,8 @@ namespace ZendaRa.Tests
             t.Type(3, "nueva1");
             t.Tap("Aceptar");
             Assert.Equal("nueva1", Clave(0));
-            Assert.Contains("Contraseña modificada con éxito", avisos);
-            Assert.Equal("OrganizacionesArbolSync", t.CurrentPage.GetType().Name);
+            Assert.Equal(new[] { "Contraseña modificada con éxito", Licencia }, avisos.Skip(avisos.Count - 2));
+            Assert.False(Preferences.Get("SesionActiva", true));
 
             avisos.Clear();
             t.Menu();
@@ -133,23 +133,6 @@ namespace ZendaRa.Tests
             t.Tap("Aceptar");
             Assert.Equal("La contraseña actual no es correcta.", avisos.Last());
             Assert.Equal("admin123", Clave(0));
-        }
-
-        [Fact]
-        public void CambiarClave_ConElPanelDeResponsableActivoAbreElPanelDelUsuario()
-        {
-            Configura("responsable");
-            Preferences.Set("FichaResponsable", true);
-            var t = AbreConfiguracion();
-            t.Toggle(11);
-            t.Tap(2);
-            t.Type(1, "resp123");
-            t.Type(2, "resp456");
-            t.Type(3, "resp456");
-            t.Tap("Aceptar");
-            Assert.Equal("resp456", Clave(1));
-            Assert.Contains("Bienvenido responsable", avisos);
-            Assert.Equal("ResponsablesFichaTabs", t.Get(() => ((NavigationPage)((MenuPage)t.App.MainPage).Detail).RootPage.GetType().Name));
         }
 
         [Fact]

@@ -61,6 +61,13 @@ namespace ZendaRa.PopUps
                 MensajeNotificacion mostrarMensaje = new MensajeNotificacion("S", "Contraseña modificada con éxito");
                 await Navigation.PushPopupAsync(mostrarMensaje);
                 Preferences.Set("Password", ContrasennaNueva.Text);
+                // The licence answer of the sign-in that opened this popup still holds: without a
+                // licence no session is opened.
+                if (!string.IsNullOrWhiteSpace(Licencia))
+                {
+                    await Navigation.PushPopupAsync(new MensajeNotificacion("W", Licencia));
+                    return;
+                }
                 Preferences.Set("idGrupo", IdGrupo);
                 Preferences.Set("Administrador", Administrador);
                 Preferences.Set("idUsuario", IdUsuario);
@@ -178,6 +185,8 @@ namespace ZendaRa.PopUps
         #endregion
 
         #region Constructor del control
+        public string Licencia;
+
         public CambiarClave(string idUsuario, string idGrupo, string Usuario, string administrador, string modeloDefecto)
         {
             InitializeComponent();

@@ -85,6 +85,7 @@ namespace ZendaRa.Tabs
                             {
                                 CambiarClave cambiarContraseña = new CambiarClave(info.data.IdUsuario, info.data.IdGrupo, config.usuario.Text.Trim(), info.data.Administrador, info.data.IdModelo);
                                 cambiarContraseña.CloseWhenBackgroundIsClicked = false;
+                                cambiarContraseña.Licencia = info.data.Licencia;
                                 await Navigation.PushPopupAsync(cambiarContraseña);
                             }
                             else
