@@ -9,7 +9,7 @@ namespace ZendaRa.ViewModel
 
         public MenuObjetosViewModel()
         {
-            // Ids run "0" to "9" in list order, so each Id equals the item's index. Inserting an
+            // Ids run "0" to "10" in list order, so each Id equals the item's index. Inserting an
             // entry breaks that match for every later item.
             Items = new ObservableCollection<PopUpItems>
             {
@@ -22,7 +22,8 @@ namespace ZendaRa.ViewModel
                 new PopUpItems { Nombre = "Reportes", Id = "6", IconSource = "reportes.png" },
                 new PopUpItems { Nombre = "Panel de Responsable", Id = "7", IconSource = "responsable.png" },
                 new PopUpItems { Nombre = "Mis Pendientes", Id = "8", IconSource = "todo.png" },
-                new PopUpItems { Nombre = "Cubos", Id = "9", IconSource = "cubos.png" }
+                new PopUpItems { Nombre = "Cubos", Id = "9", IconSource = "cubos.png" },
+                new PopUpItems { Nombre = "Matriz de Riesgo", Id = "10", IconSource = "riesgos.png" }
             };
         }
     }

@@ -1,5 +1,5 @@
 using System;
-using Xamarin.Forms;
+using Xamarin.Essentials;
 using GraphQL.Client.Http;
 using GraphQL.Client.Serializer.Newtonsoft;
 
@@ -8,42 +8,25 @@ namespace ZendaRa.Conexiones.Services
     public class CadenaConexion
     {
         /// <summary>
-        /// Builds a GraphQL client on port 5000 of the chosen server, reading settings from
-        /// Application.Current.Properties instead of Preferences.
+        /// Builds a GraphQL client on port 5000 of the chosen server.
         /// </summary>
         public GraphQLHttpClient ConexionServicio()
         {
 
-            string ConexionPrueba = null;
             string UsuarioServidor;
-            if (Application.Current.Properties.ContainsKey("ConexionPrueba"))
-            {
-                 ConexionPrueba = Application.Current.Properties["ConexionPrueba"].ToString();
-            }
-            else
-            {
-                 // A missing key means production; only the exact string "TRUE" selects the test
-                 // server.
-                 ConexionPrueba = "FALSE";
-            }
-            
-            if (object.Equals(ConexionPrueba, "TRUE"))
+            // The settings live in Preferences (App moves them out of Application.Properties at
+            // start), as ConexionWebService reads them: the demo server's address carries its
+            // scheme, the configured one takes TipoConexionApp.
+            if (Preferences.Get("ConexionPrueba", false))
             {
                 // TRUE (B)
-                UsuarioServidor = (Application.Current.Properties["Server2"].ToString());
-                var Usuario = Application.Current.Properties["Directory2"].ToString();
-
-
+                UsuarioServidor = Preferences.Get("Server2", null);
             }
             else
             {
                 // FALSE (A)
-                UsuarioServidor = (Application.Current.Properties["Server"].ToString());
-                var Usuario = Application.Current.Properties["Directory"].ToString();
-
-
+                UsuarioServidor = Preferences.Get("TipoConexionApp", null) + Preferences.Get("Server", null);
             }
-
 
             var URIServicio = UsuarioServidor + ":5000/graphql";
             return new GraphQLHttpClient(new GraphQLHttpClientOptions { EndPoint = new Uri(URIServicio) }, new NewtonsoftJsonSerializer());
