@@ -491,8 +491,8 @@ namespace ZendaRa.Controllers
 
                 bool verIconoEnMapa;
                 // This check uses the coordinates after the comma-to-dot change, the same strings
-                // that are stored on the item.
-                if (latitud == "0" && longitud == "0")
+                // that are stored on the item; "0.0000" (a picture with no place) counts as none.
+                if (double.Parse(latitud, System.Globalization.CultureInfo.InvariantCulture) == 0 && double.Parse(longitud, System.Globalization.CultureInfo.InvariantCulture) == 0)
                 {
                     verIconoEnMapa = false;
                 }

@@ -343,10 +343,10 @@ namespace ZendaRa.PopUps
                 fuente = "Welretro.net";
             }
 
-            // Coordinates equal to "0.0000" are treated as unknown. Despite its name,
-            // MapaNoDisponible is true when the map can be shown, and it is passed straight into
-            // MapaVisible.
-            if (longitudMetadata.Contains("0.0000") && latitudMetada.Contains("0.0000"))
+            // Coordinates that read as zero ("0" from the server, "0.0000" after an upload) are
+            // treated as unknown. Despite its name, MapaNoDisponible is true when the map can be
+            // shown, and it is passed straight into MapaVisible.
+            if (double.Parse(longitudMetadata, CultureInfo.InvariantCulture) == 0 && double.Parse(latitudMetada, CultureInfo.InvariantCulture) == 0)
             {
                 MapaNoDisponible = false;
                 latitudMetada = "No disponible";
