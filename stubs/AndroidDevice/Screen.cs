@@ -132,10 +132,12 @@ namespace AndroidDevice
         static string Summary(Element e)
         {
             var texts = new List<string>();
+            Image first = null;
             void Collect(Element x)
             {
                 if (x is VisualElement v && !v.IsVisible)
                     return;
+                first = first ?? x as Image;
                 var text = x is Label l ? LabelText(l)
                     : x is Button b ? Clean(b.Text)
                     : x is Entry en ? Clean(en.IsPassword ? null : en.Text)
@@ -147,8 +149,9 @@ namespace AndroidDevice
                         Collect(child);
             }
             Collect(e);
-            if (texts.Count == 0 && e is Image image)
-                texts.Add("(image " + ImageName(image.Source) + ")");
+            // A view showing only a picture (an image button, an icon) reads as that picture.
+            if (texts.Count == 0 && first != null)
+                texts.Add("(image " + ImageName(first.Source) + ")");
             return Short(texts.Count == 0 ? "(" + e.GetType().Name + ")" : string.Join(" | ", texts));
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Forms.Maps (Map, Pin, Position, Distance, MapSpan, MapType, PinType): the map
-// keeps its pins, type and region, and shows one text line per pin: label, address and position.
+// keeps its pins, type and region, and shows its type and centre, then one text line per pin: label,
+// address and position.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
@@ -91,18 +92,22 @@ namespace Xamarin.Forms.Maps
 
     public class Map : ContentView
     {
-        public static readonly BindableProperty MapTypeProperty = BindableProperty.Create(nameof(MapType), typeof(MapType), typeof(Map), MapType.Street);
+        public static readonly BindableProperty MapTypeProperty = BindableProperty.Create(nameof(MapType), typeof(MapType), typeof(Map), MapType.Street, propertyChanged: (b, o, n) => ((Map)b).Show());
         public static readonly BindableProperty HasZoomEnabledProperty = BindableProperty.Create(nameof(HasZoomEnabled), typeof(bool), typeof(Map), true);
 
         readonly ObservableCollection<Pin> pins = new ObservableCollection<Pin>();
         readonly StackLayout lines = new StackLayout();
+        readonly Label view = new Label();
 
         public Map()
         {
             Content = lines;
+            lines.Children.Add(view);
+            Show();
             pins.CollectionChanged += (s, e) =>
             {
                 lines.Children.Clear();
+                lines.Children.Add(view);
                 foreach (var pin in pins)
                 {
                     pin.Parent = this;
@@ -128,6 +133,12 @@ namespace Xamarin.Forms.Maps
 
         public MapSpan VisibleRegion { get; private set; }
 
-        public void MoveToRegion(MapSpan mapSpan) => VisibleRegion = mapSpan;
+        public void MoveToRegion(MapSpan mapSpan)
+        {
+            VisibleRegion = mapSpan;
+            Show();
+        }
+
+        void Show() => view.Text = "(map " + MapType + (VisibleRegion == null ? "" : ", centre " + VisibleRegion.Center) + ")";
     }
 }
