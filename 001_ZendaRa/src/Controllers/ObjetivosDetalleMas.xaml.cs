@@ -57,7 +57,7 @@ namespace ZendaRa.Controllers
 
         /// <summary>
         /// Builds one InfoNavegacion snapshot from the current fields and pushes the screen
-        /// matching the tapped item's Id ("1" to "7"). An Id outside that range pushes nothing.
+        /// matching the tapped item's Id ("1" to "6"). An Id outside that range pushes nothing.
         /// </summary>
         private async void List_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
         {
@@ -117,8 +117,8 @@ namespace ZendaRa.Controllers
 
             if (Equals(numeroSeleccionado.Id, "6"))
             {
-                // Options "6" and "7" open without InfoModelo, so they receive none of the object
-                // context or permissions.
+                // Option "6" opens without InfoModelo, so it receives none of the object context
+                // or permissions.
                 await Navigation.PushAsync(new Geolocalizacion());
             }
 

@@ -10,7 +10,7 @@ namespace ZendaRa.ViewModel
         public IndicadoresDetalleMasViewModel()
         {
             // Fixed action menu. Ids are the strings "1" to "5" and are compared as text.
-            // ObjetivosDetalleMasViewModel builds the same five entries.
+            // ObjetivosDetalleMasViewModel builds the same five entries, then Geolocalización.
             Items = new ObservableCollection<Model.PopUpItems>
             {
                 new Model.PopUpItems { Nombre = "Presupuestos", Id = "1", IconSource = "presupuesto.png" },

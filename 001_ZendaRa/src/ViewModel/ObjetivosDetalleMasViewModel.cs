@@ -9,15 +9,15 @@ namespace ZendaRa.ViewModel
 
         public ObjetivosDetalleMasViewModel()
         {
-            // Same five entries and Ids as IndicadoresDetalleMasViewModel. Keep both in step if
-            // the Ids are handled alike.
+            // The five entries and Ids of IndicadoresDetalleMasViewModel, then Geolocalización.
             Items = new ObservableCollection<Model.PopUpItems>
             {
                 new Model.PopUpItems { Nombre = "Presupuestos", Id = "1", IconSource = "presupuesto.png" },
                 new Model.PopUpItems { Nombre = "Imágenes", Id = "2", IconSource = "galeria.png" },
                 new Model.PopUpItems { Nombre = "Objetos Relacionados", Id = "3", IconSource = "objetos_relacionados.png" },
                 new Model.PopUpItems { Nombre = "Documentos", Id = "4", IconSource = "documentos.png" },
-                new Model.PopUpItems { Nombre = "Cubos", Id = "5", IconSource = "cubos.png" }
+                new Model.PopUpItems { Nombre = "Cubos", Id = "5", IconSource = "cubos.png" },
+                new Model.PopUpItems { Nombre = "Geolocalización", Id = "6", IconSource = "mapa.png" }
             };
         }
     }
