@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using AndroidDevice;
@@ -73,17 +72,17 @@ namespace ZendaRa.Tests
             t.Tap("Plan Estratégico 2026");
             t.Tap("Organizaciones y Modelos");
             Assert.IsType<ObjetosModelo>(t.CurrentPage);
-            t.Tap("Objetos");
-            Assert.Equal("ObjetivosArbol", t.CurrentPage.GetType().Name);
-            t.Tap(2);
-            t.Tap("Indicadores");
-            Assert.Equal("Indicadores", t.CurrentPage.GetType().Name);
-            t.Tap(2);
-            t.Tap("Panel de Responsable");
-            Assert.Contains("Carlos Méndez Vargas", t.Screen());
-            t.Tap(2);
-            t.Tap("Organizaciones y Modelos");
-            Assert.Equal("OrganizacionesArbolSync", t.CurrentPage.GetType().Name);
+            foreach (var (seccion, pagina) in new[] { ("Objetos", "ObjetivosArbol"), ("Indicadores", "Indicadores"), ("Planes de Acción", "PlanesArbolSync"),
+                ("Presupuestos", "PresupuestosArbolSync"), ("Tableros Gerenciales", "Tableros"), ("Reportes", "ReportesArbol"), ("Cubos", "CubosArbol"),
+                ("Panel de Responsable", "ResponsablesFicha"), ("Organizaciones y Modelos", "OrganizacionesArbolSync") })
+            {
+                t.Tap(seccion);
+                Assert.Equal(pagina, t.CurrentPage.GetType().Name);
+                if (seccion == "Panel de Responsable")
+                    Assert.Contains("Carlos Méndez Vargas", t.Screen());
+                if (seccion != "Organizaciones y Modelos")
+                    t.Tap(2);
+            }
         }
 
         [Fact]
