@@ -8,6 +8,9 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
+using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Extensions;
@@ -310,6 +313,7 @@ namespace ZendaRa
                 // A new collection is created on every load, so a reload after cancelling an edit
                 // drops any unsaved grid changes.
                 per = new ObservableCollection<IndicadoresDetalleViewModel>();
+                editados.Clear();
                 registros = jsonPeriodos.data.Periodos.Count;
                 // An empty period list hides the grid and shows a message. It returns before
                 // llenarCuadricula, so the grid keeps whatever source it had before.
@@ -486,8 +490,12 @@ namespace ZendaRa
             }
         }
 
+        // The periods whose cells were opened for editing; sfAceptar_Clicked saves them.
+        readonly HashSet<IndicadoresDetalleViewModel> editados = new HashSet<IndicadoresDetalleViewModel>();
+
         private void DataGrid_CurrentCellBeginEdit(object sender, GridCurrentCellBeginEditEventArgs args)
         {
+            editados.Add((IndicadoresDetalleViewModel)dataGrid.GetRecordAtRowIndex(args.RowColumnIndex.RowIndex));
         }
 
         private async void btnDescripcion_Clicked(object sender, EventArgs e)
@@ -553,8 +561,29 @@ namespace ZendaRa
             }
         }
 
-        private void sfAceptar_Clicked(object sender, EventArgs e)
+        private async void sfAceptar_Clicked(object sender, EventArgs e)
         {
+            // Each edited period's real and target values go to the server as the other edits do
+            // (form body, XML reply); then the grid leaves edit mode and everything is reloaded.
+            foreach (var p in editados)
+            {
+                var values = new[]
+                {
+                    new { Key = "v_l_IdModelo", Value = IdModelo },
+                    new { Key = "v_l_IdIndicador", Value = p.IdIndicador.ToString() },
+                    new { Key = "v_l_IdPeriodo", Value = p.IdPeriodo.ToString() },
+                    new { Key = "v_d_ValorReal", Value = p.ValorReal.ToString(CultureInfo.InvariantCulture) },
+                    new { Key = "v_d_ValorMeta", Value = p.ValorMeta.ToString(CultureInfo.InvariantCulture) },
+                }.Select(i => WebUtility.UrlEncode(i.Key) + "=" + WebUtility.UrlEncode(i.Value));
+                var content = new StringContent(string.Join("&", values), null, "application/x-www-form-urlencoded");
+                await new VerificarDatos().VerificaDatosWS("/wswelretro/wswelretro.asmx/EditarPeriodos_App", content, "Edición de Períodos");
+            }
+            lblPeriodos.Text = "Periodos";
+            dataGrid.AllowEditing = false;
+            opcionesGuardar.IsVisible = false;
+            opcionesEditar.IsVisible = true;
+            shimmer.IsActive = true;
+            Detalle();
         }
 
         private void sfCancelar_Clicked(object sender, EventArgs e)

@@ -1,4 +1,5 @@
 // Stand-in for the company's back end: indicators, periods, ranges, additional fields, security and approval flags.
+using System.Globalization;
 using Newtonsoft.Json.Linq;
 
 namespace Servers
@@ -65,6 +66,24 @@ namespace Servers
                 };
             });
             return J(new { Periodos = rows });
+        }
+
+        // The real and target values of one period, as the period grid saves them.
+        string EditarPeriodos_App(Form f)
+        {
+            var p = Indicador(f.Id("v_l_IdModelo"), f.Id("v_l_IdIndicador"))?["periodos"].FirstOrDefault(x => S(x, "id") == f.Id("v_l_IdPeriodo"));
+            if (p == null)
+            {
+                return X("Períodos - Editar: El período no existe.");
+            }
+            foreach (var (k, c) in new[] { ("real", "v_d_ValorReal"), ("meta", "v_d_ValorMeta") })
+            {
+                if (double.TryParse(f[c].Replace(',', '.'), NumberStyles.Float, Inv, out var d))
+                {
+                    p[k] = d;
+                }
+            }
+            return X("");
         }
 
         string Obtiene_Rangos_App(Form f)

@@ -98,12 +98,13 @@ namespace ZendaRa.Tabs
                     PermiteEditar = true;
                     PermisosPeriodos = "ET=1;EA=1;EVR=1;EVM=1;EVP=1;ERNG=1;EOBS=1;ECOM=1;EPS=1;";
                 }
-                // Types 5 and 20 copy Propuesto from info after the checks are started but without
-                // waiting for them here.
+                // Types 5 and 20 copy Propuesto from info; type 5 waits for its period check, so
+                // the flags handed to its tabs below are the check's, type 20 does not wait.
                 switch (TipoObjeto)
                 {
                     case "5":
                         Propuesto = info.Propuesto;
+                        try { Task.WhenAll(tasks).Wait(); } catch (Exception) { }
                         break;
                     case "20":
                         Propuesto = info.Propuesto;
