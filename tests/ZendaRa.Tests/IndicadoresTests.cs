@@ -207,7 +207,7 @@ namespace ZendaRa.Tests
                 Assert.Contains(x, p);
             t.Tap("Observaciones");
             Assert.Contains("Meta revisada en el comité de junio.", t.Screen());
-            t.Back();
+            t.Tap("Cerrar");
             t.Tap("Informe detallado");
             Assert.Contains("Ventas de junio: 117 millones frente a una meta de 130.", t.Screen());
             t.Back();

@@ -275,6 +275,7 @@ namespace ZendaRa.Controllers
                 popup.LblTitle.Text = item.Etiqueta;
                 popup.LblText.Text = item.Valor;
                 popup.Button1.Text = "Cerrar";
+                popup.Button1.IsVisible = true;
                 popup.Button1.Clicked += async (s, a) =>
                 {
                     await PopupNavigation.PopAsync();
