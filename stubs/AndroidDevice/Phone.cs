@@ -350,6 +350,12 @@ namespace AndroidDevice
             }
             foreach (var web in now.SelectMany(Descendants).OfType<WebView>().Distinct().ToList())
                 acted |= Load(web);
+            // A scroll view scrolls at once and tells the app it has finished (ScrollToAsync ends).
+            foreach (var sv in now.SelectMany(Descendants).OfType<ScrollView>().Distinct().Where(v => !scrolls.TryGetValue(v, out _)).ToList())
+            {
+                scrolls.Add(sv, null);
+                sv.ScrollToRequested += (s, e) => looper.Post(_ => ((IScrollViewController)sv).SendScrollFinished(), null);
+            }
             foreach (var push in pushes.ToList())
             {
                 pushes.Remove(push);
@@ -377,6 +383,7 @@ namespace AndroidDevice
         }
 
         readonly ConditionalWeakTable<WebView, WebState> webs = new ConditionalWeakTable<WebView, WebState>();
+        readonly ConditionalWeakTable<ScrollView, object> scrolls = new ConditionalWeakTable<ScrollView, object>();
 
         static string UrlOf(WebView web)
         {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Shiny;
 using Shiny.Jobs;
 using Shiny.Notifications;
@@ -254,9 +255,12 @@ namespace ZendaRa.Controllers
                 // so the setting turns on even if the user denies notifications.
                 await ShinyHost.Resolve<INotificationManager>().RequestAccess();
                 string sRes;
+                Preferences.Set("HabilitarNotificacionesPendientes", true);
+                notificacionesPendientes = true;
+                await ActualizarNotificaciones();
 
-                // Runs every registered Shiny job once and reports only the first result; with no
-                // jobs FirstOrDefault gives null and reading Success fails.
+                // Runs every registered Shiny job once (the alert job just registered among them)
+                // and reports only the first result.
                 var jobResults = await ShinyHost.Resolve<IJobManager>().RunAll(CancellationToken.None, false);
                 var resultado = jobResults.FirstOrDefault();
                 if (resultado.Success == true)
@@ -264,21 +268,18 @@ namespace ZendaRa.Controllers
                 else
                     sRes = "FAIL";
                 await DisplayAlert("Jobs", sRes, "Ok");
-                Preferences.Set("HabilitarNotificacionesPendientes", true);
-                notificacionesPendientes = true;
                 // Height 350 must match the value used in the constructor for the open state; the
                 // reverse animation below goes from that same height back to 0.
                 new Animation(d => horaNotificaciones.HeightRequest = d, 0, 350, Easing.Linear, null).Commit(horaNotificaciones, "horaNotificaciones", 16, 250, null, null);
                 // Scrolls to the start of the page section so the newly opened panel is in view.
                 await scrollView.ScrollToAsync(fondo, ScrollToPosition.Start, true);
-                ActualizarNotificaciones();
             }
             else if (e.IsChecked == false)
             {
                 Preferences.Set("HabilitarNotificacionesPendientes", false);
                 notificacionesPendientes = false;
                 new Animation(d => horaNotificaciones.HeightRequest = d, 350, 0, Easing.Linear, null).Commit(horaNotificaciones, "horaNotificaciones", 16, 250, null, null);
-                ActualizarNotificaciones();
+                await ActualizarNotificaciones();
             }
         }
 
@@ -409,10 +410,44 @@ namespace ZendaRa.Controllers
 
         /// <summary>
         /// Called after every change to the notification settings, so it is the single place where
-        /// those settings take effect.
+        /// those settings take effect: the alert job and its next reminder are dropped, then
+        /// registered again while notifications are on.
         /// </summary>
-        void ActualizarNotificaciones()
+        async Task ActualizarNotificaciones()
         {
+            await ShinyHost.Resolve<IJobManager>().Cancel(AlertasJob.Nombre);
+            await ShinyHost.Resolve<INotificationManager>().Cancel(AlertasJob.Id);
+            if (!Preferences.Get("HabilitarNotificacionesPendientes", false))
+                return;
+            await ShinyHost.Resolve<IJobManager>().Register(new JobInfo(typeof(AlertasJob), AlertasJob.Nombre));
+            await ShinyHost.Resolve<INotificationManager>().Send(AlertasJob.Aviso());
+        }
+    }
+
+    /// <summary>
+    /// The pending-items alert: each run replaces the reminder with the next one, at the start
+    /// date and time when they are enabled (unsaved, the ones the page shows: now), stepped by
+    /// the chosen recurrence past the present.
+    /// </summary>
+    public class AlertasJob : IJob
+    {
+        public const string Nombre = "AlertasJobs";
+        public const int Id = 1;
+
+        public static Notification Aviso()
+        {
+            var cuando = Preferences.Get("HabilitarFechaInicialNot", false) ? DateTime.Parse(Preferences.Get("FechaInicialNotificaciones", DateTime.Now.ToString("dd/MM/yyyy")), new CultureInfo("es-ES")) : DateTime.Today;
+            cuando += Preferences.Get("HabilitarHoraInicialNot", false) ? Convert.ToDateTime(Preferences.Get("HoraInicialNotificaciones", DateTime.Now.ToString("hh:mm tt"))).TimeOfDay : DateTime.Now.TimeOfDay;
+            var paso = new[] { TimeSpan.FromHours(1), TimeSpan.FromDays(1), TimeSpan.FromDays(7) }[Preferences.Get("RecurrenciaAlertas", 0)];
+            while (cuando <= DateTime.Now)
+                cuando += paso;
+            return new Notification { Id = Id, Title = "ZendaRa", Message = "Tiene pendientes por revisar.", ScheduleDate = cuando };
+        }
+
+        public async Task Run(JobInfo jobInfo, CancellationToken cancelToken)
+        {
+            await ShinyHost.Resolve<INotificationManager>().Cancel(Id);
+            await ShinyHost.Resolve<INotificationManager>().Send(Aviso());
         }
     }
 }

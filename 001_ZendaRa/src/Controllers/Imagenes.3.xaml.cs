@@ -134,10 +134,10 @@ namespace ZendaRa.Controllers
 
             // Quality defaults to 100 when no preference has been stored.
             CalidadFoto = Preferences.Get("CalidadImagen", 100d);
-            var TamannoFoto = Preferences.Get("TamannoImagen", "Grande");
+            // The parameters page stores the index of its size list; with nothing stored it shows
+            // index 1, "Mediana".
+            var TamannoFoto = new[] { "Pequeña", "Mediana", "Grande" }[Preferences.Get("TamanoImagen", 1)];
 
-            // An unknown or missing size value matches none of the three strings and leaves Size
-            // as it was; the stored default "Grande" gives Large.
             if (TamannoFoto == "Grande")
             {
                 Size = PhotoSize.Large;
