@@ -17,7 +17,8 @@ namespace Plugin.Messaging
 
     public class PhoneCallTask
     {
-        public bool CanMakePhoneCall => true;
+        // A device whose "deny" setting names "phone" cannot place calls.
+        public bool CanMakePhoneCall => DeviceState.Grants("phone");
 
         public void MakePhoneCall(string number, string name = null) => DeviceState.Print("call " + number);
     }

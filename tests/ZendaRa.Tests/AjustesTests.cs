@@ -176,10 +176,14 @@ namespace ZendaRa.Tests
         }
 
         [Fact]
-        public void ContactenosLlamaYAbreElSitio()
+        public void ContactenosLlamaSiElTelefonoPuedeYAbreElSitio()
         {
             Arranca(false);
             Abre("Contáctenos");
+            Telefono.Set("deny", "phone");
+            Telefono.Tap(N("Teléfono"));
+            Assert.Equal(new[] { "No es posible realizar llamadas desde su dispositivo." }, avisos);
+            Telefono.Set("deny", null);
             Telefono.Tap(N("Teléfono"));
             Telefono.Tap("Sitio Web");
             Assert.Equal(new[] { "call +50620000000", "browser https://www.empresa.example/" }, DeviceState.Printed.Where(l => !l.StartsWith("status bar")));
