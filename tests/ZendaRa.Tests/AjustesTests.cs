@@ -82,6 +82,18 @@ namespace ZendaRa.Tests
             var hora = Convert.ToDateTime(l[Array.FindIndex(l, x => x.Trim() == "Hora inicial") + 1]).TimeOfDay;
             Assert.Equal(DateTime.Today.AddDays(7) + hora, Assert.Single(Pendientes).ScheduleDate);
 
+            // A past start date cannot be picked: the start stays today; a later one moves the reminder.
+            Telefono.Toggle(N("Fecha inicial"));
+            foreach (var dias in new[] { -1, 3 })
+            {
+                Telefono.Tap("Cambiar fecha");
+                Telefono.Pick(N("date:"), DateTime.Today.AddDays(dias).ToString("yyyy-MM-dd"));
+                Telefono.Tap("Aceptar");
+                if (dias < 0)
+                    Assert.Equal(DateTime.Today.AddDays(7) + hora, Assert.Single(Pendientes).ScheduleDate);
+            }
+            Assert.Equal(DateTime.Today.AddDays(3) + hora, Assert.Single(Pendientes).ScheduleDate);
+
             Telefono.Toggle(N("Notificar pendientes"));
             Assert.DoesNotContain("AlertasJobs", Trabajos);
             Assert.Empty(Pendientes);
