@@ -70,7 +70,7 @@ namespace ZendaRa.Controllers
                  new KeyValuePair<string, string>("v_l_IdModelo", IdModelo),
                  new KeyValuePair<string, string>("v_l_IdPlan", IdReferencia2),
                  new KeyValuePair<string, string>("v_l_IdTarea", IdReferencia),
-                 new KeyValuePair<string, string>("v_l_Porcentaje", Cumplimiento.Text.Substring(0, Cumplimiento.Text.Length-4)),
+                 new KeyValuePair<string, string>("v_l_Porcentaje", Cumplimiento.Text.TrimEnd('%')),
                  new KeyValuePair<string, string>("v_s_Notas", entNotas.Text),
 
                  new KeyValuePair<string, string>("v_dt_FechaInicial", Inicio),
