@@ -59,6 +59,18 @@ namespace ZendaRa.Tests
         }
 
         [Fact]
+        public void SinRedElArbolDePlanesOfreceReintentar()
+        {
+            var telefono = AbrePlan("Expansión comercial");
+            telefono.Set("offline", "1");
+            telefono.Back();
+            Assert.Contains("No fue posible obtener los planes de acción", telefono.Screen());
+            telefono.Set("offline", null);
+            telefono.Tap("Reintentar");
+            Assert.Contains("Expansión comercial", telefono.Screen());
+        }
+
+        [Fact]
         public void UnPlanMuestraSuArbolDeTareasYAbreHojasOPadresAlMantener()
         {
             var telefono = AbrePlan("Expansión comercial");
