@@ -560,7 +560,7 @@ namespace ZendaRa.Controllers
             {
                 BusyIndicatorTareas.IsVisible = false;
                 MensajeTareas.Text = "Ocurrió un problema al obtener las tareas.";
-                btnReintentar.IsVisible = true;
+                btnReintentarTareas.IsVisible = true;
             }
         }
 
