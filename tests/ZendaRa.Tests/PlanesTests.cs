@@ -100,6 +100,17 @@ namespace ZendaRa.Tests
         }
 
         [Fact]
+        public void SiLasTareasFallanSeReintentanDesdeSuSeccion()
+        {
+            Tarea("1")["inicio"] = "sin fecha";
+            var telefono = AbrePlan("Expansión comercial");
+            Assert.Contains("Ocurrió un problema al obtener las tareas.", telefono.Screen());
+            Tarea("1")["inicio"] = "2026-01-05T08:00:00";
+            telefono.Tap("Reintentar");
+            Assert.Contains("Estudio de mercado | 70.00%", telefono.Screen());
+        }
+
+        [Fact]
         public void LosPlanesDeUnIndicadorSeListanYAbren()
         {
             var telefono = IniciaConSesion();
