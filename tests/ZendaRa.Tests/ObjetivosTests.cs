@@ -234,9 +234,7 @@ namespace ZendaRa.Tests
             {
                 t.Tab("Más");
                 t.Tap("Imágenes");
-                // The second of the four buttons under the gallery (Seleccionar, Cámara, Galería, Mapa).
-                var botones = t.Screen().Split('\n').Where(l => l.Contains("(SfButton)") || l.Contains("_btn)")).ToList();
-                t.Tap(int.Parse(botones[botones.Count - 3].Split(']')[0].TrimStart('[')));
+                t.Tap("camara_btn");
             }
             ((JArray)Servidor.Store["propuestos"]).Add(new JObject { ["modelo"] = "1", ["entidad"] = "249", ["ref"] = "3" });
             var t = Objeto(Abre(), "Mejorar la satisfacción del cliente");
