@@ -59,6 +59,11 @@ namespace AndroidDevice
         {
             var type = Assembly.Load(assembly).GetTypes().FirstOrDefault(t => t.GetCustomAttribute<Android.App.ActivityAttribute>()?.MainLauncher == true)
                 ?? throw new InvalidOperationException(assembly + " has no activity marked MainLauncher");
+            // Xamarin.Android's runtime points HOME at the app's files folder, where MyDocuments lies.
+            var home = DeviceState.DataDirectory;
+            DeviceState.Set("datadir", home);
+            Environment.SetEnvironmentVariable("HOME", home);
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(home, "Documents"));
             var phone = new Phone();
             try
             {
