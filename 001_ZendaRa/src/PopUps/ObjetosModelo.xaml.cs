@@ -185,7 +185,7 @@ namespace ZendaRa.PopUps
                     {
 
                         var navigateTo = new InfoNavegacion { IdModelo = IdModelo, IdModeloSeleccionado = IdModeloSeleccionado, IdReferencia = "0", IdReferencia2 = "0",
-                            Administrador = Administrador, IdGrupo = IdGrupo };
+                            Administrador = Administrador, IdGrupo = IdGrupo, IdUsuario = IdUsuario };
                         CloseAllPopup();
 
                         myApp.Current.MainPage = new MenuPage { Detail = new NavigationPage(new Tableros(navigateTo)) };
