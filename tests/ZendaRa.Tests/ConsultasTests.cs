@@ -23,10 +23,10 @@ namespace ZendaRa.Tests
             return t;
         }
 
-        Phone Seccion(string seccion, string modelo = "Plan Estratégico", string usuario = "admin")
+        Phone Seccion(string seccion, string usuario = "admin")
         {
             var t = IniciaConSesion(usuario);
-            t.Tap(modelo);
+            t.Tap("Plan Estratégico");
             t.Tap(seccion);
             return t;
         }
@@ -117,10 +117,9 @@ namespace ZendaRa.Tests
         [Fact]
         public void UnResponsableSinContactosAvisa()
         {
-            foreach (var r in Servidor.Store["responsables"].Where(r => (string)r["id"] == "1"))
-                r["correos"] = "";
-            foreach (var r in Servidor.Store["responsables"].Where(r => (string)r["id"] == "1"))
-                ((JArray)r["telefonos"]).Clear();
+            var ana = Servidor.Store["responsables"].First(r => (string)r["id"] == "1");
+            ana["correos"] = "";
+            ((JArray)ana["telefonos"]).Clear();
             var t = Objetivo("admin", "Responsables");
             var avisos = Avisos(t);
             t.Tap("Ana Rodríguez");
@@ -146,7 +145,7 @@ namespace ZendaRa.Tests
         public void SinPermisoDeConsultaElTableroAvisa()
         {
             ((JArray)Servidor.Store["seguridad"]).Add(JObject.Parse("{grupo:'2',tipo:'4',ref:'1',op:'3',valor:false}"));
-            var t = Seccion("Tableros", usuario: "responsable");
+            var t = Seccion("Tableros", "responsable");
             t.Tap("Tablero estratégico");
             var avisos = Avisos(t);
             t.Tap("Plan: Expansión");
