@@ -142,7 +142,7 @@ namespace ZendaRa.Tests
         }
 
         [Fact]
-        public void SinPermisoDeConsultaElTableroAvisa()
+        public void SinPermisoDeConsultaElTableroAvisaYCerrarloVuelveALaLista()
         {
             ((JArray)Servidor.Store["seguridad"]).Add(JObject.Parse("{grupo:'2',tipo:'4',ref:'1',op:'3',valor:false}"));
             var t = Seccion("Tableros", "responsable");
@@ -151,6 +151,8 @@ namespace ZendaRa.Tests
             t.Tap("Plan: Expansión");
             Assert.Contains("No cuenta con los permisos para consultar el detalle.", avisos);
             Assert.Equal("TablerosDetalle", t.CurrentPage.GetType().Name);
+            t.Tap("(close_toolbar.png)");
+            Assert.Contains("Tablero de clientes", t.Screen());
         }
 
         [Fact]
