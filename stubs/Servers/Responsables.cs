@@ -113,7 +113,8 @@ namespace Servers
         {
             string m = f.Id("v_l_IdModelo"), id = f.Id("v_l_IdResponsable");
             var r = Responsable(m, id);
-            if (r == null)
+            // No row for a responsable with nothing to measure (no assignments, activities or competencies).
+            if (r == null || !T("asignaciones").Any(a => S(a, "resp") == id) && !T("actividades", m).Any(x => S(x, "resp") == id) && CompetenciasDe(m, r).Count == 0)
             {
                 return J(new { Table1 = new object[0] });
             }

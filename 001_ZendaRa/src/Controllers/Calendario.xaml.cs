@@ -234,7 +234,7 @@ namespace ZendaRa.Controllers
                     dates.MinHeight = 10;
                     dates.EndTime = final;
                     // The handlers read these fields by position: 0 model, 1 task, 2 plan, 3 task
-                    // type. A type of "0" is read as an editable parent task.
+                    // type. A type of "0" is an editable task with no subtasks.
                     dates.Notes = tareas[i].IDMODELO.ToString() + ";" + tareas[i].IdTarea.ToString() + ";" + tareas[i].IDPlan.ToString()+";"+tareas[i].TIPOTAREA;
                     dates.Location = "tar";
                     dates.Color = (Color)GetResourceValue("GraficoValorMeta");
@@ -353,7 +353,7 @@ namespace ZendaRa.Controllers
                         IdReferencia = IdRegistro,
                         IdReferencia2 = idPlan,
                         IdRegistro = IdRegistro,
-                        TareaPadre = tareaEditable,
+                        TareaPadre = !tareaEditable,
                         IdModeloSeleccionado = IdModeloSeleccionado,
                         Administrador = Administrador,
                         IdGrupo = IdGrupo
@@ -455,7 +455,7 @@ namespace ZendaRa.Controllers
                         TipoObjeto = "20",
                         IdReferencia = IdRegistro,
                         IdReferencia2 = idPlan,
-                        TareaPadre = tareaEditable,
+                        TareaPadre = !tareaEditable,
                         IdModeloSeleccionado = IdModeloSeleccionado,
                         Administrador = Administrador,
                         IdGrupo = IdGrupo

@@ -129,26 +129,27 @@ namespace ZendaRa.Controllers
         }
 
         /// <summary>
-        /// Copies the identifiers from the parent TabsDinamicos on each appearance and reloads, so
-        /// returning to the page refreshes the data and repeats the timestamp check. The page must
-        /// be hosted in a TabsDinamicos, or padre is null and the next line throws.
+        /// Copies the identifiers from the parent TabsDinamicos (or ActividadesTabs, when opened
+        /// from the agenda) on each appearance and reloads, so returning to the page refreshes the
+        /// data and repeats the timestamp check.
         /// </summary>
         protected override void OnAppearing(){
             TabsDinamicos padre = this.Parent as TabsDinamicos;
-            IdModelo = padre.IdModelo;
-            IdActividad = padre.IdActividad;
-            IdInterno = padre.IdInterno;
-            IdReferencia = padre.IdReferencia;
-            TFormas = padre.TFormas;
-            IdReferencia2 = padre.IdReferencia2;
-            TipoRelacion2 = padre.TipoRelacion2;
-            IdModeloSeleccionado = padre.IdModeloSeleccionado;
-            TipoObjeto = padre.TipoObjeto;
-            Administrador = padre.Administrador;
-            IdGrupo = padre.IdGrupo;
-            IdUsuario = padre.IdUsuario;
-            CumplimientoResponsable = padre.Evaluacion;
-            Propuesto = padre.Propuesto;
+            ActividadesTabs agenda = this.Parent as ActividadesTabs;
+            IdModelo = padre != null ? padre.IdModelo : agenda.IdModelo;
+            IdActividad = padre != null ? padre.IdActividad : agenda.IdActividad;
+            IdInterno = padre != null ? padre.IdInterno : agenda.IdInterno;
+            IdReferencia = padre != null ? padre.IdReferencia : agenda.IdReferencia;
+            TFormas = padre != null ? padre.TFormas : agenda.TFormas;
+            IdReferencia2 = padre != null ? padre.IdReferencia2 : agenda.IdReferencia2;
+            TipoRelacion2 = padre != null ? padre.TipoRelacion2 : agenda.TipoRelacion2;
+            IdModeloSeleccionado = padre != null ? padre.IdModeloSeleccionado : agenda.IdModeloSeleccionado;
+            TipoObjeto = padre != null ? padre.TipoObjeto : agenda.TipoObjeto;
+            Administrador = padre != null ? padre.Administrador : agenda.Administrador;
+            IdGrupo = padre != null ? padre.IdGrupo : agenda.IdGrupo;
+            IdUsuario = padre != null ? padre.IdUsuario : agenda.IdUsuario;
+            CumplimientoResponsable = padre?.Evaluacion;
+            Propuesto = padre?.Propuesto ?? false;
             // Disables edit before the reload so a permission from an earlier load is not kept
             // while the new check runs.
             Editar.IsEnabled = false;
