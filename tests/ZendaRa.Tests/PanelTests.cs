@@ -63,6 +63,7 @@ namespace ZendaRa.Tests
             var insignias = t.Get(() => ((TabbedPage)t.CurrentPage.Parent).Children.ToDictionary(p => p.Title, p => TabBadge.GetBadgeText(p)));
             Assert.Equal("1", insignias["Indicadores"]);
             Assert.Equal("1", insignias["Actividades"]);
+            Assert.Equal("2", insignias["Más"]);
             t.Tap("94 / 100");
             Assert.IsType<ResponsablesFichaMisIndicadores>(t.CurrentPage);
             t.Tab("Panel");
@@ -282,6 +283,7 @@ namespace ZendaRa.Tests
             Espera(t, "Fechas reales:");
             Assert.IsType<ActividadesTabs>(t.CurrentPage.Parent);
             Assert.Empty(t.Crashes);
+            Assert.Contains("Cumplimiento del responsable:\n10.00%", t.Screen().Replace("\r", ""));
             t.Tap("Editar");
             t.Tap("Cambiar");
             t.Pick(Numero(t, "picker"), "30");

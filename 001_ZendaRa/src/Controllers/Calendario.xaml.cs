@@ -205,9 +205,8 @@ namespace ZendaRa.Controllers
                     dates.EndTime = final;
                     dates.Color = (Color)GetResourceValue("GraficoValorReal");
                     // The fields are joined with ';' and parsed back by position in both tap
-                    // handlers: 0 model, 1 activity, 2 internal id, 3 reference, 4 relation type.
-                    // Index 5 is written but never read. Keep this order in step with the
-                    // handlers.
+                    // handlers: 0 model, 1 activity, 2 internal id, 3 reference, 4 relation type,
+                    // 5 the responsable's compliance. Keep this order in step with the handlers.
                     dates.Notes = act[i].IDMODELO.ToString() + ";" + act[i].IDActividad.ToString() + ";" + act[i].IDInterno.ToString() + ";" + act[i].IDReferencia.ToString() + ";" +act[i].TipoRelacion.ToString() + ";" + act[i].PorcCumplimientoResp;
                     // Location acts as a type tag rather than a place. The tap handlers route
                     // "act" and "tar" to different pages.
@@ -317,6 +316,7 @@ namespace ZendaRa.Controllers
                         TipoRelacion2 = "0",
                         IdModeloSeleccionado = IdModeloSeleccionado,
                         AgregarBtnModelos = true,
+                        Evaluacion = parametros[5],
                         Administrador = Administrador,
                         IdGrupo = IdGrupo
                     };
@@ -423,6 +423,7 @@ namespace ZendaRa.Controllers
                         TipoRelacion2 = "0",
                         IdModeloSeleccionado = IdModeloSeleccionado,
                         AgregarBtnModelos = true,
+                        Evaluacion = parametros[5],
                         Administrador = Administrador,
                         IdGrupo = IdGrupo
                     };

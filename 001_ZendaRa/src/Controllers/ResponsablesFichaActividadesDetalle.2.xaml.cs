@@ -148,7 +148,7 @@ namespace ZendaRa.Controllers
             Administrador = padre != null ? padre.Administrador : agenda.Administrador;
             IdGrupo = padre != null ? padre.IdGrupo : agenda.IdGrupo;
             IdUsuario = padre != null ? padre.IdUsuario : agenda.IdUsuario;
-            CumplimientoResponsable = padre?.Evaluacion;
+            CumplimientoResponsable = padre != null ? padre.Evaluacion : agenda.Evaluacion;
             Propuesto = padre?.Propuesto ?? false;
             // Disables edit before the reload so a permission from an earlier load is not kept
             // while the new check runs.

@@ -20,6 +20,7 @@ namespace ZendaRa.Tabs
         public string Administrador { get; set; }
         public string IdGrupo { get; set; }
         public string IdUsuario { get; set; }
+        public string Evaluacion { get; set; }
         /// <summary>
         /// info must not be null, since every property is read from it before any tab is created.
         /// </summary>
@@ -39,6 +40,7 @@ namespace ZendaRa.Tabs
             Administrador = info.Administrador;
             IdUsuario = info.IdUsuario;
             IdGrupo = info.IdGrupo;
+            Evaluacion = info.Evaluacion;
 
             // The details tab gets no navigation data, while the gallery receives info directly.
             ResponsablesFichaActividadesDetalle ActividadesTab = new ResponsablesFichaActividadesDetalle()
