@@ -110,6 +110,7 @@ namespace ZendaRa.Tests
             var pantalla = t.Screen();
             foreach (var texto in new[] { "Liderazgo | 100% | 4 | 3.5 / 5", "Orientación al cliente | 80% | 4 | 4 / 5", "RadarSeries", "Trabajo en equipo: 4.5" })
                 Assert.Contains(texto, pantalla);
+            Assert.All(t.Get(() => ResponsablesFichaMisCompetencias.comp.ToList()), c => Assert.Equal(("#E53935", "5"), (c.COLORESCALA1, c.ESCALASMOSTRAR)));
             t.Hold(12);
             Assert.Contains("Guía al equipo hacia los objetivos y lo motiva.", t.Screen());
         }
@@ -157,6 +158,7 @@ namespace ZendaRa.Tests
             t.Tap("Primer semestre 2026");
             Assert.IsType<ResponsablesFichaMisCompetenciasPeriodos>(t.CurrentPage);
             t.Back();
+            Espera(t, "Liderazgo |");
             t.Tap("Liderazgo |");
             Espera(t, "Primer semestre 2026");
             foreach (var p in Servidor.Store["puntuaciones"])

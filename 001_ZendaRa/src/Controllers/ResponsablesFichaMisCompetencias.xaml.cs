@@ -472,6 +472,8 @@ namespace ZendaRa.Controllers
             {
                 PropertyName = "MODELONAME"
             });
+            // The scale parameters come first: ObtieneObjetos copies them into every item it builds.
+            await ObtieneParametrosElite();
             var tasks = new List<Task>();
             // Each load runs on a thread-pool thread, so any control it touches must be set
             // through Device.BeginInvokeOnMainThread or InvokeOnMainThreadAsync.
@@ -480,10 +482,8 @@ namespace ZendaRa.Controllers
             try
             {
                 // The returned task is not awaited, so this line neither waits for the two loads
-                // nor observes their exceptions; ObtieneParametrosElite starts while they may
-                // still be running.
+                // nor observes their exceptions.
                 Task.WhenAll(tasks);
-                await ObtieneParametrosElite();
             }
 
             catch (Exception ex)
