@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -36,10 +35,10 @@ namespace ZendaRa.Tests
             return avisos;
         }
 
-        Phone Panel(string modelo = "Plan Estratégico")
+        Phone Panel()
         {
             var t = IniciaConSesion("responsable");
-            t.Tap(modelo);
+            t.Tap("Plan Estratégico");
             t.Tap("Panel de Responsable");
             return t;
         }
