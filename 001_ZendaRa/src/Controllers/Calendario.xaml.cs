@@ -205,9 +205,8 @@ namespace ZendaRa.Controllers
                     dates.EndTime = final;
                     dates.Color = (Color)GetResourceValue("GraficoValorReal");
                     // The fields are joined with ';' and parsed back by position in both tap
-                    // handlers: 0 model, 1 activity, 2 internal id, 3 reference, 4 relation type.
-                    // Index 5 is written but never read. Keep this order in step with the
-                    // handlers.
+                    // handlers: 0 model, 1 activity, 2 internal id, 3 reference, 4 relation type,
+                    // 5 the responsable's compliance. Keep this order in step with the handlers.
                     dates.Notes = act[i].IDMODELO.ToString() + ";" + act[i].IDActividad.ToString() + ";" + act[i].IDInterno.ToString() + ";" + act[i].IDReferencia.ToString() + ";" +act[i].TipoRelacion.ToString() + ";" + act[i].PorcCumplimientoResp;
                     // Location acts as a type tag rather than a place. The tap handlers route
                     // "act" and "tar" to different pages.
@@ -234,7 +233,7 @@ namespace ZendaRa.Controllers
                     dates.MinHeight = 10;
                     dates.EndTime = final;
                     // The handlers read these fields by position: 0 model, 1 task, 2 plan, 3 task
-                    // type. A type of "0" is read as an editable parent task.
+                    // type. A type of "0" is an editable task with no subtasks.
                     dates.Notes = tareas[i].IDMODELO.ToString() + ";" + tareas[i].IdTarea.ToString() + ";" + tareas[i].IDPlan.ToString()+";"+tareas[i].TIPOTAREA;
                     dates.Location = "tar";
                     dates.Color = (Color)GetResourceValue("GraficoValorMeta");
@@ -317,6 +316,7 @@ namespace ZendaRa.Controllers
                         TipoRelacion2 = "0",
                         IdModeloSeleccionado = IdModeloSeleccionado,
                         AgregarBtnModelos = true,
+                        Evaluacion = parametros[5],
                         Administrador = Administrador,
                         IdGrupo = IdGrupo
                     };
@@ -353,7 +353,7 @@ namespace ZendaRa.Controllers
                         IdReferencia = IdRegistro,
                         IdReferencia2 = idPlan,
                         IdRegistro = IdRegistro,
-                        TareaPadre = tareaEditable,
+                        TareaPadre = !tareaEditable,
                         IdModeloSeleccionado = IdModeloSeleccionado,
                         Administrador = Administrador,
                         IdGrupo = IdGrupo
@@ -423,6 +423,7 @@ namespace ZendaRa.Controllers
                         TipoRelacion2 = "0",
                         IdModeloSeleccionado = IdModeloSeleccionado,
                         AgregarBtnModelos = true,
+                        Evaluacion = parametros[5],
                         Administrador = Administrador,
                         IdGrupo = IdGrupo
                     };
@@ -455,7 +456,7 @@ namespace ZendaRa.Controllers
                         TipoObjeto = "20",
                         IdReferencia = IdRegistro,
                         IdReferencia2 = idPlan,
-                        TareaPadre = tareaEditable,
+                        TareaPadre = !tareaEditable,
                         IdModeloSeleccionado = IdModeloSeleccionado,
                         Administrador = Administrador,
                         IdGrupo = IdGrupo
