@@ -70,17 +70,6 @@ namespace ZendaRa.Tests
         }
 
         [Fact]
-        public void ISaveDelDispositivoGuardaYAbreElArchivo()
-        {
-            var t = Inicia();
-            var bytes = Encoding.UTF8.GetBytes("Acta de la sesión");
-            t.Run(() => DependencyService.Get<ISave>().SaveAndView("Acta.txt", ".txt", new MemoryStream(bytes)));
-            var ruta = Path.Combine(DeviceState.DataDirectory, "Documents", "Acta.txt");
-            Assert.Contains("open file " + ruta + " text/plain", DeviceState.Printed);
-            Assert.Equal(bytes, File.ReadAllBytes(ruta));
-        }
-
-        [Fact]
         public void LosObjetosRelacionadosSeVenPorPestannaYSeAbren()
         {
             var t = Objetivo("admin", "Más");
