@@ -47,9 +47,28 @@ namespace Servers
                 {
                     IDEVALUADO = int.Parse(S(x.r, "id")), IDCUESTIONARIO = (int)x.e["cuestionario"], NOMBRECUESTIONARIO = S(x.e, "nombreCuestionario"), NOMBRE = S(x.r, "nombre"),
                     IDPUESTO = int.Parse(S(x.r, "idPuesto")), Picture = f["v_b_RecuperaImagen"] == "true" ? FileBase64(S(x.r, "foto")) : "", AUTOEVAL = 0, COLEGAS = 1, CLIENTES = 0,
-                    COLABORADORES = 0, JEFES = 0
+                    COLABORADORES = 0, JEFES = 0, OBSERVACIONES = S(Observaciones(f) ?? new JObject(), "texto")
                 });
             return J(new { Table = rows });
+        }
+
+        // Observations of an evaluator on one evaluation period.
+        JObject Observaciones(Form f) => T("observaciones").FirstOrDefault(o => S(o, "eval") == f.Id("v_l_IDEvaluacion") && S(o, "evaluador") == f.Id("v_l_IDEvaluador")
+            && S(o, "anno") == f.Id("v_l_Anno") && S(o, "mes") == f.Id("v_l_Mes"));
+
+        string EvalComp_IncorporaObservacionesEvaluacion(Form f)
+        {
+            if (Cerrado(f))
+            {
+                return X("El período de evaluación está cerrado.");
+            }
+            var o = Observaciones(f);
+            if (o == null)
+            {
+                ((JArray)Store["observaciones"]).Add(o = new JObject { ["eval"] = f.Id("v_l_IDEvaluacion"), ["evaluador"] = f.Id("v_l_IDEvaluador"), ["anno"] = f.Int("v_l_Anno"), ["mes"] = f.Int("v_l_Mes") });
+            }
+            o["texto"] = f["v_s_Observaciones"];
+            return X("");
         }
 
         Dictionary<string, object> Escalas(JToken e, Dictionary<string, object> d)

@@ -60,5 +60,82 @@ namespace ZendaRa.Tests
                 e["evaluador"] = "9";
             Assert.Contains("No hay evaluaciones", Evaluaciones().Screen());
         }
+
+        [Fact]
+        public void AplicarUnPeriodoAbiertoAbreSusEvaluadosYUnoYaAplicadoSeAdvierte()
+        {
+            var t = Evaluaciones();
+            t.Tap("Evaluación de competencias 2026");
+            var pantalla = t.Screen();
+            Assert.Contains("{Primer semestre 2026 (2026-06) | Segundo semestre 2026 (2026-12)}", pantalla);
+            Assert.Contains("Mes: 6 | Fecha inicial: 01/01/2026 | Fecha final: 30/06/2026 | Estado: Abierto", pantalla);
+            Assert.Contains("Mes: 12 | Fecha inicial: 01/07/2025 | Fecha final: 31/12/2025 | Estado: Cerrado", pantalla);
+            t.Tap("guardar.png");
+            Assert.Equal("El periodo a aplicar seleccionado ya existe", avisos.Last());
+            Assert.IsType<EvaluacionesPeriodos>(t.CurrentPage);
+
+            t.Pick(4, "Segundo semestre 2026 (2026-12)");
+            t.Tap("guardar.png");
+            pantalla = t.Screen();
+            Assert.Contains("Período: 12 - 2026", pantalla);
+            Assert.Contains("Fecha inicial: 01/07/2026", pantalla);
+            Assert.Contains("Laura Jiménez Mora | Analista de Mercadeo", pantalla);
+        }
+
+        [Fact]
+        public void SinPeriodosAbiertosNoHayQueAplicarYUnPeriodoCerradoSeAbreSoloParaLeer()
+        {
+            foreach (var p in Tabla("periodosEvaluacion"))
+                p["ESTADO"] = "Cerrado";
+            var t = Evaluados("Mes: 12 |");
+            var pantalla = t.Screen();
+            Assert.Contains("Período: 12 - 2025", pantalla);
+            Assert.DoesNotContain("Guardar", pantalla);
+            t.Back();
+            pantalla = t.Screen();
+            Assert.Contains("Sin períodos abiertos", pantalla);
+            Assert.DoesNotContain("guardar.png", pantalla);
+        }
+
+        [Fact]
+        public void LosEvaluadosMuestranPuestoFotoYObservacionesQueSeGuardanOSeDescartan()
+        {
+            var t = Evaluados();
+            var pantalla = t.Screen();
+            Assert.Contains("Gerencia Comercial", pantalla);
+            Assert.Contains("[8] Laura Jiménez Mora | Analista de Mercadeo", pantalla);
+            Assert.Contains("[10] Carlos Méndez Vargas | Gerente General", pantalla);
+            var fotos = t.Get(() => EvaluacionesEvaluadosEvaluacion.evaluados.ToDictionary(e => e.NOMBRE, e => e.ImageSource));
+            Assert.IsType<StreamImageSource>(fotos["Carlos Méndez Vargas"]);
+            Assert.Equal("responsable.png", ((FileImageSource)fotos["Laura Jiménez Mora"]).File);
+            Assert.Contains("[3] editor: Revisar las metas comerciales del semestre.", pantalla);
+
+            t.Type(3, "Reunión de cierre el 30 de junio.");
+            t.Tap("Guardar");
+            Assert.Equal("Se guardaron las observaciones.", avisos.Last());
+            Assert.Equal("Reunión de cierre el 30 de junio.", (string)Tabla("observaciones").Single(o => (string)o["eval"] == "1" && (int)o["mes"] == 6)["texto"]);
+            t.Type(3, "borrador");
+            t.Tap("Cancelar");
+            Assert.Contains("[3] editor: Reunión de cierre el 30 de junio.", t.Screen());
+
+            t.Back();
+            t.Tap("Mes: 6 |");
+            Assert.Contains("[3] editor: Reunión de cierre el 30 de junio.", t.Screen());
+        }
+
+        [Fact]
+        public void ElPanelDeUnEvaluadoSeAbreDesdeSuDeslizamientoYLaBusquedaFiltraPorPuesto()
+        {
+            var t = Evaluados();
+            t.Type(6, "gerente");
+            var pantalla = t.Screen();
+            Assert.Contains("Carlos Méndez Vargas", pantalla);
+            Assert.DoesNotContain("Laura Jiménez Mora", pantalla);
+            t.Type(6, "");
+            t.Swipe(8, "left");
+            t.Tap("info.png");
+            Assert.IsType<ResponsablesFichaTabs>(t.CurrentPage.Parent);
+            Assert.Contains("Laura Jiménez Mora", t.Screen());
+        }
     }
 }

@@ -220,7 +220,7 @@ namespace ZendaRa.Controllers
                 SelectionGesture = TouchGesture.Tap,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
-                AllowSwiping = false
+                AllowSwiping = true
             };
             listaEvaluados.SetDynamicResource(StyleProperty, "sfListViewPopUpStyle");
             Grid.SetRow(listaEvaluados, 1);

@@ -37,6 +37,7 @@ namespace ZendaRa.Controllers
         private bool PermiteEditar;
         private IconApp.IconView imagenInfo;
         SearchBar searchBar;
+        string observaciones;
 
         public EvaluacionesEvaluadosEvaluacion(InfoNavegacion info)
         {
@@ -153,6 +154,8 @@ namespace ZendaRa.Controllers
 
                 if (res.data.Table.Count > 0)
                 {
+                    observaciones = res.data.Table[0].OBSERVACIONES;
+                    Device.BeginInvokeOnMainThread(() => edtObservaciones.Text = observaciones);
                     int i = 0;
                     while (i < res.data.Table.Count)
                     {
@@ -384,13 +387,29 @@ namespace ZendaRa.Controllers
                 Expandido = false;
             }
         }
-        private void btnGuardar_Clicked(object sender, EventArgs e)
+        private async void btnGuardar_Clicked(object sender, EventArgs e)
         {
+            // Sent as the evaluation saves send theirs: the evaluation, its evaluator and the period.
+            var lista = new[]
+            {
+                new KeyValuePair<string, string>("v_l_IdModelo", IdModelo),
+                new KeyValuePair<string, string>("v_l_IDEvaluacion", IdEvaluacion),
+                new KeyValuePair<string, string>("v_l_IDEvaluador", IdResponsable),
+                new KeyValuePair<string, string>("v_l_Anno", Anno),
+                new KeyValuePair<string, string>("v_l_Mes", Mes),
+                new KeyValuePair<string, string>("v_s_Observaciones", edtObservaciones.Text ?? ""),
+            }.Select(i => System.Net.WebUtility.UrlEncode(i.Key) + "=" + System.Net.WebUtility.UrlEncode(i.Value));
+            var contenido = new StringContent(string.Join("&", lista), null, "application/x-www-form-urlencoded");
+            if (await new VerificarDatos().VerificaDatosWS("/wswelretro/wswelretro.asmx/EvalComp_IncorporaObservacionesEvaluacion", contenido, "Observaciones") != null)
+            {
+                observaciones = edtObservaciones.Text;
+                await Navigation.PushPopupAsync(new MensajeNotificacion("S", "Se guardaron las observaciones."));
+            }
         }
 
         private void btnCancelar_Clicked(object sender, EventArgs e)
         {
-
+            edtObservaciones.Text = observaciones;
         }
 
         protected override async void OnAppearing()

@@ -60,6 +60,10 @@ namespace ZendaRa.Model
         {
             get; set;
         }
+        public string OBSERVACIONES
+        {
+            get; set;
+        }
     }
 
     /// <summary>
