@@ -137,5 +137,69 @@ namespace ZendaRa.Tests
             Assert.IsType<ResponsablesFichaTabs>(t.CurrentPage.Parent);
             Assert.Contains("Laura Jiménez Mora", t.Screen());
         }
+
+        // The score a sheet of "Evaluación de competencias 2026", June 2026, holds for one person and competency.
+        JObject Puntuacion(string tabla, string evaluado, int comp) =>
+            Tabla(tabla).Single(p => (string)p["eval"] == "1" && (string)p["evaluado"] == evaluado && (int)p["mes"] == 6 && (int)p["comp"] == comp && p["conducta"] == null);
+
+        [Fact]
+        public void EvaluarLasCompetenciasGuardaCalificacionesYComentariosQueVuelvenAlRecargar()
+        {
+            var t = Evaluados();
+            t.Tap("Laura Jiménez Mora");
+            Assert.Contains("[10] (image rating_sel_4)", t.Screen());
+            t.Tap(14);
+            t.Swipe(6, "left");
+            t.Tap("acercade.png");
+            Assert.Contains("4 | 4 | Muy bueno", t.Screen());
+            t.Back();
+            t.Swipe(6, "left");
+            t.Tap("comentarios.png");
+            Assert.Contains("editor: Atiende bien a los clientes.", t.Screen());
+            t.Type(1, "Muy atenta con los clientes.");
+            t.Tap("Aceptar");
+            t.Tap("guardar.png");
+            Assert.Equal("Se guardaron los cambios de la evaluación.", avisos.Last());
+            Assert.Equal(2, (int)Puntuacion("puntuaciones", "3", 3)["escala"]);
+            Assert.Equal("Muy atenta con los clientes.", (string)Puntuacion("puntuaciones", "3", 2)["comentario"]);
+
+            t.Back();
+            t.Tap("Laura Jiménez Mora");
+            var pantalla = t.Screen();
+            Assert.Contains("[14] (image rating_sel_2)", pantalla);
+            Assert.Contains("[15] (image rating_unsel.png)", pantalla);
+        }
+
+        [Fact]
+        public void UnEvaluadoSinCompetenciasNoMuestraDatosYNoSePuedeGuardar()
+        {
+            Tabla("puestos").Single(p => (string)p["id"] == "2")["competencias"] = new JArray();
+            var t = Evaluados();
+            t.Tap("Carlos Méndez Vargas");
+            var pantalla = t.Screen();
+            Assert.Contains("No hay datos para mostrar", pantalla);
+            Assert.Contains("(guardar.png) (disabled)", pantalla);
+        }
+
+        [Fact]
+        public void EvaluarLosComportamientosCalificaLaCompetenciaPorSuPeso()
+        {
+            var t = Evaluados();
+            t.Tap("Carlos Méndez Vargas");
+            t.Tap("Liderazgo");
+            var pantalla = t.Screen();
+            Assert.Contains("Comportamientos asociados", pantalla);
+            Assert.Contains("[5] Comunica con claridad la visión", pantalla);
+            Assert.Contains("[11] Delega con criterio", pantalla);
+            t.Tap(9);
+            t.Tap(13);
+            t.Tap("guardar.png");
+            Assert.Equal(new[] { 4, 2 }, Tabla("puntuacionesConducta").Where(p => (string)p["evaluado"] == "2").Select(p => (int)p["escala"]));
+            Assert.Equal(3, (int)Puntuacion("puntuaciones", "2", 1)["escala"]);
+            t.Back();
+            pantalla = t.Screen();
+            Assert.Contains("[16] (image rating_sel_3)", pantalla);
+            Assert.Contains("[17] (image rating_unsel.png)", pantalla);
+        }
     }
 }
