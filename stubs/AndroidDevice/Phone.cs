@@ -334,6 +334,10 @@ namespace AndroidDevice
             var layers = new List<Page> { main };
             layers.AddRange(main.Navigation.ModalStack);
             layers.ForEach(EnablePages);
+            // A renderer lays the pages out at the screen's size (the display's pixels over its density).
+            var display = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo;
+            foreach (var layer in layers.Where(l => l.Width < 0))
+                layer.Layout(new Rectangle(0, 0, display.Width / display.Density, display.Height / display.Density));
             var first = layers.Count - 1;
             while (first > 0 && IsPopup(layers[first]))
                 first--;

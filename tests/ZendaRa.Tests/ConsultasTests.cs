@@ -31,17 +31,6 @@ namespace ZendaRa.Tests
             return t;
         }
 
-        // The texts of the popups the app pushes (a toast closes itself before the device is idle).
-        static List<string> Avisos(Phone t)
-        {
-            var avisos = new List<string>();
-            t.Run(() => Application.Current.ModalPushed += (s, e) => avisos.Add(string.Join("\n", Textos(e.Modal))));
-            return avisos;
-        }
-
-        static IEnumerable<string> Textos(Element e) =>
-            (e is Label l ? new[] { l.Text } : new string[0]).Concat(((IElementController)e).LogicalChildren.SelectMany(Textos));
-
         [Fact]
         public void LosDocumentosSeListanYElTocadoSeGuardaYSeAbre()
         {
@@ -161,7 +150,7 @@ namespace ZendaRa.Tests
             var t = Seccion("Cubos");
             Assert.Contains("Cubo de ventas", t.Screen());
             t.Tap("Cubo presupuestario");
-            Assert.Contains(DeviceState.Printed, l => l.StartsWith("browser http://127.0.0.1/ZendaRa/Cubos/wfrmVisualizacionCubo.aspx?APP=1&IdCubo=2&IdModelo=1&IdUsuario=1&IdGrupo=1&Width=") && l.EndsWith("&device=0"));
+            Assert.Contains(DeviceState.Printed, l => l.StartsWith("browser http://127.0.0.1/ZendaRa/Cubos/wfrmVisualizacionCubo.aspx?APP=1&IdCubo=2&IdModelo=1&IdUsuario=1&IdGrupo=1&Width=392.7") && l.Contains("&Height=850.9") && l.EndsWith("&device=0"));
         }
 
         [Fact]
