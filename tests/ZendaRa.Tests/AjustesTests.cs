@@ -17,13 +17,13 @@ namespace ZendaRa.Tests
 {
     public class AjustesTests : Arranque
     {
-        readonly List<string> avisos = new List<string>();
+        List<string> avisos;
 
         // Starts the app (signed in or not) and keeps the text of every popup it shows.
         void Arranca(bool sesion = true)
         {
             var t = sesion ? IniciaConSesion() : Inicia();
-            t.Run(() => t.App.ModalPushed += (s, e) => avisos.Add((e.Modal as ContentPage)?.FindByName<Label>("LblMsg")?.Text));
+            avisos = Avisos(t);
         }
 
         void Abre(string entrada, string pestana = null)
@@ -134,7 +134,7 @@ namespace ZendaRa.Tests
 
             Telefono.Set("offline", null);
             Abre("Cerrar Sesión");
-            Assert.Equal(new[] { "No está conectado a internet.", "Sesión finalizada exitosamente." }, avisos.Where(a => a != null));
+            Assert.Equal(new[] { "No está conectado a internet.", "Sesión finalizada exitosamente." }, avisos);
             Assert.False(Preferences.Get("SesionActiva", true));
             Assert.Contains("[2] Ingresar", Telefono.Screen());
         }

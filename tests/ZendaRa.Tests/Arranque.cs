@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -69,6 +70,21 @@ namespace ZendaRa.Tests
                 ((HomePage)((NavigationPage)menu.Detail).CurrentPage).ArboldeOrganizaciones();
             });
             return telefono;
+        }
+
+        /// <summary>
+        /// Records the message of every notice the app opens from now on: its 5-second toasts
+        /// (MensajeNotificacion) are gone once the device is idle.
+        /// </summary>
+        protected static List<string> Avisos(Phone t)
+        {
+            var avisos = new List<string>();
+            t.Run(() => t.App.ModalPushed += (s, e) =>
+            {
+                if (e.Modal is ZendaRa.PopUps.MensajeNotificacion m)
+                    avisos.Add(m.FindByName<Label>("LblMsg").Text);
+            });
+            return avisos;
         }
 
         public async Task DisposeAsync()

@@ -11,8 +11,7 @@ namespace ZendaRa.Tests
 {
     public class CalificacionTests : Arranque
     {
-        // The 5-second notices (MensajeNotificacion) have closed by the time the device is idle: their text is kept here.
-        readonly List<string> avisos = new List<string>();
+        List<string> avisos;
 
         IEnumerable<JObject> Tabla(string nombre) => Servidor.Store[nombre].Cast<JObject>();
 
@@ -20,11 +19,7 @@ namespace ZendaRa.Tests
         Phone Evaluaciones()
         {
             var t = IniciaConSesion("responsable");
-            t.Run(() => t.App.ModalPushed += (s, e) =>
-            {
-                if (e.Modal is MensajeNotificacion m)
-                    avisos.Add(((Label)m.FindByName("LblMsg")).Text);
-            });
+            avisos = Avisos(t);
             t.Tap("Plan Estratégico 2026");
             t.Tap("Panel de Responsable");
             t.Tab("Más");

@@ -12,8 +12,7 @@ namespace ZendaRa.Tests
 {
     public class ImagenesTests : Arranque
     {
-        // The texts of the notices (MensajeNotificacion) the app shows; each closes itself after 5 s.
-        readonly List<string> avisos = new List<string>();
+        List<string> avisos;
 
         string Archivo(string nombre) => Path.Combine(Servidor.FilesDirectory, nombre);
 
@@ -26,11 +25,7 @@ namespace ZendaRa.Tests
         Phone Galeria(string usuario = "admin", string seccion = "Objetos", string elemento = "Aumentar los ingresos")
         {
             var t = IniciaConSesion(usuario);
-            t.Run(() => t.App.ModalPushed += (s, e) =>
-            {
-                if ((e.Modal as ContentPage)?.FindByName("LblMsg") is Label l)
-                    avisos.Add(l.Text);
-            });
+            avisos = Avisos(t);
             t.Tap("Plan Estratégico 2026");
             t.Tap(seccion);
             t.Tap(elemento);

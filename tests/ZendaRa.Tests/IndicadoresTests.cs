@@ -10,14 +10,14 @@ namespace ZendaRa.Tests
 {
     public class IndicadoresTests : Arranque
     {
-        readonly List<string> avisos = new List<string>();
+        List<string> avisos;
         const string SinPermiso = "No cuenta con permisos de edición, o el elemento se encuentran dentro del flujo de aprobación";
 
         // Behind the sign-in, model 1's "Indicadores" tile; keeps the text of every notice shown.
         Phone Indicadores(string usuario = "admin")
         {
             var t = IniciaConSesion(usuario);
-            t.Run(() => t.App.ModalPushed += (s, e) => avisos.Add((e.Modal as ContentPage)?.FindByName<Label>("LblMsg")?.Text));
+            avisos = Avisos(t);
             t.Tap("Plan Estratégico 2026");
             t.Tap("Indicadores");
             return t;

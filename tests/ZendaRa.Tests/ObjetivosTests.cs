@@ -12,17 +12,12 @@ namespace ZendaRa.Tests
 {
     public class ObjetivosTests : Arranque
     {
-        // The 5-second notices (MensajeNotificacion) have closed by the time the device is idle: their text is kept here.
-        readonly List<string> avisos = new List<string>();
+        List<string> avisos;
 
         Phone Abre(string usuario = "admin")
         {
             var t = IniciaConSesion(usuario);
-            t.Run(() => Application.Current.ModalPushed += (s, e) =>
-            {
-                if (e.Modal is MensajeNotificacion m)
-                    avisos.Add(((Label)m.FindByName("LblMsg")).Text);
-            });
+            avisos = Avisos(t);
             return t;
         }
 
@@ -240,13 +235,14 @@ namespace ZendaRa.Tests
             var t = Objeto(Abre(), "Mejorar la satisfacción del cliente");
             Assert.True(((TabsDinamicos)t.CurrentPage.Parent).PermiteEditar);
             Camara(t);
+            Assert.Equal(new[] { "No puede agregar imágenes, porque el objeto está en el flujo de aprobación." }, avisos);
             t.Dispose();
 
             t = Objeto(Abre("consulta"), "Aumentar los ingresos");
             var tabs = (TabsDinamicos)t.CurrentPage.Parent;
             Assert.Equal((false, true, false, false), (tabs.PermiteCrear, tabs.PermiteConsultar, tabs.PermiteBorrar, tabs.PermiteEditar));
             Camara(t);
-            Assert.Equal(new[] { "No puede agregar imágenes, porque el objeto está en el flujo de aprobación.", "No cuenta con permisos para agregar nuevas imágenes." }, avisos);
+            Assert.Equal(new[] { "No cuenta con permisos para agregar nuevas imágenes." }, avisos);
         }
     }
 }

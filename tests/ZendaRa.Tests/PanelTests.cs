@@ -28,13 +28,6 @@ namespace ZendaRa.Tests
         static int Numero(Phone t, string texto) => int.Parse(Regex.Match(t.Screen(), @"\[(\d+)\] " + texto).Groups[1].Value);
 
         // The toasts close themselves before the device is idle again: keeps their texts as they open.
-        static List<string> Avisos(Phone t)
-        {
-            var avisos = new List<string>();
-            t.Run(() => t.App.ModalPushed += (s, e) => avisos.AddRange(new[] { (e.Modal as MensajeNotificacion)?.FindByName<Label>("LblMsg").Text }.OfType<string>()));
-            return avisos;
-        }
-
         Phone Panel()
         {
             var t = IniciaConSesion("responsable");

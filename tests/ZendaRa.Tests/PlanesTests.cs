@@ -9,20 +9,6 @@ namespace ZendaRa.Tests
 {
     public class PlanesTests : Arranque
     {
-        static IEnumerable<string> Textos(Element e) => e is Label l ? new[] { l.Text } : ((IElementController)e).LogicalChildren.SelectMany(Textos);
-
-        // The 5-second toasts (MensajeNotificacion) are gone once the device is idle: this keeps their text.
-        static List<string> Avisos(Phone telefono)
-        {
-            var avisos = new List<string>();
-            telefono.Run(() => Application.Current.ModalPushed += (s, e) =>
-            {
-                if (e.Modal.GetType().Name == "MensajeNotificacion")
-                    avisos.Add(string.Join(" ", Textos(e.Modal)));
-            });
-            return avisos;
-        }
-
         Phone AbrePlan(string plan, string usuario = "admin")
         {
             var telefono = IniciaConSesion(usuario);

@@ -10,7 +10,7 @@ namespace ZendaRa.Tests
 {
     public class SesionTests : Arranque
     {
-        readonly List<string> avisos = new List<string>();
+        List<string> avisos;
 
         string Licencia => (string)Servidor.Store["licencia"];
 
@@ -20,7 +20,7 @@ namespace ZendaRa.Tests
         Phone Abre()
         {
             var t = Inicia();
-            t.Run(() => t.App.ModalPushed += (s, e) => avisos.Add((e.Modal as ContentPage)?.FindByName<Label>("LblMsg")?.Text ?? e.Modal.GetType().Name));
+            avisos = Avisos(t);
             return t;
         }
 
