@@ -5,7 +5,6 @@ using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xunit;
 using ZendaRa.Controllers;
-using ZendaRa.PopUps;
 
 namespace ZendaRa.Tests
 {

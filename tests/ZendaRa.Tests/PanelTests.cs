@@ -8,7 +8,6 @@ using Plugin.Badge.Abstractions;
 using Xamarin.Forms;
 using Xunit;
 using ZendaRa.Controllers;
-using ZendaRa.PopUps;
 using ZendaRa.Tabs;
 
 namespace ZendaRa.Tests
