@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using Android.StandIn;
 using Shiny;
 using Shiny.Jobs;
@@ -34,18 +33,9 @@ namespace ZendaRa.Tests
                 Telefono.Tab(pestana);
         }
 
-        // The number of the line that shows texto, or of the line before it (a check box's text).
-        int N(string texto)
-        {
-            var l = Telefono.Screen().Split('\n');
-            var i = Array.FindIndex(l, x => Regex.IsMatch(x, @"^\s*(\[\d+\] )?" + Regex.Escape(texto)));
-            var m = Regex.Match(l[i], @"^\s*\[(\d+)\]");
-            return int.Parse((m.Success ? m : Regex.Match(l[i - 1], @"^\s*\[(\d+)\]")).Groups[1].Value);
-        }
-
         void ActivaNotificaciones()
         {
-            Telefono.Toggle(N("Notificar pendientes"));
+            Telefono.Toggle(Numero(Telefono, "Notificar pendientes"));
             Assert.StartsWith("-- alert: Jobs --\nSucess", Telefono.Alert);
             Telefono.Answer("Ok");
         }
@@ -58,8 +48,8 @@ namespace ZendaRa.Tests
         {
             Arranca();
             Abre("Configuración", "Parámetros");
-            Telefono.Toggle(N("Mostrar botón de demostración"));
-            Telefono.Pick(N("picker Tamaño de imagen"), "Pequeña");
+            Telefono.Toggle(Numero(Telefono, "Mostrar botón de demostración"));
+            Telefono.Pick(Numero(Telefono, "picker Tamaño de imagen"), "Pequeña");
             ActivaNotificaciones();
 
             Assert.Contains("AlertasJobs", Trabajos);
@@ -76,25 +66,25 @@ namespace ZendaRa.Tests
             Arranca();
             Abre("Configuración", "Parámetros");
             ActivaNotificaciones();
-            Telefono.Pick(N("picker Recurrencia"), "Cada semana");
-            Telefono.Toggle(N("Hora inicial"));
+            Telefono.Pick(Numero(Telefono, "picker Recurrencia"), "Cada semana");
+            Telefono.Toggle(Numero(Telefono, "Hora inicial"));
             var l = Telefono.Screen().Split('\n');
             var hora = Convert.ToDateTime(l[Array.FindIndex(l, x => x.Trim() == "Hora inicial") + 1]).TimeOfDay;
             Assert.Equal(DateTime.Today.AddDays(7) + hora, Assert.Single(Pendientes).ScheduleDate);
 
             // A past start date cannot be picked: the start stays today; a later one moves the reminder.
-            Telefono.Toggle(N("Fecha inicial"));
+            Telefono.Toggle(Numero(Telefono, "Fecha inicial"));
             foreach (var dias in new[] { -1, 3 })
             {
                 Telefono.Tap("Cambiar fecha");
-                Telefono.Pick(N("date:"), DateTime.Today.AddDays(dias).ToString("yyyy-MM-dd"));
+                Telefono.Pick(Numero(Telefono, "date:"), DateTime.Today.AddDays(dias).ToString("yyyy-MM-dd"));
                 Telefono.Tap("Aceptar");
                 if (dias < 0)
                     Assert.Equal(DateTime.Today.AddDays(7) + hora, Assert.Single(Pendientes).ScheduleDate);
             }
             Assert.Equal(DateTime.Today.AddDays(3) + hora, Assert.Single(Pendientes).ScheduleDate);
 
-            Telefono.Toggle(N("Notificar pendientes"));
+            Telefono.Toggle(Numero(Telefono, "Notificar pendientes"));
             Assert.DoesNotContain("AlertasJobs", Trabajos);
             Assert.Empty(Pendientes);
         }
@@ -193,10 +183,10 @@ namespace ZendaRa.Tests
             Arranca(false);
             Abre("Contáctenos");
             Telefono.Set("deny", "phone");
-            Telefono.Tap(N("Teléfono"));
+            Telefono.Tap(Numero(Telefono, "Teléfono"));
             Assert.Equal(new[] { "No es posible realizar llamadas desde su dispositivo." }, avisos);
             Telefono.Set("deny", null);
-            Telefono.Tap(N("Teléfono"));
+            Telefono.Tap(Numero(Telefono, "Teléfono"));
             Telefono.Tap("Sitio Web");
             Assert.Equal(new[] { "call +50620000000", "browser https://www.empresa.example/" }, DeviceState.Printed.Where(l => !l.StartsWith("status bar")));
         }

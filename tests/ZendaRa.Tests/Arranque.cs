@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Android.StandIn;
 using AndroidDevice;
@@ -85,6 +86,15 @@ namespace ZendaRa.Tests
                     avisos.Add(m.FindByName<Label>("LblMsg").Text);
             });
             return avisos;
+        }
+
+        /// <summary>The number of the first line that shows texto, or of the line before it (a check box's text).</summary>
+        protected static int Numero(Phone t, string texto)
+        {
+            var l = t.Screen().Split('\n');
+            var i = Array.FindIndex(l, x => Regex.IsMatch(x, @"^\s*(\[\d+\] )?" + Regex.Escape(texto)));
+            var m = Regex.Match(l[i], @"^\s*\[(\d+)\]");
+            return int.Parse((m.Success ? m : Regex.Match(l[i - 1], @"^\s*\[(\d+)\]")).Groups[1].Value);
         }
 
         public async Task DisposeAsync()

@@ -26,7 +26,7 @@ namespace ZendaRa.Tests
         // Swipes the field that starts with campo and taps its edit icon.
         static void Edita(Phone t, string campo)
         {
-            var n = int.Parse(t.Screen().Split('\n').First(l => l.Contains("] " + campo)).Split(']')[0].TrimStart('['));
+            var n = Numero(t, campo);
             t.Swipe(n, "left");
             t.Tap(n + 1);
         }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading;
 using AndroidDevice;
 using Newtonsoft.Json.Linq;
@@ -23,8 +22,6 @@ namespace ZendaRa.Tests
             Assert.Contains(texto, pantalla);
             return pantalla;
         }
-
-        static int Numero(Phone t, string texto) => int.Parse(Regex.Match(t.Screen(), @"\[(\d+)\] " + texto).Groups[1].Value);
 
         // The toasts close themselves before the device is idle again: keeps their texts as they open.
         Phone Panel()
