@@ -50,6 +50,9 @@ namespace ZendaRa.Tests
             Abre("Configuración", "Parámetros");
             Telefono.Toggle(Numero(Telefono, "Mostrar botón de demostración"));
             Telefono.Pick(Numero(Telefono, "picker Tamaño de imagen"), "Pequeña");
+            Telefono.Pick(Numero(Telefono, "picker Idioma"), "English");
+            Abre("Configuración", "Parámetros");
+            Assert.Contains("picker Idioma: English", Telefono.Screen());
             ActivaNotificaciones();
 
             Assert.Contains("AlertasJobs", Trabajos);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Android.StandIn;
 using AndroidDevice;
 using Newtonsoft.Json.Linq;
@@ -130,7 +131,7 @@ namespace ZendaRa.Tests
             Assert.Contains("No cuenta con los permisos para consultar el detalle.", avisos);
             Assert.Equal("TablerosDetalle", t.CurrentPage.GetType().Name);
             t.Tap("(close_toolbar.png)");
-            Assert.Contains("Tablero de clientes", t.Screen());
+            Assert.Single(Regex.Matches(t.Screen(), "Tablero de clientes"));
         }
 
         [Fact]
@@ -151,6 +152,15 @@ namespace ZendaRa.Tests
             Assert.Contains("Cubo de ventas", t.Screen());
             t.Tap("Cubo presupuestario");
             Assert.Contains(DeviceState.Printed, l => l.StartsWith("browser http://127.0.0.1/ZendaRa/Cubos/wfrmVisualizacionCubo.aspx?APP=1&IdCubo=2&IdModelo=1&IdUsuario=1&IdGrupo=1&Width=392.7") && l.Contains("&Height=850.9") && l.EndsWith("&device=0"));
+
+            // From an element's Más list the cube carries the signed-in user too.
+            t.Tap("(modelos_btn.png)");
+            t.Tap("Objetos");
+            t.Tap("Aumentar los ingresos");
+            t.Tab("Más");
+            t.Tap("Cubos");
+            t.Tap("Cubo de ventas");
+            Assert.Contains(DeviceState.Printed, l => l.Contains("?APP=1&IdCubo=1&IdModelo=1&IdUsuario=1&IdGrupo=1&"));
         }
 
         [Fact]

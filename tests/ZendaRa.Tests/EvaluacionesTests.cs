@@ -21,6 +21,7 @@ namespace ZendaRa.Tests
             telefono.Tap("Plan Estratégico 2026");
             telefono.Tap("Matriz de Riesgo");
             Assert.Contains("Menor (3.33)", telefono.Screen());
+            Assert.StartsWith("== Plan Estratégico 2026 ==", telefono.Screen());
             Assert.Equal("0 0 2", Fila(telefono, "Alta (1)"));
             Assert.Equal("0 0 1", Fila(telefono, "Media (0.67)"));
 

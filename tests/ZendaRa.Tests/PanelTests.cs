@@ -248,8 +248,15 @@ namespace ZendaRa.Tests
         [Fact]
         public void LaAgendaMuestraDiaSemanaYMesYAbreUnaTareaEditable()
         {
+            // "Diseño del programa" (plan 2, in the approval flow) runs until today's date too.
+            Servidor.Store["tareas"][4]["fin"] = "2030-12-18T17:00:00";
             var t = Agenda();
             Assert.Contains("Apertura de la sucursal norte [20.00%]", t.Screen());
+            t.Tap("Diseño del programa");
+            Espera(t, "Diseño del programa");
+            Assert.True(t.Get(() => ((TabsDinamicos)t.CurrentPage.Parent).Propuesto));
+            t.Back();
+            Espera(t, "Visita a clientes clave");
             t.Tap("Semana");
             Assert.Contains("Visita a clientes clave [10.00%]", t.Screen());
             t.Tap("Mes");

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using AndroidDevice;
@@ -179,17 +180,23 @@ namespace ZendaRa.Tests
         [Fact]
         public void LasFechasRealesSeAcotanEntreSi()
         {
+            // The task ends today: the picker opens on the date it already holds.
+            var hoy = DateTime.Today.ToString("dd/MM/yyyy");
+            Tarea("4")["fin"] = DateTime.Today.ToString("yyyy-MM-dd") + "T17:00:00";
             var telefono = AbrePlan("Expansión comercial");
             telefono.Tap("Apertura de la sucursal norte");
             telefono.Tap("Editar");
+            telefono.Tap("Cambiar fecha final");
+            telefono.Tap("Aceptar");
+            Assert.Contains("Fecha final:\n" + hoy, telefono.Screen());
             telefono.Tap("Cambiar fecha inicial");
             telefono.Pick(15, "2031-03-01");
             telefono.Tap("Aceptar");
-            Assert.Contains("Fecha inicial:\n18/12/2030", telefono.Screen());
+            Assert.Contains("Fecha inicial:\n" + hoy, telefono.Screen());
             telefono.Tap("Cambiar fecha final");
             telefono.Pick(15, "2020-01-01");
             telefono.Tap("Aceptar");
-            Assert.Contains("Fecha final:\n18/12/2030", telefono.Screen());
+            Assert.Contains("Fecha final:\n" + hoy, telefono.Screen());
         }
 
         [Fact]

@@ -342,9 +342,8 @@ namespace ZendaRa.Controllers
                         tareaEditable = false;
                     }
 
-                    // Navigation waits for this call to finish before pushing the task page. Its
-                    // returned message is not used here.
-                    await ValidarPropuesto(idPlan);
+                    // Navigation waits for this call to finish before pushing the task page.
+                    var propuesto = Convert.ToBoolean(await ValidarPropuesto(idPlan));
 
                     ViewModel.InfoNavegacion datos = new ViewModel.InfoNavegacion()
                     {
@@ -354,6 +353,7 @@ namespace ZendaRa.Controllers
                         IdReferencia2 = idPlan,
                         IdRegistro = IdRegistro,
                         TareaPadre = !tareaEditable,
+                        Propuesto = propuesto,
                         IdModeloSeleccionado = IdModeloSeleccionado,
                         Administrador = Administrador,
                         IdGrupo = IdGrupo
@@ -447,7 +447,7 @@ namespace ZendaRa.Controllers
                         tareaEditable = false;
                     }
 
-                    await ValidarPropuesto(idPlan);
+                    var propuesto = Convert.ToBoolean(await ValidarPropuesto(idPlan));
 
                     // Unlike the cell-tap path, this path does not set IdRegistro.
                     ViewModel.InfoNavegacion datos = new ViewModel.InfoNavegacion()
@@ -457,6 +457,7 @@ namespace ZendaRa.Controllers
                         IdReferencia = IdRegistro,
                         IdReferencia2 = idPlan,
                         TareaPadre = !tareaEditable,
+                        Propuesto = propuesto,
                         IdModeloSeleccionado = IdModeloSeleccionado,
                         Administrador = Administrador,
                         IdGrupo = IdGrupo

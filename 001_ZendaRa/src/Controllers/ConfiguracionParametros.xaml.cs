@@ -45,7 +45,6 @@ namespace ZendaRa.Controllers
 
             // The neutral culture list is built but not used in what is shown.
             System.Collections.Generic.List<CultureInfo> culturas = System.Globalization.CultureInfo.GetCultures(CultureTypes.NeutralCultures).ToList();
-            // The saved language index is only shown; the language handler below stores nothing.
             idiomaApp = Preferences.Get("IdiomaApp", 0);
             comboBoxIdioma.SelectedIndex = idiomaApp;
 
@@ -140,6 +139,8 @@ namespace ZendaRa.Controllers
 
         void comboBoxIdioma_SelectionChanged(System.Object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
         {           
+            int idioma = comboBoxIdioma.SelectedIndex;
+            Preferences.Set("IdiomaApp", idioma);
         }
 
         void Carga_Niveles_StateChanged(System.Object sender, Syncfusion.XForms.Buttons.StateChangedEventArgs e)

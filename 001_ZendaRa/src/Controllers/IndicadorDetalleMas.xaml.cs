@@ -63,6 +63,7 @@ namespace ZendaRa.Controllers
                 NombreObjeto = NombreObjeto,
                 IdGrupo = IdGrupo,
                 Administrador = Administrador,
+                IdUsuario = Xamarin.Essentials.Preferences.Get("idUsuario", null),
             };
 
             // Ids are compared as strings; "1" to "5" map to budgets, images, related objects,

@@ -85,6 +85,7 @@ namespace ZendaRa.Controllers
                NombreObjeto = NombreObjeto, //Se esta agregando para que en la siguiente pagina tambien aparezca el nombre del elemento
                Administrador = Administrador,
                IdGrupo = IdGrupo,
+               IdUsuario = Preferences.Get("idUsuario", null),
            };
 
 

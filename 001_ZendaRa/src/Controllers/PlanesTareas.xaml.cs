@@ -413,11 +413,11 @@ namespace ZendaRa.Controllers
                     case "AceptarFechaInicial":
                         // Written back in dd/MM/yyyy so the es-ES parse in the date pickers can
                         // read it.
-                        fechaInicial.Text = String.Format("{0:dd/MM/yyyy}", dtFechaInicial);
+                        fechaInicial.Text = String.Format("{0:dd/MM/yyyy}", fechaInicialPicker.Date);
                         fechaInicialPicker.IsOpen = false;
                         break;
                     case "AceptarFechaFinal":
-                        fechaFinal.Text = String.Format("{0:dd/MM/yyyy}", dtFechaFinal);
+                        fechaFinal.Text = String.Format("{0:dd/MM/yyyy}", fechaFinalPicker.Date);
                         fechaFinalPicker.IsOpen = false;
                         break;
                 }

@@ -294,12 +294,7 @@ namespace ZendaRa.Controllers
                 // would change the query.
                 string url = server + "/" + directory + "/Dashboards/wfrmViewDashB.aspx?dashboardId=" + tappedItemInfo.Id + "&IdModelo=" + tappedItemInfo.Modelo + "&UserName=" + usuario + "&IdUsuario=" + IdUsuario + "&IdGrupo=" + IdGrupo;
                 InfoNavegacion info = new InfoNavegacion { NavStack = Navigation.NavigationStack.Count, IdModelo = tappedItemInfo.IdModelo, IdModeloSeleccionado = IdModeloSeleccionado, TipoObjeto = TipoObjeto, URL = url, Administrador = Administrador, IdGrupo = IdGrupo, IdUsuario = IdUsuario };
-                // The detail page raises "Conexion" to ask for a reload; Conexion unsubscribes
-                // first thing, so each tap leaves at most one live subscription.
-                MessagingCenter.Subscribe<TablerosDetalle>(this, "Conexion", (rd) =>
-                {
-                    Conexion();
-                });
+                // OnAppearing reloads the list once the detail closes, by its close button or by Back.
                 await Navigation.PushModalAsync(new NavigationPage(new TablerosDetalle(info)));
                 // Hidden while the modal is open so the old tree is not shown before the reload.
                 ActIndicador.IsVisible = true;
