@@ -1,5 +1,6 @@
 // The device: stands in for an Android phone with the app installed, its UI thread and the part of
-// the Xamarin.Forms renderer that sends page events (appearing, back button) and loads web views.
+// the Xamarin.Forms renderer that sends page events (appearing, back button) and loads web views, and
+// for the other apps the app hands things to (in front until back).
 // Start() does what tapping the app's icon does; the screen is text; the commands are a person's.
 using System;
 using System.Collections.Generic;
@@ -26,6 +27,12 @@ namespace AndroidDevice
         List<Target> targets = new List<Target>();
         bool stale = true;
 
+        // What the app handed to another app (browser, file viewer, mail, dialer, share sheet), which is
+        // then in front until back: printed on any thread, taken up by the main thread when idle.
+        static readonly string[] handOffs = { "browser ", "open file ", "email to ", "call ", "share " };
+        volatile string handedOff;
+        string away;
+
         public static TimeSpan IdleTimeout { get; set; } = TimeSpan.FromSeconds(30);
 
         /// <summary>True once the app has closed (Quit, or back from its first page).</summary>
@@ -46,7 +53,23 @@ namespace AndroidDevice
                 Console.Error.WriteLine(e);
             };
             FormsPlatform.QuitRequested += OnQuit;
+            FormsPlatform.Loaded += OnLoaded;
+            DeviceState.Printing += OnPrinting;
         }
+
+        void OnPrinting(string line)
+        {
+            if (handOffs.Any(line.StartsWith))
+                handedOff = line;
+        }
+
+        // A new main page starts the platform over: the old modal pages are gone, popups stay.
+        void OnLoaded(Application app) => app.PropertyChanged += (s, e) =>
+        {
+            // Without a platform, Xamarin.Forms keeps the application's modal pages in this list.
+            if (e.PropertyName == nameof(Application.MainPage) && app.MainPage?.Navigation.ModalStack is List<Page> modals)
+                modals.RemoveAll(p => !IsPopup(p));
+        };
 
         void OnQuit()
         {
@@ -130,6 +153,8 @@ namespace AndroidDevice
         public void Dispose()
         {
             FormsPlatform.QuitRequested -= OnQuit;
+            FormsPlatform.Loaded -= OnLoaded;
+            DeviceState.Printing -= OnPrinting;
             looper.Stop();
         }
 
@@ -166,6 +191,13 @@ namespace AndroidDevice
         {
             Run(() =>
             {
+                if (away != null)
+                {
+                    // Back to the app: the activity restarts (OnResume), then its page appears again.
+                    away = null;
+                    FormsPlatform.Application.SendResume();
+                    return;
+                }
                 if (FormsPlatform.Dialogs.Count > 0)
                 {
                     Answer(FormsPlatform.Dialogs.Last(), null);
@@ -231,6 +263,8 @@ namespace AndroidDevice
 
         void Command(Action action)
         {
+            if (Get(() => away) != null)
+                throw new InvalidOperationException("another app is in front: back returns to the app");
             if (Get(() => FormsPlatform.Dialogs.Count) > 0)
                 throw new InvalidOperationException("a dialog is open: answer it first");
             Run(action);
@@ -341,15 +375,24 @@ namespace AndroidDevice
             var first = layers.Count - 1;
             while (first > 0 && IsPopup(layers[first]))
                 first--;
-            var now = new List<Page>();
-            for (var i = first; i < layers.Count; i++)
-                Chain(layers[i], true, now);
             var acted = false;
+            if (handedOff != null)
+            {
+                away = handedOff;
+                handedOff = null;
+                acted = true;
+            }
+            // While another app is in front no page of the app shows: Android pauses the activity.
+            var now = new List<Page>();
+            for (var i = first; i < layers.Count && away == null; i++)
+                Chain(layers[i], true, now);
             foreach (var page in appeared.Where(p => !now.Contains(p)).Reverse().ToList())
             {
                 page.SendDisappearing();
                 acted = true;
             }
+            if (away != null && appeared.Count > 0)
+                FormsPlatform.Application.SendSleep();
             var before = appeared;
             appeared = now;
             foreach (var page in now.Where(p => !before.Contains(p)))
@@ -359,8 +402,10 @@ namespace AndroidDevice
             }
             foreach (var web in now.SelectMany(Descendants).OfType<WebView>().Distinct().ToList())
                 acted |= Load(web);
-            // A scroll view scrolls at once and tells the app it has finished (ScrollToAsync ends).
-            foreach (var sv in now.SelectMany(Descendants).OfType<ScrollView>().Distinct().Where(v => !scrolls.TryGetValue(v, out _)).ToList())
+            // A scroll view scrolls at once and tells the app it has finished (ScrollToAsync ends), on
+            // every page laid out: each tab of a tabbed page, not only the one showing.
+            foreach (var sv in layers.SelectMany(l => Chain(l, true)).SelectMany(p => p is TabbedPage t ? new[] { p }.Concat(t.Children) : new[] { p })
+                .SelectMany(Descendants).OfType<ScrollView>().Distinct().Where(v => !scrolls.TryGetValue(v, out _)).ToList())
             {
                 scrolls.Add(sv, null);
                 sv.ScrollToRequested += (s, e) => looper.Post(_ => ((IScrollViewController)sv).SendScrollFinished(), null);

@@ -13,10 +13,10 @@ namespace AndroidDevice
   hold N                 long press [N]
   swipe N left|right|up|down
   type N TEXT            type TEXT into [N] (then Completed)
-  pick N CHOICE          choose in a picker, date (date text) or time (hh:mm) [N]
+  pick N CHOICE          choose in a picker, date (date text) or time (hh:mm) [N], or set slider [N] to a value
   toggle N               switch or check box [N]
   tab NAME               choose a tab
-  back                   Android's back button
+  back                   Android's back button (with another app in front: back to the app)
   menu                   open or close the side menu
   answer [TEXT]          answer the open alert (button text), action sheet (choice) or prompt (text); alone = cancel
   set KEY VALUE          device setting (camera, gallery, gps lat,lon, offline 1, deny camera,photos,storage,location, qr, datadir)

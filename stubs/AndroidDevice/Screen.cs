@@ -59,6 +59,11 @@ namespace AndroidDevice
         void Draw()
         {
             var top = Top();
+            if (away != null)
+            {
+                Line(0, "(another app in front: " + Short(away) + "; back returns to the app)");
+                return;
+            }
             if (Closed || top == null)
             {
                 Line(0, Closed ? "(the app is closed)" : "(blank screen)");
@@ -279,6 +284,8 @@ namespace AndroidDevice
                     text = "radio: " + (radio.IsChecked ? "(o) " : "( ) ") + target.Text;
                     break;
                 case Slider slider:
+                    target = target ?? new Target();
+                    target.Pick = c => slider.Value = double.Parse(c, CultureInfo.InvariantCulture);
                     text = "slider: " + slider.Value.ToString(CultureInfo.InvariantCulture);
                     break;
                 case Stepper stepper:

@@ -1,5 +1,6 @@
 // Stand-in for the company's back end and web pages: reports, dashboards, cubes, rich-text fields,
-// served as small HTML pages made from the store (dashboard elements call back into the app).
+// served as small HTML pages made from the store (dashboard elements call back into the app), and the
+// vendor's online help page.
 using System.Text;
 using Microsoft.AspNetCore.Http;
 using Newtonsoft.Json.Linq;
@@ -59,8 +60,18 @@ namespace Servers
             "<table border=\"1\"><tr>" + string.Concat(head.Select(h => "<th>" + E(h) + "</th>")) + "</tr>"
             + string.Concat(rows.Select(r => "<tr>" + string.Concat(r.Select(c => "<td>" + E(c) + "</td>")) + "</tr>")) + "</table>";
 
+        // The vendor's online help (docs.example), opened by the app's Ayuda.
+        const string HelpPage = "<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>Ayuda</title></head><body><h1>Introducción a la aplicación móvil</h1>"
+            + "<p>Ingrese con los datos de conexión de Configuración, elija una organización y un modelo, y consulte sus objetos, indicadores, planes de acción, presupuestos, tableros, reportes y cubos.</p>"
+            + "<p>El Panel de Responsable reúne sus indicadores, actividades, tareas y competencias.</p></body></html>";
+
         async Task Page(HttpContext c)
         {
+            if (!OnSite(c))
+            {
+                c.Response.StatusCode = 404;
+                return;
+            }
             var q = c.Request.Query;
             string path = c.Request.Path.Value, page = path.Substring(path.LastIndexOf('/') + 1).ToLowerInvariant(), title, body;
             Console.WriteLine("[server] GET " + page);

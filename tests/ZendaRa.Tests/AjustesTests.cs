@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using Android.StandIn;
@@ -51,8 +52,10 @@ namespace ZendaRa.Tests
             Telefono.Toggle(Numero(Telefono, "Mostrar botón de demostración"));
             Telefono.Pick(Numero(Telefono, "picker Tamaño de imagen"), "Pequeña");
             Telefono.Pick(Numero(Telefono, "picker Idioma"), "English");
+            Telefono.Pick(Numero(Telefono, "slider: 8"), "20");
             Abre("Configuración", "Parámetros");
             Assert.Contains("picker Idioma: English", Telefono.Screen());
+            Assert.Contains("slider: 20", Telefono.Screen());
             ActivaNotificaciones();
 
             Assert.Contains("AlertasJobs", Trabajos);
@@ -87,6 +90,12 @@ namespace ZendaRa.Tests
             }
             Assert.Equal(DateTime.Today.AddDays(3) + hora, Assert.Single(Pendientes).ScheduleDate);
 
+            // Reopened with the reminder on, the page runs the jobs again and scrolls its tab, not yet shown.
+            Abre("Configuración");
+            var reloj = Stopwatch.StartNew();
+            Telefono.Answer("Ok");
+            Assert.True(reloj.Elapsed < TimeSpan.FromSeconds(20));
+            Telefono.Tab("Parámetros");
             Telefono.Toggle(Numero(Telefono, "Notificar pendientes"));
             Assert.DoesNotContain("AlertasJobs", Trabajos);
             Assert.Empty(Pendientes);
@@ -147,9 +156,10 @@ namespace ZendaRa.Tests
         public void AyudaMuestraLaPaginaDeAyuda()
         {
             Arranca(false);
-            Telefono.Set("offline", "1");
             Abre("Ayuda");
-            Assert.Contains("web: https://docs.example/dph_mobile_introduction.html", Telefono.Screen());
+            var pantalla = Telefono.Screen();
+            Assert.Contains("web: https://docs.example/dph_mobile_introduction.html", pantalla);
+            Assert.Contains("Introducción a la aplicación móvil", pantalla);
         }
 
         [Fact]
@@ -190,6 +200,7 @@ namespace ZendaRa.Tests
             Assert.Equal(new[] { "No es posible realizar llamadas desde su dispositivo." }, avisos);
             Telefono.Set("deny", null);
             Telefono.Tap(Numero(Telefono, "Teléfono"));
+            Telefono.Back();
             Telefono.Tap("Sitio Web");
             Assert.Equal(new[] { "call +50620000000", "browser https://www.empresa.example/" }, DeviceState.Printed.Where(l => !l.StartsWith("status bar")));
         }

@@ -88,6 +88,7 @@ namespace ZendaRa.Tests
             Assert.Contains("(image image)", pantalla);
             Assert.Contains("+(506) 2222-3344, Ext. 120 | Oficina", pantalla);
             t.Tap("ana.rs@correo.example");
+            t.Back();
             t.Tap("8888-1122");
             Assert.Contains("email to ana.rs@correo.example subject Objeto: Aumentar los ingresos [70.0%] body \nEnviado desde ZendaRa", DeviceState.Printed);
             Assert.Contains("call +(506) 8888-1122", DeviceState.Printed);
@@ -118,6 +119,11 @@ namespace ZendaRa.Tests
             pantalla = t.Screen();
             Assert.Contains("*Indicador | [3] Responsables", pantalla);
             Assert.Contains("Valor meta:", pantalla);
+
+            // A Modelos tile replaces the main page: the dashboard, a modal page, is gone with the old one.
+            t.Tap("(modelos_btn.png)");
+            t.Tap("Indicadores");
+            Assert.StartsWith("== Indicadores ==\n", t.Screen());
         }
 
         [Fact]
@@ -143,6 +149,10 @@ namespace ZendaRa.Tests
             Assert.DoesNotContain("Reporte heredado", pantalla);
             t.Tap("Resumen de indicadores");
             Assert.Contains("browser http://127.0.0.1/ZendaRa/Reportes/wfrmReporteVista.aspx?Modal=1&IDMODELO=1&IDREPORTE=1&USUARIO=admin&APP=1", DeviceState.Printed);
+            Assert.StartsWith("(another app in front: browser", t.Screen());
+            // Back in the app, the list hidden while the browser was open shows again.
+            t.Back();
+            Assert.Contains("Avance de planes", t.Screen());
         }
 
         [Fact]
@@ -154,6 +164,7 @@ namespace ZendaRa.Tests
             Assert.Contains(DeviceState.Printed, l => l.StartsWith("browser http://127.0.0.1/ZendaRa/Cubos/wfrmVisualizacionCubo.aspx?APP=1&IdCubo=2&IdModelo=1&IdUsuario=1&IdGrupo=1&Width=392.7") && l.Contains("&Height=850.9") && l.EndsWith("&device=0"));
 
             // From an element's Más list the cube carries the signed-in user too.
+            t.Back();
             t.Tap("(modelos_btn.png)");
             t.Tap("Objetos");
             t.Tap("Aumentar los ingresos");

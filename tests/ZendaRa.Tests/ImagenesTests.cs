@@ -275,6 +275,7 @@ namespace ZendaRa.Tests
             var t = Galeria();
             t.Tap("Feria comercial");
             t.Tap("compartir.png");
+            t.Back();
             t.Set("deny", "storage");
             t.Tap("compartir.png");
             var linea = DeviceState.Printed.Single(l => l.StartsWith("share "));

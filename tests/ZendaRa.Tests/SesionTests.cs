@@ -80,11 +80,13 @@ namespace ZendaRa.Tests
             t.Type(6, "responsable");
             t.Type(7, "mala");
             t.Type(9, " 127.0.0.1 ");
+            t.Type(10, "Sitio");
+            t.Tap(2);
             t.Type(10, "ZendaRa");
             t.Tap(2);
             t.Type(7, "resp123");
             t.Tap(2);
-            Assert.Equal(new[] { "Verificando los datos.", "Usuario o contraseña incorrectos.", "Verificando los datos.", Licencia }, avisos);
+            Assert.Equal(new[] { "Verificando los datos.", "Configuración\nOcurrió un problema procesando los datos.", "Verificando los datos.", "Usuario o contraseña incorrectos.", "Verificando los datos.", Licencia }, avisos);
             Assert.Equal("responsable resp123 http:// 127.0.0.1 ZendaRa", string.Join(" ", new[] { "UserName", "Password", "TipoConexionApp", "Server", "Directory" }.Select(k => Preferences.Get(k, ""))));
         }
 
