@@ -9,6 +9,7 @@ using System.Net.Http;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
+using System.Threading;
 using System.Threading.Tasks;
 using Android.StandIn;
 using Xamarin.Forms;
@@ -30,7 +31,7 @@ namespace AndroidDevice
         // What the app handed to another app (browser, file viewer, mail, dialer, share sheet), which is
         // then in front until back: printed on any thread, taken up by the main thread when idle.
         static readonly string[] handOffs = { "browser ", "open file ", "email to ", "call ", "share " };
-        volatile string handedOff;
+        string handedOff;
         string away;
 
         public static TimeSpan IdleTimeout { get; set; } = TimeSpan.FromSeconds(30);
@@ -376,12 +377,7 @@ namespace AndroidDevice
             while (first > 0 && IsPopup(layers[first]))
                 first--;
             var acted = false;
-            if (handedOff != null)
-            {
-                away = handedOff;
-                handedOff = null;
-                acted = true;
-            }
+            away = Interlocked.Exchange(ref handedOff, null) ?? away;
             // While another app is in front no page of the app shows: Android pauses the activity.
             var now = new List<Page>();
             for (var i = first; i < layers.Count && away == null; i++)

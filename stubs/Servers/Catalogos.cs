@@ -67,11 +67,6 @@ namespace Servers
 
         async Task Page(HttpContext c)
         {
-            if (!OnSite(c))
-            {
-                c.Response.StatusCode = 404;
-                return;
-            }
             var q = c.Request.Query;
             string path = c.Request.Path.Value, page = path.Substring(path.LastIndexOf('/') + 1).ToLowerInvariant(), title, body;
             Console.WriteLine("[server] GET " + page);

@@ -73,24 +73,18 @@ namespace Servers
             web.MapGet("/ipzendarademo.txt", () => Results.Text("http://127.0.0.1", "text/plain"));
             web.MapGet("/dph_mobile_introduction.html", () => Results.Text(HelpPage, "text/html; charset=utf-8"));
             web.MapPost("/graphql", GraphQL);
-            web.MapPost("{**path}", Asmx);
-            web.MapGet("{**path}", Page);
+            // The sites (virtual directories) the back end is installed under: the README's and the demo
+            // sign-in's; a path under no site gets the web server's 404, as for a directory that does not exist.
+            foreach (var site in new[] { "ZendaRa", "Welretro" })
+            {
+                web.MapPost("/" + site + "/{**path}", Asmx);
+                web.MapGet("/" + site + "/{**path}", Page);
+            }
             await web.StartAsync();
         }
 
-        // The sites (virtual directories) the back end is installed under: the README's and the demo sign-in's.
-        static readonly string[] Sites = { "ZendaRa", "Welretro" };
-
-        // A path under no site gets the web server's 404, as for a directory that does not exist.
-        static bool OnSite(HttpContext c) => Sites.Any(s => c.Request.Path.StartsWithSegments("/" + s, StringComparison.OrdinalIgnoreCase));
-
         async Task Asmx(HttpContext c)
         {
-            if (!OnSite(c))
-            {
-                c.Response.StatusCode = 404;
-                return;
-            }
             var path = c.Request.Path.Value;
             var method = path.Substring(path.LastIndexOf('/') + 1);
             string body;

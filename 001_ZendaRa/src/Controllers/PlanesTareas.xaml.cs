@@ -49,8 +49,6 @@ namespace ZendaRa.Controllers
         public decimal porcentaje { get; set; }
         public decimal nuevoPorcentaje { get; set; }
 
-        DateTime dtFechaInicial;
-        DateTime dtFechaFinal;
         TimeSpan tsHoraInicial;
 
         /// <summary>
@@ -352,16 +350,6 @@ namespace ZendaRa.Controllers
             // Stored only; it reaches porcentaje and the label when AceptarPorcentaje is pressed,
             // so cancelling discards it.
             nuevoPorcentaje = Convert.ToDecimal(e.NewValue);
-        }
-
-        private void fechaInicial_DateSelected(object sender, Syncfusion.XForms.Pickers.DateChangedEventArgs e)
-        {
-            dtFechaInicial = Convert.ToDateTime(e.NewValue);
-        }
-
-        private void fechaFinal_DateSelected(object sender, Syncfusion.XForms.Pickers.DateChangedEventArgs e)
-        {
-            dtFechaFinal = Convert.ToDateTime(e.NewValue);
         }
 
         private void btnHoraInicial_Clicked(object sender, EventArgs e)

@@ -313,9 +313,6 @@ namespace ZendaRa.Controllers
         {
             try
             {
-                // Drops the reload subscription so a repeat message does not trigger a second
-                // concurrent load.
-                MessagingCenter.Unsubscribe<TablerosDetalle>(this, "Conexion");
                 #region Inicializacion
                 CatPadre = new ObservableCollection<ItemsArbolSync>();
                 CatHijas = new ObservableCollection<ItemsArbolSync>();
