@@ -419,14 +419,13 @@ namespace ZendaRa.Controllers
                                 // btnAceptarFecha_Clicked.
                                 if (item.ETQ_TP_DATO == "2")
                                 {
-                                    var cultureinfo = new CultureInfo("en-US", false);
                                     fechaPicker.HeaderText = item.Etiqueta;
                                     IdEtiquetaFecha = item.IDEtiqueta;
                                     EsNullFecha = item.EsNull;
                                     if (string.IsNullOrEmpty(item.Valor))
                                     {
                                         // An empty date opens the picker on today's date.
-                                        dtFecha = DateTime.Parse(DateTime.Today.ToShortDateString(), cultureinfo.DateTimeFormat);
+                                        dtFecha = DateTime.Today;
                                         fechaPicker.IsOpen = true;
                                     }
                                     else
