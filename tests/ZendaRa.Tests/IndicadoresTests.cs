@@ -210,6 +210,7 @@ namespace ZendaRa.Tests
             t.Tap("Cerrar");
             t.Tap("Informe detallado");
             Assert.Contains("Ventas de junio: 117 millones frente a una meta de 130.", t.Screen());
+            Assert.Contains("&APLIC=1&IdUsuario=1&IdGrupo=1", t.Screen());
             t.Back();
             t.Tap("Sitio de referencia");
             Assert.Contains("browser http://www.empresa.example/indicadores", DeviceState.Printed);

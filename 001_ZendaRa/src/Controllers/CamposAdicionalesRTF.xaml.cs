@@ -55,7 +55,7 @@ namespace ZendaRa.Controllers
             string Url = IpServer + "/" + directorio + "/CamposAdicionales/wfrmFieldTextRichApp.aspx?" +
                 "IdCampoAdicional=" + idReg + "&TipoCampoAdicional=" + TipoObjeto + "&IdReferencia=" + idRef + "&IdRegistro=" + idRef2 + "&" +
                 "IdModelo=" + IdModelo + "&Modal=1&TipoOperacion=3&" +
-                "APLIC=1" + "&IdUsuario=" + IdUsuario + "1" + "&IdGrupo=" + IdGrupo;
+                "APLIC=1" + "&IdUsuario=" + IdUsuario + "&IdGrupo=" + IdGrupo;
 
             WebView1.Source = Url;
         }
