@@ -80,6 +80,9 @@ namespace ZendaRa.Tests
 
             // A past start date cannot be picked: the start stays today; a later one moves the reminder.
             Telefono.Toggle(Numero(Telefono, "Fecha inicial"));
+            Telefono.Tap("Cambiar fecha");
+            Telefono.Tap("Aceptar");
+            Assert.Contains("Fecha inicial\n" + DateTime.Today.ToString("dd/MM/yyyy"), Telefono.Screen());
             foreach (var dias in new[] { -1, 3 })
             {
                 Telefono.Tap("Cambiar fecha");

@@ -392,7 +392,8 @@ namespace ZendaRa.Controllers
         void btnFechaInicial_Clicked(System.Object sender, System.EventArgs e)
         {
             var culture = new CultureInfo("es-ES");
-            fechaInicialPicker.Date = DateTime.Parse(fechaInicial.Text, culture);
+            dtFechaInicialMod = DateTime.Parse(fechaInicial.Text, culture);
+            fechaInicialPicker.Date = dtFechaInicialMod;
             // Past dates cannot be picked, but a saved date from an earlier day still sets Date
             // below MinimumDate; how the picker handles that is left to Syncfusion.
             fechaInicialPicker.MinimumDate = DateTime.Now;
@@ -405,6 +406,7 @@ namespace ZendaRa.Controllers
             // written on accept and at first load must stay readable by that culture; a day-first
             // or no-AM/PM culture may fail here.
             tsHoraInicial = Convert.ToDateTime(horaInicial.Text).TimeOfDay;
+            tsHoraInicialMod = tsHoraInicial;
             horaInicialPicker.Time = tsHoraInicial;
             horaInicialPicker.IsOpen = true;
         }
