@@ -97,36 +97,36 @@ namespace ZendaRa.Tests
             var t = Evaluados();
             var pantalla = t.Screen();
             Assert.Contains("Gerencia Comercial", pantalla);
-            Assert.Contains("[8] Laura Jiménez Mora | Analista de Mercadeo", pantalla);
-            Assert.Contains("[10] Carlos Méndez Vargas | Gerente General", pantalla);
+            Assert.Contains("[9] Laura Jiménez Mora | Analista de Mercadeo", pantalla);
+            Assert.Contains("[11] Carlos Méndez Vargas | Gerente General", pantalla);
             var fotos = t.Get(() => EvaluacionesEvaluadosEvaluacion.evaluados.ToDictionary(e => e.NOMBRE, e => e.ImageSource));
             Assert.IsType<StreamImageSource>(fotos["Carlos Méndez Vargas"]);
             Assert.Equal("responsable.png", ((FileImageSource)fotos["Laura Jiménez Mora"]).File);
-            Assert.Contains("[3] editor: Revisar las metas comerciales del semestre.", pantalla);
+            Assert.Contains("Observaciones\n[3] (image colapsar_btn.png)\n[4] editor: Revisar las metas comerciales del semestre.", pantalla);
 
-            t.Type(3, "Reunión de cierre el 30 de junio.");
+            t.Type(4, "Reunión de cierre el 30 de junio.");
             t.Tap("Guardar");
             Assert.Equal("Se guardaron las observaciones.", avisos.Last());
             Assert.Equal("Reunión de cierre el 30 de junio.", (string)Tabla("observaciones").Single(o => (string)o["eval"] == "1" && (int)o["mes"] == 6)["texto"]);
-            t.Type(3, "borrador");
+            t.Type(4, "borrador");
             t.Tap("Cancelar");
-            Assert.Contains("[3] editor: Reunión de cierre el 30 de junio.", t.Screen());
+            Assert.Contains("[4] editor: Reunión de cierre el 30 de junio.", t.Screen());
 
             t.Back();
             t.Tap("Mes: 6 |");
-            Assert.Contains("[3] editor: Reunión de cierre el 30 de junio.", t.Screen());
+            Assert.Contains("[4] editor: Reunión de cierre el 30 de junio.", t.Screen());
         }
 
         [Fact]
         public void ElPanelDeUnEvaluadoSeAbreDesdeSuDeslizamientoYLaBusquedaFiltraPorPuesto()
         {
             var t = Evaluados();
-            t.Type(6, "gerente");
+            t.Type(7, "gerente");
             var pantalla = t.Screen();
             Assert.Contains("Carlos Méndez Vargas", pantalla);
             Assert.DoesNotContain("Laura Jiménez Mora", pantalla);
-            t.Type(6, "");
-            t.Swipe(8, "left");
+            t.Type(7, "");
+            t.Swipe(9, "left");
             t.Tap("info.png");
             Assert.IsType<ResponsablesFichaTabs>(t.CurrentPage.Parent);
             Assert.Contains("Laura Jiménez Mora", t.Screen());

@@ -76,7 +76,7 @@ namespace ZendaRa.Controllers
 
             var encabezadoObservaciones = new Grid
             {
-                IsVisible = false
+                IsVisible = true
             };
             encabezadoObservaciones.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
             encabezadoObservaciones.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
