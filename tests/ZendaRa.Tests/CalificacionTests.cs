@@ -162,6 +162,14 @@ namespace ZendaRa.Tests
             var pantalla = t.Screen();
             Assert.Contains("[14] (image rating_sel_2)", pantalla);
             Assert.Contains("[15] (image rating_unsel.png)", pantalla);
+
+            // A ";" typed inside a comment keeps the comment on its own competency.
+            t.Swipe(6, "left");
+            t.Tap("comentarios.png");
+            t.Type(1, "Atenta; puntual.");
+            t.Tap("Aceptar");
+            t.Tap("guardar.png");
+            Assert.Equal("Atenta, puntual.", (string)Puntuacion("puntuaciones", "3", 2)["comentario"]);
         }
 
         [Fact]

@@ -37,9 +37,9 @@ namespace ZendaRa.Controllers
                 {
                     listaCompetencias = listaCompetencias + item.IDCOMPETENCIA.ToString() + ";";
                     listaEscalas = listaEscalas + item.ESCALA.ToString() + ";";
-                    // Comments are joined with ";" as well, so a ";" typed inside a comment adds
-                    // an extra element to this list only.
-                    listaComentarios = listaComentarios + item.COMENTARIOS + ";";
+                    // Comments are joined with ";" as well, so a ";" typed inside a comment is
+                    // turned into "," to keep this list aligned with the others.
+                    listaComentarios = listaComentarios + item.COMENTARIOS?.Replace(";", ",") + ";";
                     listaNiveles = listaNiveles + item.IDNIVELCOMP.ToString() + ";";
                 }
                 // The loop appended a trailing ";" after every item; this strips that last one, so
