@@ -192,9 +192,12 @@ namespace ZendaRa.Controllers
             }
             catch (Exception e)
             {
-                BusyIndicator.IsBusy = false;
-                Mensaje.Text = "Ocurrió un problema al cargar los datos";
-                sfReintentar.IsVisible = true;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    BusyIndicator.IsBusy = false;
+                    Mensaje.Text = "Ocurrió un problema al cargar los datos";
+                    sfReintentar.IsVisible = true;
+                });
             }
         }
 
@@ -382,6 +385,12 @@ namespace ZendaRa.Controllers
                 nivelesReq = nivelesReq + competenc.G117_IDNIVEL.ToString() + ";";
             }
 
+            // An empty list has nothing to send, so the page is only loaded again.
+            if (competenciasList == null)
+            {
+                await Task.Run(Conexion);
+                return;
+            }
             // Drops the trailing ';' left by the loop.
             competenciasList = competenciasList.Remove(competenciasList.Length - 1);
             escalasList = escalasList.Remove(escalasList.Length - 1);
