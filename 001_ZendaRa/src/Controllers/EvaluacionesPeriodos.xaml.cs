@@ -373,10 +373,13 @@ namespace ZendaRa.Controllers
             }
             catch (Exception)
             {
-                listaEvaluaciones.IsVisible = false;
-                sfReintentar.IsVisible = true;
-                filterText.IsVisible = false;
-                SinPeriodos.IsVisible = true;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    listaEvaluaciones.IsVisible = false;
+                    sfReintentar.IsVisible = true;
+                    filterText.IsVisible = false;
+                    SinPeriodos.IsVisible = true;
+                });
             }
             
            
@@ -462,7 +465,7 @@ namespace ZendaRa.Controllers
         private void comboBox_SelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
         {
             // Does nothing when periodos is empty.
-            if (periodos.Count > 0)
+            if (periodos != null && periodos.Count > 0 && comboBox.SelectedIndex >= 0 && comboBox.SelectedIndex < periodos.Count)
             {
                 // SelectedIndex lines up with periodos because both were filled in the same loop.
                 int index = comboBox.SelectedIndex;
@@ -503,14 +506,14 @@ namespace ZendaRa.Controllers
                                                    Task.Run(ObtienePeriodosAplicados) });
             try
             {
-                // Busy-waits on the UI thread until both loads finish, so the page does not
-                // repaint while spinning and the spinner set inside the loop is only seen after
-                // completion. The indicator is hidden and the controls shown only once both tasks
+                // Waits asynchronously until both loads finish, showing the spinner meanwhile.
+                // The indicator is hidden and the controls shown only once both tasks
                 // have ended, whether or not they failed.
-                while (!t.IsCompleted)
+                if (!t.IsCompleted)
                 {
                     controles.IsVisible = false;
                     ActIndicador.IsVisible = true;
+                    await Task.WhenAny(t);
                 }
                 controles.IsVisible = true;
                 ActIndicador.IsVisible = false;
