@@ -40,10 +40,11 @@ namespace ZendaRa.Tests
         {
             var t = Evaluaciones();
             var pantalla = t.Screen();
+            Assert.Contains("[4] - | Evaluaciones\n", pantalla);
             Assert.Contains("Desempeño 2026", pantalla);
             Assert.Contains("Evaluación de competencias 2026", pantalla);
             Assert.DoesNotContain("Evaluación de jefaturas", pantalla);
-            t.Hold(6);
+            t.Hold(8);
             Assert.Contains("Evaluación anual del personal comercial.", t.Screen());
         }
 

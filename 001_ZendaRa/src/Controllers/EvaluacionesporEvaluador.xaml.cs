@@ -479,7 +479,7 @@ new KeyValuePair<string, string>("v_s_UsuarioRel",Usuario)
 
 
                     // ImageNodeInfo is the list the empty search box returns to.
-                    ImageNodeInfo = CategoriasHijas;
+                    ImageNodeInfo = CategoriasPadre;
                     treeView.ItemsSource = ImageNodeInfo;
                     // The node collection is kept here for the fallback search in
                     // filterText_TextChanged.
