@@ -53,6 +53,8 @@ namespace ZendaRa.Tests
         {
             var t = Galeria();
             EnOrden(t.Screen(), Dia(6, 12), "Vitrina de productos", Dia(5, 20), "Feria comercial");
+            t.Tap(Dia(6, 12));
+            Assert.Empty(t.Crashes);
             t.Tap("Ordenar por nombre");
             var pantalla = t.Screen();
             EnOrden(pantalla, "Feria comercial", "Vitrina de productos");
@@ -130,6 +132,9 @@ namespace ZendaRa.Tests
             t.Set("camera", "none");
             t.Tap("camara_btn");
             t.Set("camera", Archivo("camara.jpg"));
+            t.Set("deny", "location");
+            t.Tap("camara_btn");
+            t.Set("deny", "");
             t.Set("gps", "9.9281,-84.0907");
             t.Set("offline", "1");
             t.Tap("camara_btn");
@@ -137,7 +142,7 @@ namespace ZendaRa.Tests
             t.Tap("Vitrina de productos");
             t.Tap("image borrar");
             t.Answer("Borrar");
-            Assert.Equal(new[] { "No hay cámara disponible.", "Hubo un problema al subir la imagen al servidor. La imagen fue guardada en la galería.",
+            Assert.Equal(new[] { "No hay cámara disponible.", "No fue posible obtener su posición.", "Hubo un problema al subir la imagen al servidor. La imagen fue guardada en la galería.",
                 "No se pudo establecer conexión con el servidor, para eliminar la imagen." }, avisos);
             EnOrden(t.Screen(), "Vitrina de productos", "Feria comercial");
             Assert.Equal(2, Del("2", "2").Count);

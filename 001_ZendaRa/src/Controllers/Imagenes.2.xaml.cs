@@ -35,6 +35,8 @@ namespace ZendaRa.Controllers
             if (e.ItemType != ItemType.LoadMore)
             {
                 var ImagenSeleccionada = e.ItemData as ImagenesViewModel;
+                if (ImagenSeleccionada == null)
+                    return;
                 if (ImagenSeleccionada.ImagenCargada)
                 {
                     // In multiple selection mode a tap toggles the selection instead of opening
@@ -304,7 +306,17 @@ namespace ZendaRa.Controllers
                 // The position is read before the camera opens, with a 10 second limit, so that it
                 // can be written into the photo's metadata through
                 // StoreCameraMediaOptions.Location.
-                Plugin.Geolocator.Abstractions.Position coordenadas = await CrossGeolocator.Current.GetPositionAsync(TimeSpan.FromSeconds(10.0));
+                Plugin.Geolocator.Abstractions.Position coordenadas;
+                try
+                {
+                    coordenadas = await CrossGeolocator.Current.GetPositionAsync(TimeSpan.FromSeconds(10.0));
+                }
+                catch (Exception)
+                {
+                    MensajeNotificacion aviso = new MensajeNotificacion("E", "No fue posible obtener su posición.");
+                    await Navigation.PushPopupAsync(aviso);
+                    return;
+                }
                 Plugin.Media.Abstractions.Location ubicacion = new Plugin.Media.Abstractions.Location
                 {
                     Latitude = coordenadas.Latitude,
@@ -323,9 +335,9 @@ namespace ZendaRa.Controllers
                 if (file == null)
                     return;
                 // The EXIF DateTime must be in the form "yyyy:MM:dd HH:mm:ss", or ParseExact
-                // throws; this path has no fallback when the tag is empty.
+                // throws; an empty tag gets the same placeholder date as the gallery path.
                 var image = ExifReader.ReadJpeg(file.GetStream());
-                string _Date = image.DateTime;
+                string _Date = string.IsNullOrEmpty(image.DateTime) ? "1900:01:01 00:00:00" : image.DateTime;
                 DateTime Date = DateTime.ParseExact(_Date, "yyyy:MM:dd HH:mm:ss", new CultureInfo("en-US"));
                 using (MemoryStream memory = new MemoryStream())
                 {
