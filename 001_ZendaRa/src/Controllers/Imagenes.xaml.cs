@@ -187,7 +187,7 @@ namespace ZendaRa.Controllers
 
                     var ConexionImagen = new ConexionWebService();
 
-                    foreach (ImagenesViewModel imagen in imagenes)
+                    foreach (ImagenesViewModel imagen in imagenes.ToList())
                     {
                         // Each image has its own try, so one failed download or bad base64 string
                         // marks only that item as failed. The remaining images still load.
