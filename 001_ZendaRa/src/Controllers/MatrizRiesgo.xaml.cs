@@ -200,9 +200,14 @@ namespace ZendaRa.Controllers
 
         private void SeleccionPicker_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // This handler assumes a selected item exists. Only Lista entries are ever bound, so
-            // the cast gives an InformacionCuantificacionRiesgo.
+            // Only Lista entries are ever bound, so the cast gives an InformacionCuantificacionRiesgo.
+            // Binding Lista again on a later appearance clears the selection, which leaves nothing
+            // to load.
             InformacionCuantificacionRiesgo item = SeleccionPicker.SelectedItem as InformacionCuantificacionRiesgo;
+            if (item == null)
+            {
+                return;
+            }
             nameriesgo.Text = item.Value;
             accion = item.Key;
             CuantificacionRiesgoName = item.Value;
@@ -460,6 +465,8 @@ namespace ZendaRa.Controllers
                     {
                         dataGridError.IsEnabled = false;
                         dataGridError.IsVisible = false;
+                        dataGrid.IsVisible = true;
+                        dataGrid.IsEnabled = true;
 
                             dataGrid.ItemsSource = data;
                         
