@@ -439,6 +439,8 @@ namespace ZendaRa.Controllers
             {
                 BusyIndicator.IsVisible = false;
                 Mensaje.Text = "No fue posible obtener datos del plan de acción";
+                Mensaje.IsVisible = true;
+                btnReintentar.IsVisible = true;
             }
         }
 
