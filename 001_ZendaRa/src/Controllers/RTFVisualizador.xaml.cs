@@ -17,12 +17,12 @@ namespace ZendaRa.Controllers
             InitializeComponent();//propiedades de nuestra vista
 
             DisplayInfo Detalles_Dispositivo = DeviceDisplay.MainDisplayInfo;//detalles del dispositivo
-            double mainDisplayAltura = Detalles_Dispositivo.Height;//altura
-            // Screen height is in physical pixels, scaled down to about 40% of it. For example,
-            // 1920 px gives 768 and 2400 px gives 960.
+            double mainDisplayAltura = Detalles_Dispositivo.Height / Detalles_Dispositivo.Density;//altura
+            // Screen height is converted to device-independent units, scaled down to about 40% of it. For example,
+            // 1920 units gives 768 and 2400 units gives 960.
             mainDisplayAltura = (mainDisplayAltura / 2.5);
 
-            // Results above 900 are capped at a fixed 600. So a 2400 px screen gets 600, not 960.
+            // Results above 900 are capped at a fixed 600. So a 2400 unit screen gets 600, not 960.
             if (mainDisplayAltura > 900.0) {//valor especifico de medio parcial
                 RTF.HeightRequest = 600;
             } else {//valor normal que detecta la altura (media pantalla)
@@ -44,7 +44,7 @@ namespace ZendaRa.Controllers
             string idUsuario = Xamarin.Forms.Application.Current.Properties["idUsuario"].ToString();
 
             //Pagina Editor Texto Enriquecido
-            string urlRTF = tipoConnApp + server + "/" + dirServer + "/CamposAdicionales/wfrmFieldTextRichApp.aspx?IdCampoAdicional=" + Id_CampoAd + "&TipoCampoAdicional=" + tipoObjeto + "&IdReferencia=" + idReferencia + "&IdRegistro=" + idRegistro + "&IdModelo=" + idModelo + "&Modal=1&TipoOperacion=3&APLIC=1&IdUsuario=" + idUsuario + "1&IdGrupo=" + idGrupo;
+            string urlRTF = tipoConnApp + server + "/" + dirServer + "/CamposAdicionales/wfrmFieldTextRichApp.aspx?IdCampoAdicional=" + Id_CampoAd + "&TipoCampoAdicional=" + tipoObjeto + "&IdReferencia=" + idReferencia + "&IdRegistro=" + idRegistro + "&IdModelo=" + idModelo + "&Modal=1&TipoOperacion=3&APLIC=1&IdUsuario=" + idUsuario + "&IdGrupo=" + idGrupo;
 
             // Setting the source fires Navigating, which shows the busy indicator. The view itself
             // starts hidden in the markup.
