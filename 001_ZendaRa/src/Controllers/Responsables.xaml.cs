@@ -113,7 +113,7 @@ namespace ZendaRa.Controllers
                 {
                     if (Equals(Resp[i].RES_IDRESPONSABLE, id))
                     {
-                        var CadenaCorreos = Resp[i].CORREOS.ToString();
+                        var CadenaCorreos = Resp[i].CORREOS?.ToString();
 
                         if (!string.IsNullOrWhiteSpace(CadenaCorreos))
                         {
@@ -241,8 +241,8 @@ namespace ZendaRa.Controllers
                     }
                 }
                 // Each branch below checks its lists in its own way. Objective, plan and budget
-                // check for null. Indicator uses Count > 0, so a null list throws into the outer
-                // catch. Task checks nothing.
+                // check for null. Indicator uses Count > 0 on its people list, so a null people
+                // list throws into the outer catch. Task checks nothing.
                 if (Equals(TipoObjeto, "2"))
                 {
                     string Url = "/wswelretro/wswelretro.asmx/Obtiene_FichaObjeto_App";
@@ -450,7 +450,7 @@ namespace ZendaRa.Controllers
 
                         // If the phone list is empty, Telefonos keeps whatever value it already
                         // had.
-                        if (Datos.data.TelefonosIndicador.Count > 0)
+                        if (Datos.data.TelefonosIndicador != null && Datos.data.TelefonosIndicador.Count > 0)
                         {
                             Telefonos = new ObservableCollection<ResponsablesTelefonosViewModel>();
 
