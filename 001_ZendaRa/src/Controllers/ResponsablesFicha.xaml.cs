@@ -228,7 +228,7 @@ namespace ZendaRa.Controllers
                 ResponsablesFichaRootObject Objetos = JsonConvert.DeserializeObject<ResponsablesFichaRootObject>(response);
                 // The controls and the static fields for the photo, name and position are set on
                 // the main thread because they back visible controls.
-                Device.BeginInvokeOnMainThread(() =>
+                await Device.InvokeOnMainThreadAsync(() =>
                 {
                     // Only the first row of Responsables is used, so the response must contain at
                     // least one.
