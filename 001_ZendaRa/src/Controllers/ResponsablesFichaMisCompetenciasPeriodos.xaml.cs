@@ -47,7 +47,8 @@ namespace ZendaRa.Controllers
                     IdResponsable = IdResponsable,
                     IdCompetencia = IdCompetencia,
                     IdModeloSeleccionado = IdModeloSeleccionado,
-                    TipoObjeto = TipoObjeto
+                    TipoObjeto = TipoObjeto,
+                    Administrador = Administrador
                 };
                 
                 await Navigation.PushAsync(new ResponsablesFichaMisCompetenciasPeriodosComentarios(info,seleccionado.ANNO.ToString(), seleccionado.MES.ToString()));
