@@ -337,6 +337,8 @@ namespace ZendaRa.Controllers
                         });
                     }
 
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
                     //Actualizamos badge
                     (this.Parent as ResponsablesFichaTabs).ActualizarBadges("Ind", IndAtrasados);
 
@@ -362,6 +364,7 @@ namespace ZendaRa.Controllers
                             }
                         }
                     }
+                    });
                 }
                 else
                 {
@@ -374,6 +377,7 @@ namespace ZendaRa.Controllers
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -415,16 +419,15 @@ namespace ZendaRa.Controllers
             RealizarConexiones();
         }
 
-        private void RealizarConexiones()
+        private async void RealizarConexiones()
         {
             controles.IsVisible = false;
             BusyIndicator.IsBusy = true;
             sfReintentar.IsVisible = false;
             ActIndicador.IsVisible = true;
 
-            // The three loads run on pool threads and the UI thread blocks until all finish; each
-            // loader marshals its own UI updates with BeginInvokeOnMainThread, which cannot run
-            // until this wait returns.
+            // The three loads run on pool threads and are awaited without blocking the UI thread;
+            // each loader marshals its own UI updates with BeginInvokeOnMainThread.
             Task carga = Task.WhenAll(new List<Task>()
             {
                 Task.Run(ObtieneRoles),
@@ -434,15 +437,15 @@ namespace ZendaRa.Controllers
 
             try
             {
-                // Wait rethrows a task failure wrapped in AggregateException; it is swallowed here
-                // and the outcome is read from Status below instead.
-                carga.Wait();
+                // Awaiting rethrows a task failure; it is swallowed here and the outcome is read
+                // from Status below instead.
+                await carga;
             }
             catch (Exception)
             { }
-            // Each loader catches its own exceptions, so a failed web call still ends as
-            // RanToCompletion; the Faulted branch only shows the retry button when an exception
-            // escapes a loader.
+            // The roles and compliance loaders catch their own exceptions, so their failed web
+            // calls still end as RanToCompletion; the indicators loader lets its exceptions
+            // escape, and the Faulted branch then shows the retry button.
             if (carga.Status == TaskStatus.RanToCompletion)
             {
                 ActIndicador.IsVisible = false;
