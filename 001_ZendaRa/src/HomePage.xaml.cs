@@ -312,8 +312,8 @@ namespace ZendaRa
         /// <summary>
         /// Opens the responsible-person panel for the current user in the default model. When the
         /// service returns no linked responsible, it shows an explanation and opens the
-        /// organization tree instead. Any exception, including a null response or null data, only
-        /// shows an error popup and leaves the indicator visible.
+        /// organization tree instead. Any exception, including a null response or null data, shows
+        /// an error popup and restores the login controls.
         /// </summary>
         private async void MostrarFichaResponsable()
         {
@@ -381,6 +381,10 @@ namespace ZendaRa
             {
                 MensajeNotificacion mensaje2 = new MensajeNotificacion("E", "No fue posible verificar los datos.");
                 await Navigation.PushPopupAsync(mensaje2);
+                ActIndicador.IsVisible = false;
+                Controles.IsVisible = true;
+                logoZalnotec.IsVisible = true;
+                btnConexion.IsEnabled = true;
             }
         }
 
