@@ -106,9 +106,18 @@ namespace ZendaRa.PopUps
                 return;
             }
             // The position is read before the camera opens so it can be written into the photo's
-            // metadata; with a 10-second timeout, a failed position read stops the capture by
-            // throwing.
-            var coordenadas = await CrossGeolocator.Current.GetPositionAsync(timeout: TimeSpan.FromSeconds(10));
+            // metadata; with a 10-second timeout, a failed position read stops the capture.
+            Plugin.Geolocator.Abstractions.Position coordenadas;
+            try
+            {
+                coordenadas = await CrossGeolocator.Current.GetPositionAsync(timeout: TimeSpan.FromSeconds(10));
+            }
+            catch (Exception)
+            {
+                MensajeNotificacion mensaje = new MensajeNotificacion("E", "No fue posible obtener su posición.");
+                await Navigation.PushPopupAsync(mensaje);
+                return;
+            }
 
             Plugin.Media.Abstractions.Location locacion = new Plugin.Media.Abstractions.Location();
             {
@@ -135,9 +144,13 @@ namespace ZendaRa.PopUps
             }
 
             var imagedata = ExifLib.ExifReader.ReadJpeg(file.GetStream());
-            // ParseExact throws a FormatException if the EXIF date is missing or not in the
-            // yyyy:MM:dd HH:mm:ss form.
-            Date = DateTime.ParseExact(imagedata.DateTime, "yyyy:MM:dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+            // If the EXIF date is missing or not in the yyyy:MM:dd HH:mm:ss form,
+            // 1900-01-01 00:00:00 is used in place of it.
+            if (!DateTime.TryParseExact(imagedata.DateTime, "yyyy:MM:dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime fechaFoto))
+            {
+                fechaFoto = DateTime.ParseExact("1900:01:01 00:00:00", "yyyy:MM:dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+            }
+            Date = fechaFoto;
 
             using (var memoryStream = new MemoryStream())
             {
