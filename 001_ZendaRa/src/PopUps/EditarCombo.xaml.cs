@@ -45,7 +45,7 @@ namespace ZendaRa.PopUps
 
         private void comboBox_SelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
         {
-            ValorSeleccionado = comboBox.SelectedItem.ToString();
+            ValorSeleccionado = comboBox.SelectedItem?.ToString();
         }
 
         public EditarCombo(bool editable, string valor, string items)
