@@ -502,7 +502,10 @@ namespace ZendaRa.PopUps
             {
               
                 ActIndicador.IsVisible = false;
+                BusyIndicator.IsBusy = false;
                 rotator.IsVisible = true;
+                var NotificacionMsj = new MensajeNotificacion("E", "Hubo un problema al modificar la imagen en el servidor.");
+                await Navigation.PushPopupAsync(NotificacionMsj, true);
 
             }
         }
