@@ -107,7 +107,7 @@ namespace ZendaRa.PopUps
                     JsonConvert.DeserializeObject<ResponsablesEntidadesModelRootObject>(content2);
 
                 // Each of the three lists must be present in the response; a missing one throws
-                // and ends up in the catch below, leaving the shimmer running.
+                // and ends up in the catch below, which stops the shimmer and shows an error.
                 int ObjAc = ModelObj.data.Actividades.Count;
                 int ObjTar = ModelObj.data.Tareas.Count;
                 int ObjInd = ModelObj.data.Indicadores.Count;
@@ -275,9 +275,10 @@ namespace ZendaRa.PopUps
             }
             catch (Exception ex)
             {
-                await Device.InvokeOnMainThreadAsync(() =>
+                await Device.InvokeOnMainThreadAsync(async () =>
                 {
-
+                    shimmer.IsActive = false;
+                    await PopupNavigation.Instance.PushAsync(new MensajeNotificacion("E", "No se pudieron obtener los pendientes."));
                 });
             }
         }
