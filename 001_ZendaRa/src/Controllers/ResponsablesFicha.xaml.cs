@@ -259,8 +259,11 @@ namespace ZendaRa.Controllers
             }
             catch (Exception e)
             {
-                BusyIndicator.IsVisible = false;
-                Mensaje.Text = "No fue posible obtener los datos generales del responsable";
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    BusyIndicator.IsVisible = false;
+                    Mensaje.Text = "No fue posible obtener los datos generales del responsable";
+                });
             }
         }
         #endregion
@@ -567,9 +570,11 @@ namespace ZendaRa.Controllers
             }
             catch (Exception ex)
             {
-                // The catch touches the controls on whatever thread the exception surfaced on.
-                BusyIndicator.IsVisible = false;
-                Mensaje.Text = "No fue posible obtener los datos de cumplimiento del responsable";
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    BusyIndicator.IsVisible = false;
+                    Mensaje.Text = "No fue posible obtener los datos de cumplimiento del responsable";
+                });
             }
         }
         #endregion

@@ -412,8 +412,11 @@ namespace ZendaRa.Controllers
             }
             catch (Exception)
             {
-                BusyIndicator.IsVisible = false;
-                Mensaje.Text = "No fue posible obtener los datos de las competencias";
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    BusyIndicator.IsVisible = false;
+                    Mensaje.Text = "No fue posible obtener los datos de las competencias";
+                });
             }
 
         }

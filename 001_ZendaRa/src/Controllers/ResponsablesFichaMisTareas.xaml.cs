@@ -212,8 +212,11 @@ namespace ZendaRa.Controllers
                 });
             } catch (Exception ce)
             {
-                BusyIndicator.IsVisible = false;
-                Mensaje.Text = "No fue posible obtener los datos de las tareas";
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    BusyIndicator.IsVisible = false;
+                    Mensaje.Text = "No fue posible obtener los datos de las tareas";
+                });
             }
         }
         async Task ObtieneRoles()
