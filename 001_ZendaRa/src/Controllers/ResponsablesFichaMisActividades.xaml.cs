@@ -365,7 +365,7 @@ namespace ZendaRa.Controllers
         private bool FilterMethodRol(object obj)
         {
 
-            if (Equals(comboBox.SelectedItem.ToString(), "Todos"))
+            if (comboBox.SelectedItem == null || Equals(comboBox.SelectedItem.ToString(), "Todos"))
             {
                 return true;
             }

@@ -264,7 +264,7 @@ namespace ZendaRa.Controllers
         /// </summary>
         bool FiltrarActividades(object obj)
         {
-            if (object.Equals(comboBox.SelectedItem.ToString(), "Todos"))
+            if (comboBox.SelectedItem == null || object.Equals(comboBox.SelectedItem.ToString(), "Todos"))
             {
                 return true;
             }

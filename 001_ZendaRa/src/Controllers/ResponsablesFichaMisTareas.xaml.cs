@@ -414,7 +414,7 @@ namespace ZendaRa.Controllers
 
         private bool FiltrarTareas(object obj)
         {
-            if(Equals(comboBox.SelectedItem.ToString(), "Todos"))
+            if(comboBox.SelectedItem == null || Equals(comboBox.SelectedItem.ToString(), "Todos"))
             {
                 return true;
             }
