@@ -79,8 +79,6 @@ namespace ZendaRa
                 //Asigna cada rangos obtenido y crea el rango
                 for (int i = 0; i < tot; i++)
                 {
-                    LinearRange linearRange = new LinearRange();
-
                     rangos.Add(new RangosViewModel
                     {
                         IDMODELO = jsonRangos.data.Rangos[i].IDMODELO,

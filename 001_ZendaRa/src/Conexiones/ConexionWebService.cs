@@ -27,9 +27,6 @@ namespace ZendaRa.Conexiones
                         Timeout = TimeSpan.FromSeconds(45), //45 Segundos Limite de Espera
                     };
 
-                    // A fresh client has nothing pending, so this call cancels nothing.
-                    httpClient.CancelPendingRequests();
-
                     string Conexion, Directorio;
                     // The "ConexionPrueba" preference chooses between the test server settings and
                     // the production ones; the production host is built from the connection type
@@ -41,7 +38,6 @@ namespace ZendaRa.Conexiones
                         // TRUE (B)
                         Conexion = Preferences.Get("Server2", null);
                         Directorio = Preferences.Get("Directory2", null);
-                        var Usuario = Preferences.Get("User2", null);
                         
                     }
                     else
@@ -49,7 +45,6 @@ namespace ZendaRa.Conexiones
                         // FALSE (A)
                         Conexion = Preferences.Get("TipoConexionApp", null) + Preferences.Get("Server", null);
                         Directorio = Preferences.Get("Directory", null);
-                        var Usuario = Preferences.Get("UserName", null);
                         
                     }
 
@@ -66,13 +61,10 @@ namespace ZendaRa.Conexiones
                     var Response = await httpReponse.Content.ReadAsStringAsync();
 
                     //Retorno de Respuesta     
-                    return Response.ToString();
+                    return Response;
                 }
                 catch (Exception ex)
                 {
-                    // Produces a string that is discarded; the exception text is returned below
-                    // instead.
-                    ex.ToString();
                     // The user always sees an error popup, whatever went wrong: timeout, non-2xx
                     // status or network failure.
                     await PopupNavigation.Instance.PushAsync(new MensajeNotificacion("E", Titulo + "\nOcurrió un problema procesando los datos."), true);

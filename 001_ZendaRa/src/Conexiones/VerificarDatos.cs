@@ -35,7 +35,6 @@ namespace ZendaRa.Conexiones
                         // TRUE (B)
                         Conexion = Preferences.Get("Server2", null);
                         Directorio = Preferences.Get("Directory2", null);
-                        var Usuario = Preferences.Get("User2", null);
 
                     }
                     else
@@ -43,7 +42,6 @@ namespace ZendaRa.Conexiones
                         // FALSE (A)
                         Conexion = Preferences.Get("TipoConexionApp", null) + Preferences.Get("Server", null);
                         Directorio = Preferences.Get("Directory", null);
-                        var Usuario = Preferences.Get("UserName", null);
 
                     }
 
@@ -63,9 +61,8 @@ namespace ZendaRa.Conexiones
                     return parsedDoc.Value;
                    
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    var prueba = ex;
                     // Unlike ConexionWebService, failures return null rather than the exception
                     // text.
                     await PopupNavigation.Instance.PushAsync(new MensajeNotificacion("E", Titulo + "\nOcurrió un problema procesando los datos. Por favor, intente nuevamente."), true);

@@ -57,12 +57,10 @@ namespace ZendaRa.PopUps
             if (Controllers.Imagenes.PermiteBorrar)
             {
                 string message = "¿Seguro que desea borrar la imagen seleccionada?";
-                var result = await DisplayActionSheet(
+                var resultado = await DisplayActionSheet(
                     message,
                     "Cancelar",
                     "Borrar");
-
-                var resultado = result;
 
                 if (resultado == "Borrar")
                     BorrarFotoServidor();
@@ -144,9 +142,8 @@ namespace ZendaRa.PopUps
                         await Navigation.PopAsync();
                     }
                 }
-                catch (Exception Excepcion)
+                catch (Exception)
                 {
-                    _ = Excepcion;
                     ActIndicador.IsVisible = false;
                     var NotificacionMsj = new MensajeNotificacion("E", "Hubo un problema al eliminar la imagen del servidor.");
                     await Navigation.PushPopupAsync(NotificacionMsj, true);
