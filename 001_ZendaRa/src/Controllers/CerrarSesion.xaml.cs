@@ -33,8 +33,8 @@ namespace ZendaRa.Controllers
                 {
                         new KeyValuePair<string, string>("v_l_Aplicacion", "1")
                     });
-                ZendaRa.Conexiones.ConexionWebService cProspectos = new ConexionWebService();
-                await cProspectos.ObtieneDatos(WsSync, PostData, "Cerrar sesión");
+                ZendaRa.Conexiones.ConexionWebService conexionWebService = new ConexionWebService();
+                await conexionWebService.ObtieneDatos(WsSync, PostData, "Cerrar sesión");
                 // The session is marked inactive only after the service call returns without
                 // throwing, so a failed call leaves it active.
                 Application.Current.Properties["SesionActiva"] = "FALSE";

@@ -368,8 +368,8 @@ namespace ZendaRa.Controllers {
         }
         async void btnModelos_Clicked(object sender, EventArgs e)
         {
-            ObjetosModelo ObjetosModernos = new ObjetosModelo(IdModelo, IdModeloSeleccionado, "docs", Administrador);//pasamos los datos a la ventana Modelos
-            await Navigation.PushPopupAsync(ObjetosModernos);
+            ObjetosModelo objetosModelo = new ObjetosModelo(IdModelo, IdModeloSeleccionado, "docs", Administrador);//pasamos los datos a la ventana Modelos
+            await Navigation.PushPopupAsync(objetosModelo);
         }
 
         protected async override void OnAppearing()

@@ -5,7 +5,7 @@ namespace ZendaRa.Controllers
 	public partial class EvaluacionesEvaluadosEvaluacion : ContentPage
     {
 
-        private sealed partial class gc
+        private sealed partial class PlantillaEncabezadoGrupo
         {
             internal object LoadDataTemplate()
             {

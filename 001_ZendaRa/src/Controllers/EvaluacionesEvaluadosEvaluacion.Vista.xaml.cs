@@ -231,7 +231,7 @@ namespace ZendaRa.Controllers
             RightSwipeTemplate = CrearPlantillaInformacion();
             listaEvaluados.RightSwipeTemplate = RightSwipeTemplate;
             listaEvaluados.ItemTemplate = CreateEvaluadoItemTemplate();
-            listaEvaluados.GroupHeaderTemplate = new DataTemplate(new gc().LoadDataTemplate);
+            listaEvaluados.GroupHeaderTemplate = new DataTemplate(new PlantillaEncabezadoGrupo().LoadDataTemplate);
             gridEvaluados.Children.Add(listaEvaluados);
 
             EvaluadosView.Children.Add(gridEvaluados);

@@ -110,21 +110,21 @@ namespace ZendaRa.Controllers {
             listaCompetencias.SwipeEnded += listaCompetencias_SwipeEnded;
 
             RightSwipeTemplate = new DataTemplate();
-            ((IDataTemplate)RightSwipeTemplate).LoadTemplate = new gq {
+            ((IDataTemplate)RightSwipeTemplate).LoadTemplate = new PlantillaDeslizarDerecha {
                 root = this,
                 parentValues = new object[] { RightSwipeTemplate, listaCompetencias, competenciasGrid, CompetenciasView, mainLayout, pageGrid, this }
             }.LoadDataTemplate;
             listaCompetencias.RightSwipeTemplate = RightSwipeTemplate;
 
             var ItemTemplate = new DataTemplate();
-            ((IDataTemplate)ItemTemplate).LoadTemplate = new gr {
+            ((IDataTemplate)ItemTemplate).LoadTemplate = new PlantillaEvaluacion {
                 root = this,
                 parentValues = new object[] { ItemTemplate, listaCompetencias, competenciasGrid, CompetenciasView, mainLayout, pageGrid, this }
             }.LoadDataTemplate;
             listaCompetencias.ItemTemplate = ItemTemplate;
 
             var GroupHeaderTemplate = new DataTemplate();
-            ((IDataTemplate)GroupHeaderTemplate).LoadTemplate = new gs {
+            ((IDataTemplate)GroupHeaderTemplate).LoadTemplate = new PlantillaEncabezadoGrupo {
                 root = this,
                 parentValues = new object[] { GroupHeaderTemplate, listaCompetencias, competenciasGrid, CompetenciasView, mainLayout, pageGrid, this }
             }.LoadDataTemplate;
@@ -162,17 +162,17 @@ namespace ZendaRa.Controllers {
             Content = pageGrid;
         }
 
-        private class gq {
+        private class PlantillaDeslizarDerecha {
             public EvaluacionesEvaluar root;
             public object[] parentValues;
             public virtual object LoadDataTemplate() { return root.CrearPlantillaDeslizarDerecha(); }
         }
 
-        private class gr : gq {
+        private class PlantillaEvaluacion : PlantillaDeslizarDerecha {
             public override object LoadDataTemplate() { return root.CrearPlantillaEvaluacion(); }
         }
 
-        private class gs : gq {
+        private class PlantillaEncabezadoGrupo : PlantillaDeslizarDerecha {
             public override object LoadDataTemplate() {
                 var etiqueta = new Label { VerticalTextAlignment = TextAlignment.Center, Margin = new Thickness(3d, 5d, 3d, 5d) };
                 etiqueta.SetDynamicResource(VisualElement.StyleProperty, "EncabezadoGrupoLista");

@@ -217,15 +217,15 @@ namespace ZendaRa.Controllers
         {
             if (e.ItemType != ItemType.GroupHeader)
             {
-                var IdSeleccionado = e.ItemData as EvaluacionesPeriodosDatosViewModel;
+                var periodoSeleccionado = e.ItemData as EvaluacionesPeriodosDatosViewModel;
                 // Saved as year+period, for example "20234", so that ObtienePeriodosAplicados can
                 // reselect and scroll to this row when the page reloads.
-                this.IdSeleccionado = IdSeleccionado.G087_ANNO.ToString() + IdSeleccionado.G087_IDPERIODO.ToString();
-                bool perimteEditar = true;
+                this.IdSeleccionado = periodoSeleccionado.G087_ANNO.ToString() + periodoSeleccionado.G087_IDPERIODO.ToString();
+                bool permiteEditar = true;
                 // Closed periods open read-only.
-                if (object.Equals(IdSeleccionado.ESTADO, "Cerrado"))
+                if (object.Equals(periodoSeleccionado.ESTADO, "Cerrado"))
                 {
-                    perimteEditar = false;
+                    permiteEditar = false;
                 }
                 InfoNavegacion info = new InfoNavegacion
                 {
@@ -235,12 +235,12 @@ namespace ZendaRa.Controllers
                     IdReferencia2 = IdResponsable,
                     IdModeloSeleccionado = IdModeloSeleccionado,
                     NombreObjeto = NombreObjeto,
-                    Mes = IdSeleccionado.G087_IDPERIODO.ToString(),
-                    Anno = IdSeleccionado.G087_ANNO.ToString(),
-                    FechaInicial = IdSeleccionado.G087_FECHAINICIO,
-                    FechaFinal = IdSeleccionado.G087_FECHAFIN,
-                    TimeStamp = IdSeleccionado.G087_TIMESTAMP,
-                    PermiteEditar = perimteEditar,
+                    Mes = periodoSeleccionado.G087_IDPERIODO.ToString(),
+                    Anno = periodoSeleccionado.G087_ANNO.ToString(),
+                    FechaInicial = periodoSeleccionado.G087_FECHAINICIO,
+                    FechaFinal = periodoSeleccionado.G087_FECHAFIN,
+                    TimeStamp = periodoSeleccionado.G087_TIMESTAMP,
+                    PermiteEditar = permiteEditar,
                     Administrador = Administrador,
                     IdGrupo = IdGrupo,
                     IdResponsable = IdResponsable,

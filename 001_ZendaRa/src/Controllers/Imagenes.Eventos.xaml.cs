@@ -70,11 +70,11 @@ namespace ZendaRa.Controllers
                             new KeyValuePair<string, string>("v_b_RecuperaBinario", "true")
                         });
                         var result = await conexionW.ObtieneDatos(Dominio, form, "Imágenes");
-                        ImagenesModelRootObject ImagenesMoel = JsonConvert.DeserializeObject<ImagenesModelRootObject>(result);
+                        ImagenesModelRootObject imagenesModelo = JsonConvert.DeserializeObject<ImagenesModelRootObject>(result);
                         // The request filters by this image's Id and sets v_b_RecuperaBinario to
                         // true, so only the first returned entry is read, and its Imagen field
                         // holds the Base64 binary.
-                        var Base64Stream = Convert.FromBase64String(ImagenesMoel.data.Imagenes[0].Imagen);
+                        var Base64Stream = Convert.FromBase64String(imagenesModelo.data.Imagenes[0].Imagen);
                         // The factory returns a new MemoryStream over the same bytes on each call,
                         // so the image can be read again whenever the view reloads the source.
                         ImagenSeleccionada.Imagen = ImageSource.FromStream(() =>

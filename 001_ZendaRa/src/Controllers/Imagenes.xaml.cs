@@ -100,9 +100,9 @@ namespace ZendaRa.Controllers
                     new KeyValuePair<string, string>("v_b_RecuperaBinario", "false")
                 });
 
-                var ConfRuta = new ConexionWebService();
+                var conexion = new ConexionWebService();
                 var data = JsonConvert.DeserializeObject<ImagenesModelRootObject>
-                    (await ConfRuta.ObtieneDatos(Metodo, Cuerpo, "Imágenes"));
+                    (await conexion.ObtieneDatos(Metodo, Cuerpo, "Imágenes"));
                 // A response with no Imagenes list throws here and lands in the outer catch, which
                 // shows the generic error and the retry button.
                 var i = data.data.Imagenes.Count;
@@ -342,8 +342,8 @@ namespace ZendaRa.Controllers
                 }
                 else
                 {
-                    MensajeNotificacion popupLoginPage = new MensajeNotificacion("W", "No cuenta con permisos para eliminar imágenes.");
-                    await Navigation.PushPopupAsync(popupLoginPage);
+                    MensajeNotificacion notificacion = new MensajeNotificacion("W", "No cuenta con permisos para eliminar imágenes.");
+                    await Navigation.PushPopupAsync(notificacion);
                 }
             }
             else

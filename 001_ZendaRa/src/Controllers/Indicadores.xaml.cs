@@ -317,10 +317,10 @@ namespace ZendaRa.Controllers
                 });
 
                 string rutaApi = "/wswelretro/wswelretro.asmx/Obtiene_Indicadores_App";
-                var cor = new ConexionWebService();
-                IndicadoresRootObject indicadoressRoot = JsonConvert.DeserializeObject<IndicadoresRootObject>(await cor.ObtieneDatos(rutaApi, content, "Indicadores"));
+                var conexion = new ConexionWebService();
+                IndicadoresRootObject indicadoresRoot = JsonConvert.DeserializeObject<IndicadoresRootObject>(await conexion.ObtieneDatos(rutaApi, content, "Indicadores"));
 
-                int CountInd = indicadoressRoot.data.Indicadores.Count;
+                int CountInd = indicadoresRoot.data.Indicadores.Count;
                 
                 // When there are no indicators, the page shows the popup and pops itself. With
                 // zero rows the loop below does nothing and the tree is bound to an empty list.
@@ -334,14 +334,14 @@ namespace ZendaRa.Controllers
                 for (int i = 0; i < CountInd; i++)
                 {
                     var image = "folder_cerrado";
-                    var tipo = indicadoressRoot.data.Indicadores[i].TIPO;
-                    var iD = indicadoressRoot.data.Indicadores[i].IDIND;
-                    var itemName = indicadoressRoot.data.Indicadores[i].NOMBREIND;
-                    var padre = indicadoressRoot.data.Indicadores[i].IDCATPADRE;
-                    var colorHexa = indicadoressRoot.data.Indicadores[i].ColorHexa;
-                    var countCatHijos = indicadoressRoot.data.Indicadores[i].CountCatHijos;
-                    var countIndHijos = indicadoressRoot.data.Indicadores[i].CountIndHijos;
-                    var cumpInd = indicadoressRoot.data.Indicadores[i].CUMPINDICADOR;
+                    var tipo = indicadoresRoot.data.Indicadores[i].TIPO;
+                    var iD = indicadoresRoot.data.Indicadores[i].IDIND;
+                    var itemName = indicadoresRoot.data.Indicadores[i].NOMBREIND;
+                    var padre = indicadoresRoot.data.Indicadores[i].IDCATPADRE;
+                    var colorHexa = indicadoresRoot.data.Indicadores[i].ColorHexa;
+                    var countCatHijos = indicadoresRoot.data.Indicadores[i].CountCatHijos;
+                    var countIndHijos = indicadoresRoot.data.Indicadores[i].CountIndHijos;
+                    var cumpInd = indicadoresRoot.data.Indicadores[i].CUMPINDICADOR;
 
                     // The folder_hijos icon is chosen when the service reports any child category
                     // or child indicator. Both counts are compared as strings against "0".

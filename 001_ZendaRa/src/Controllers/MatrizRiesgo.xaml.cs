@@ -286,12 +286,12 @@ namespace ZendaRa.Controllers
                                     data.Columns.Add(tablaSeveridad, typeof(string));
                                 }
                                 // entra aqui los valores de probabilidad
-                                var coj = dataEleResponse.Data.parametrosMatriz[0].matriz[0].matrizRelacion[i].probabilidades[0].r070Nombre;
-                                var getr070max =  System.Math.Round(dataEleResponse.Data.parametrosMatriz[0].matriz[0].matrizRelacion[i].probabilidades[0].r070ProbabilidadMax,2);
-                                var probamax = string.Format("{0} ({1})", coj, getr070max);
+                                var nombreProbabilidad = dataEleResponse.Data.parametrosMatriz[0].matriz[0].matrizRelacion[i].probabilidades[0].r070Nombre;
+                                var probabilidadMax =  System.Math.Round(dataEleResponse.Data.parametrosMatriz[0].matriz[0].matrizRelacion[i].probabilidades[0].r070ProbabilidadMax,2);
+                                var etiquetaProbabilidad = string.Format("{0} ({1})", nombreProbabilidad, probabilidadMax);
                                 
                                 // aqui se guarda el listado de los riesgos que son (probabilidad - severidad)
-                                arralistvalores.Add(probamax + " - " + tablaSeveridad);
+                                arralistvalores.Add(etiquetaProbabilidad + " - " + tablaSeveridad);
                             }
                             for (int i = 0; i < tamanomatriz; i++)
                             {
@@ -319,7 +319,7 @@ namespace ZendaRa.Controllers
                                         int valorlista = 0;
                                         while(valorlista < arralistvalores.Count)
                                         {
-                                            string comporar = arralistvalores[valorlista].ToString();
+                                            string riesgoComparado = arralistvalores[valorlista].ToString();
                                             int idprobabilidad;
                                             int idseveridad;
 
@@ -327,7 +327,7 @@ namespace ZendaRa.Controllers
                                             // This is a substring test, not an equality test. A
                                             // label that contains another label as text can also
                                             // match.
-                                            if (nombreRiesgo.Contains(comporar))
+                                            if (nombreRiesgo.Contains(riesgoComparado))
                                             {
                                                 string CantidadRiesgos = string.Empty;
                                                 idprobabilidad = dataEleResponse.Data.parametrosMatriz[0].matriz[0].matrizRelacion[valorlista].r095Idprobabilidad;

@@ -259,25 +259,25 @@ namespace ZendaRa.Controllers
 
         async void TreeView_ItemTapped(object sender ,Syncfusion.XForms.TreeView.ItemTappedEventArgs e)
         {
-            var conforigen = e.Node.Content as ItemsArbolSync;
+            var arbolInfo = e.Node.Content as ItemsArbolSync;
             // Hijos "0" marks a node with no children. Tapping it opens the detail tabs, while
             // tapping any other node loads or expands its children. Holding any node always opens
             // the tabs.
-            if (Equals(conforigen.Hijos,"0"))
+            if (Equals(arbolInfo.Hijos,"0"))
             {
                 // The Id is kept so that when the page appears again and reloads, the same node is
                 // found and highlighted.
-                idObjSeleccionado = conforigen.Id;
+                idObjSeleccionado = arbolInfo.Id;
                 InfoNavegacion infonav = new InfoNavegacion
                 {
                     NavStack = Navigation.NavigationStack.Count,
-                    IdModelo = conforigen.IdModelo,
+                    IdModelo = arbolInfo.IdModelo,
                     IdModeloSeleccionado = IdModeloSeleccionado,
                     TipoObjeto = "2",
-                    IdReferencia = conforigen.Id,
+                    IdReferencia = arbolInfo.Id,
                     IdReferencia2 = "0",
                     Administrador = Administrador,
-                    NombreObjeto = conforigen.ItemName,
+                    NombreObjeto = arbolInfo.ItemName,
                     TipoRelacion2 = "0",
                     IdGrupo = IdGrupo
                 };
@@ -297,18 +297,18 @@ namespace ZendaRa.Controllers
 
         async void Handle_ItemHolding(object sender, ItemHoldingEventArgs e)
         {
-            var conforigen = e.Node.Content as ItemsArbolSync;
-            idObjSeleccionado = conforigen.Id;
+            var arbolInfo = e.Node.Content as ItemsArbolSync;
+            idObjSeleccionado = arbolInfo.Id;
             InfoNavegacion infonav = new InfoNavegacion
             {
                 NavStack = Navigation.NavigationStack.Count,
-                IdModelo = conforigen.IdModelo,
+                IdModelo = arbolInfo.IdModelo,
                 IdModeloSeleccionado = IdModeloSeleccionado,
                 TipoObjeto = "2",
-                IdReferencia = conforigen.Id,
+                IdReferencia = arbolInfo.Id,
                 IdReferencia2 = "0",
                 Administrador = Administrador,
-                NombreObjeto = conforigen.ItemName,
+                NombreObjeto = arbolInfo.ItemName,
                 TipoRelacion2 = "0",
                 IdGrupo = IdGrupo
             };
@@ -338,8 +338,8 @@ namespace ZendaRa.Controllers
                 new KeyValuePair<string, string>("v_l_IdGrupo", IdGrupo),
                 new KeyValuePair<string, string>("v_l_Administrador", Administrador)
                 });
-                ConexionWebService cop = new ConexionWebService();
-                var objetos = JsonConvert.DeserializeObject<ObjetivosData>(await cop.ObtieneDatos(NombreProcedimiento, formContent, "Objetos"));
+                ConexionWebService conexion = new ConexionWebService();
+                var objetos = JsonConvert.DeserializeObject<ObjetivosData>(await conexion.ObtieneDatos(NombreProcedimiento, formContent, "Objetos"));
                 int Nobjetos = objetos.data.Objetos.Count;
                 // With no objects, a warning popup is shown and the page pops itself. Code after
                 // this block still runs and binds an empty root list.
@@ -355,7 +355,7 @@ namespace ZendaRa.Controllers
                 {
                     for (int i = 0; i < Nobjetos; i++)
                     {
-                        string variablesalida = "Objetivo_hijos";
+                        string icono = "Objetivo_hijos";
                         string BoolIndicadores = "true";
                         string Hijos = objetos.data.Objetos[i].Hijos;
                         string Indicadores = objetos.data.Objetos[i].Indicadores;
@@ -374,7 +374,7 @@ namespace ZendaRa.Controllers
                         // "Objetivo_hijos".
                         if (Equals(Hijos, "0"))
                         {
-                            variablesalida = "objetivo";
+                            icono = "objetivo";
                         }
 
                         decimal Porcentaje = objetos.data.Objetos[i].Porcentaje;
@@ -388,7 +388,7 @@ namespace ZendaRa.Controllers
                                 ItemName = objetos.data.Objetos[i].Nombre.Trim(),
                                 Nivel = objetos.data.Objetos[i].Nivel,
                                 Cumplimiento = Porcentaje + "%",
-                                ImageIcon = variablesalida,
+                                ImageIcon = icono,
                                 IdModelo = objetos.data.Objetos[i].IdModelo,
                                 ColorHexa = objetos.data.Objetos[i].ColorHexa,
                                 Estado = objetos.data.Objetos[i].Estado,
@@ -410,7 +410,7 @@ namespace ZendaRa.Controllers
                                 IdModelo = objetos.data.Objetos[i].IdModelo,
                                 Nivel = objetos.data.Objetos[i].Nivel,
                                 Cumplimiento = Porcentaje + "%",
-                                ImageIcon = variablesalida,
+                                ImageIcon = icono,
                                 ColorHexa = objetos.data.Objetos[i].ColorHexa,
                                 Estado = objetos.data.Objetos[i].Estado,
                                 IndicadoresHijos = objetos.data.Objetos[i].Indicadores,

@@ -61,7 +61,7 @@ namespace ZendaRa.Controllers
         /// </summary>
         private async void List_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
         {
-            PopUpItems numeroSeleccionado = e.ItemData as PopUpItems;
+            PopUpItems item = e.ItemData as PopUpItems;
 
             // NavStack records the stack depth at the moment of the tap, before the new page is
             // pushed.
@@ -91,32 +91,32 @@ namespace ZendaRa.Controllers
 
             // Equals(object, object) compares the string values here, so the Id must match the
             // text exactly, with no spaces and the same case.
-            if (Equals(numeroSeleccionado.Id, "1"))
+            if (Equals(item.Id, "1"))
             {
                 await Navigation.PushAsync(new Presupuestos(InfoModelo));
             }
 
-            if (Equals(numeroSeleccionado.Id, "2"))
+            if (Equals(item.Id, "2"))
             {
                 await Navigation.PushAsync(new Imagenes(InfoModelo));
             }
 
-            if (Equals(numeroSeleccionado.Id, "3"))
+            if (Equals(item.Id, "3"))
             {
                 await Navigation.PushAsync(new Tabs.ObjetosRelacionadosTabs(InfoModelo));
             }
 
-            if (Equals(numeroSeleccionado.Id, "4"))
+            if (Equals(item.Id, "4"))
             {
                 await Navigation.PushAsync(new Documentos(InfoModelo));
             }
 
-            if (Equals(numeroSeleccionado.Id, "5"))
+            if (Equals(item.Id, "5"))
             {
                 await Navigation.PushAsync(new CubosArbol(InfoModelo));
             }
 
-            if (Equals(numeroSeleccionado.Id, "6"))
+            if (Equals(item.Id, "6"))
             {
                 // Option "6" opens without InfoModelo, so it receives none of the object context
                 // or permissions.

@@ -249,25 +249,25 @@ namespace ZendaRa.Controllers
         /// </summary>
         async void TreeView_ItemTapped(object sender, Syncfusion.XForms.TreeView.ItemTappedEventArgs e)
         {
-            var node = e.Node.Content as ItemsArbolSync;
-            idSeleccionado = node.idReferenciaVinculado;
+            var arbolInfo = e.Node.Content as ItemsArbolSync;
+            idSeleccionado = arbolInfo.idReferenciaVinculado;
 
-            if (Equals(node.Tipo, "objeto"))
+            if (Equals(arbolInfo.Tipo, "objeto"))
             {
                 string IdReferenciaM = null;
                 string IdModeloM = null;
 
                 // The relation direction decides which end of the relation is opened. With "0" the
                 // linked object is shown; otherwise it is the object on this side.
-                if (Equals(node.DireccionRelacion, "0"))
+                if (Equals(arbolInfo.DireccionRelacion, "0"))
                 {
-                    IdReferenciaM = node.idReferenciaVinculado;
-                    IdModeloM = node.idModeloVinculado;
+                    IdReferenciaM = arbolInfo.idReferenciaVinculado;
+                    IdModeloM = arbolInfo.idModeloVinculado;
                 }
                 else
                 {
-                    IdReferenciaM = node.idReferencia;
-                    IdModeloM = node.IdModelo;
+                    IdReferenciaM = arbolInfo.idReferencia;
+                    IdModeloM = arbolInfo.IdModelo;
                 }
 
                 InfoNavegacion tabInfo = new InfoNavegacion()
@@ -317,12 +317,12 @@ namespace ZendaRa.Controllers
                 var resulta = await conn.ObtieneDatos(ruta, valores, "Objetos Relacionados");
                 ObjetosRelacionadosModelRoot or = JsonConvert.DeserializeObject<ObjetosRelacionadosModelRoot>(resulta);
 
-                int ListaT = or.data.Indicadores.Count;
+                int cantRegistros = or.data.Indicadores.Count;
 
                 // When the list is empty, only the busy indicator is stopped. The message is shown
                 // in the spinner area, and the tree stays hidden but is still bound to the empty
                 // list.
-                if (Equals(ListaT, 0))
+                if (Equals(cantRegistros, 0))
                 {
                     BusyIndicator.IsBusy = false;
                     Mensaje.IsVisible = true;
@@ -330,9 +330,9 @@ namespace ZendaRa.Controllers
                 }
                 else
                 {
-                    for (int i = 0; i < ListaT; i++)
+                    for (int i = 0; i < cantRegistros; i++)
                     {
-                        string Arbol = "Modelos";
+                        string img = "Modelos";
 
                         string direccion = or.data.Indicadores[i].DIRECCIONRELACION.ToString();
                         string flechaDireccion = "flecha_derecha";
@@ -357,7 +357,7 @@ namespace ZendaRa.Controllers
                                 idReferenciaVinculado = "-1",
                                 ItemName = or.data.Indicadores[i].NOMBRE_MODELO,
                                 ColorHexa = "#FFFFFF",
-                                ImageIcon = Arbol,
+                                ImageIcon = img,
                                 Tipo = "modelo",
                                 VerBoxPosicionIcono = false
                             });
@@ -438,17 +438,17 @@ namespace ZendaRa.Controllers
 
             // The navigation values come from the parent tab page and are read again on every
             // appearance, before the data is requested.
-            var obj = Parent as ObjetosRelacionadosTabs;
+            var tabs = Parent as ObjetosRelacionadosTabs;
 
-            TipoObjeto = obj.TipoObjeto;
-            IdModelo = obj.IdModelo;
-            IdReferencia = obj.IdReferencia;
-            IdReferencia2 = obj.IdReferencia2;
-            IdRegistro = obj.IdRegistro;
-            IdModeloSeleccionado = obj.IdModeloSeleccionado;
-            Administrador = obj.Administrador;
-            IdGrupo = obj.IdGrupo;
-            IdResponsable = obj.IdResponsable;
+            TipoObjeto = tabs.TipoObjeto;
+            IdModelo = tabs.IdModelo;
+            IdReferencia = tabs.IdReferencia;
+            IdReferencia2 = tabs.IdReferencia2;
+            IdRegistro = tabs.IdRegistro;
+            IdModeloSeleccionado = tabs.IdModeloSeleccionado;
+            Administrador = tabs.Administrador;
+            IdGrupo = tabs.IdGrupo;
+            IdResponsable = tabs.IdResponsable;
 
             Conexion();
 

@@ -236,28 +236,28 @@ namespace ZendaRa.Controllers
             // Model header rows have Tipo "modelo" and do nothing when tapped.
             if (Equals(infoMenu.Tipo, "objeto"))
             {
-                string token = null;
-                string id = null;
+                string idReferDestino = null;
+                string idModeloDestino = null;
                 // DireccionRelacion "0" opens the linked side of the relation. Any other value
                 // opens the referencing side, so the detail tabs always show the object on the far
                 // side of the arrow.
                 if (Equals(infoMenu.DireccionRelacion, "0"))
                 {
-                    token = infoMenu.idReferenciaVinculado;
-                    id = infoMenu.idModeloVinculado;
+                    idReferDestino = infoMenu.idReferenciaVinculado;
+                    idModeloDestino = infoMenu.idModeloVinculado;
                 }
                 else
                 {
-                    token = infoMenu.idReferencia;
-                    id = infoMenu.IdModelo;
+                    idReferDestino = infoMenu.idReferencia;
+                    idModeloDestino = infoMenu.IdModelo;
                 }
                 InfoNavegacion infoNavegacion = new InfoNavegacion
                 {
                     NavStack = Navigation.NavigationStack.Count,
-                    IdModelo = id,
+                    IdModelo = idModeloDestino,
                     IdModeloSeleccionado = IdModeloSeleccionado,
                     TipoObjeto = "4",
-                    IdReferencia = token,
+                    IdReferencia = idReferDestino,
                     IdReferencia2 = IdReferencia2,
                     IdGrupo = IdGrupo,
                     Administrador = Administrador

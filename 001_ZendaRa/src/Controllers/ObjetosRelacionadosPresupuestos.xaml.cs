@@ -175,10 +175,10 @@ namespace ZendaRa.Controllers
         /// </summary>
         public IEnumerable<ItemsArbolSync> GetSubMenu(string nombre)
         {
-            var filteredSoruce = new ObservableCollection<ItemsArbolSync>();
+            var subMenu = new ObservableCollection<ItemsArbolSync>();
             for (var i = 0; i < ObjHijos.Count; i++)
                 if (Equals(ObjHijos[i].NombreModelo, nombre))
-                    filteredSoruce.Add(new ItemsArbolSync
+                    subMenu.Add(new ItemsArbolSync
                     {
                         ItemName = ObjHijos[i].ItemName,
                         ColorHexa = ObjHijos[i].ColorHexa,
@@ -195,7 +195,7 @@ namespace ZendaRa.Controllers
                         VerBoxPosicionIcono = ObjHijos[i].VerBoxPosicionIcono
                     });
 
-            return filteredSoruce;
+            return subMenu;
         }
 
         private async void TreeView_ItemTapped(object sender, Syncfusion.XForms.TreeView.ItemTappedEventArgs e)

@@ -319,8 +319,8 @@ namespace ZendaRa.Controllers
                 Preferences.Set("OrdenarObjetos", arbolInfo.OrdenObjetos);
                 Preferences.Set("IdResponsable", arbolInfo.IdResponsable);
 
-                ObjetosModelo pushModpaginaPopUp = new ObjetosModelo(IdModelo, IdModelo, "Org", Administrador);
-                await Navigation.PushPopupAsync(pushModpaginaPopUp);
+                ObjetosModelo objetosModelo = new ObjetosModelo(IdModelo, IdModelo, "Org", Administrador);
+                await Navigation.PushPopupAsync(objetosModelo);
             }
             else
             {
@@ -516,16 +516,16 @@ namespace ZendaRa.Controllers
 
                                 // A popup is pushed for every model whose key matches, so
                                 // duplicate keys open more than one summary.
-                                ResumenPendientes PushModelopopup = new ResumenPendientes(nombreModelo, IdModeloDefecto, IdResponsable, administrador, Grupo);
-                                await Navigation.PushPopupAsync(PushModelopopup);
+                                ResumenPendientes resumenPendientes = new ResumenPendientes(nombreModelo, IdModeloDefecto, IdResponsable, administrador, Grupo);
+                                await Navigation.PushPopupAsync(resumenPendientes);
 
                             }
                         }
                     }
                     else
                     {
-                        MensajeNotificacion pushmodtoast = new MensajeNotificacion("N", "Su modelo por defecto asignado no coincide con ninguno los modelos cargados.");
-                        await Navigation.PushPopupAsync(pushmodtoast);
+                        MensajeNotificacion notificacion = new MensajeNotificacion("N", "Su modelo por defecto asignado no coincide con ninguno los modelos cargados.");
+                        await Navigation.PushPopupAsync(notificacion);
                     }
                 }
 

@@ -416,13 +416,13 @@ namespace ZendaRa.Controllers
                         IdReferencia = res.data.Planes[i].IdPlan.ToString();
                         nombrePlan = res.data.Planes[i].Plan_Accion;
                         cumpPlan = res.data.Planes[i].Cumplimiento;
-                        Color InicioFin = Color.FromHex(res.data.Planes[i].ColorHexa);
+                        Color colorCumplimiento = Color.FromHex(res.data.Planes[i].ColorHexa);
 
                         Plan.Text = nombrePlan;
                         Cumplimiento.Text = cumpPlan.ToString() + "%";
                         Fechas.Text = (res.data.Planes[i].Inicio) + " - " + (res.data.Planes[i].Fin);
                         BarPointer.Value = Convert.ToDouble(res.data.Planes[i].Cumplimiento);
-                        BarPointer.Color = InicioFin;
+                        BarPointer.Color = colorCumplimiento;
                         Peso.Text = res.data.Planes[i].PESO;
                     }
                 }

@@ -45,15 +45,15 @@ namespace ZendaRa.Controllers
 
             HttpClient client = new HttpClient();
 
-            bool act = (Xamarin.Essentials.Preferences.Get("ConexionPrueba",false));
+            bool conexionPrueba = (Xamarin.Essentials.Preferences.Get("ConexionPrueba",false));
 
-            var strdatos = Xamarin.Essentials.Preferences.Get("idUsuario", null);
+            var idUsuario = Xamarin.Essentials.Preferences.Get("idUsuario", null);
             string Directory = null;
             string strServer = null;
 
             // The test-connection flag picks the alternate server and directory; otherwise the
             // scheme stored in TipoConexionApp is prefixed to the server name.
-            if (Equals(act, true))
+            if (Equals(conexionPrueba, true))
             {
                 strServer = Xamarin.Essentials.Preferences.Get("Server2", null);
                 Directory = Xamarin.Essentials.Preferences.Get("Directory2", null);
@@ -76,7 +76,7 @@ namespace ZendaRa.Controllers
                  new KeyValuePair<string, string>("v_dt_FechaInicial", Inicio),
                  new KeyValuePair<string, string>("v_dt_FechaFinal", Fin),
                  new KeyValuePair<string, string>("v_l_IdGrupo", IdGrupo),
-                 new KeyValuePair<string, string>("v_l_IdUsuario", strdatos),
+                 new KeyValuePair<string, string>("v_l_IdUsuario", idUsuario),
                 
                  new KeyValuePair<string, string>("v_s_FormatoFecha", "dd/MM/yyyy"),
                  new KeyValuePair<string, string>("v_l_hora", "1"),

@@ -454,22 +454,22 @@ namespace ZendaRa.Controllers
             TimeSpan timeFinalHoraFinal = Convert.ToDateTime(horaFinal.Text).TimeOfDay;
             // TimeSpan.Compare returns -1 when earlier, 0 when equal and 1 when later, which the
             // branches below test.
-            int fechasIguales = TimeSpan.Compare(tsHoraInicial, timeFinalHoraFinal);
+            int comparacionHoras = TimeSpan.Compare(tsHoraInicial, timeFinalHoraFinal);
 
             // The dates are compared as their dd/MM/yyyy text, so equal text means the same day.
             if (Equals(fechaInicial.Text, fechaFinal.Text))
             {
-                if(fechasIguales == -1)
+                if(comparacionHoras == -1)
                 {
                     DateTime dtAux = DateTime.Today;
                     DateTime dt = dtAux.Add(tsHoraInicial);
                     horaInicial.Text = dt.ToString("hh:mm tt");
                     horaInicialPicker.IsOpen = false;
-                } else if (fechasIguales == 0)
+                } else if (comparacionHoras == 0)
                 {
                     MensajeNotificacion Mensaje = new MensajeNotificacion("W", "La hora inicial es igual que la hora final");
                     await Navigation.PushPopupAsync(Mensaje);
-                } else if (fechasIguales == 1)
+                } else if (comparacionHoras == 1)
                 {
                     MensajeNotificacion Mensaje = new MensajeNotificacion("W", "La hora inicial es mayor que la hora final");
                     await Navigation.PushPopupAsync(Mensaje);

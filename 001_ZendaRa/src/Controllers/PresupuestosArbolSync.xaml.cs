@@ -367,8 +367,8 @@ namespace ZendaRa.Controllers
                     {
                         string imagen = "folder_cerrado";
                         string tipo = result.data.Presupuestos[i].TIPO;
-                        string idPadre = result.data.Presupuestos[i].IdPresupuesto;
-                        string idItem = result.data.Presupuestos[i].Presupuesto;
+                        string idPresupuesto = result.data.Presupuestos[i].IdPresupuesto;
+                        string nombrePresupuesto = result.data.Presupuestos[i].Presupuesto;
                         string idCatPadre = result.data.Presupuestos[i].IDCATPADRE;
                         string color = result.data.Presupuestos[i].ColorHexa;
                         string catHijos = result.data.Presupuestos[i].CountCatHijos;
@@ -396,8 +396,8 @@ namespace ZendaRa.Controllers
                                     imagen = "presupuesto";
                                     CatPadre.Add(new ItemsArbolSync
                                     {
-                                        Id = idPadre,
-                                        ItemName = idItem,
+                                        Id = idPresupuesto,
+                                        ItemName = nombrePresupuesto,
                                         Padre = idCatPadre,
                                         Cumplimiento = cumplimiento + "%",
                                         ColorHexa = color,
@@ -411,8 +411,8 @@ namespace ZendaRa.Controllers
                                 {
                                     CatPadre.Add(new ItemsArbolSync
                                     {
-                                        Id = idPadre,
-                                        ItemName = idItem,
+                                        Id = idPresupuesto,
+                                        ItemName = nombrePresupuesto,
                                         Padre = idCatPadre,
                                         ColorHexa = "White",
                                         ImageIcon = imagen,
@@ -426,8 +426,8 @@ namespace ZendaRa.Controllers
                             {
                                 CatHijas.Add(new ItemsArbolSync
                                 {
-                                    Id = idPadre,
-                                    ItemName = idItem,
+                                    Id = idPresupuesto,
+                                    ItemName = nombrePresupuesto,
                                     Padre = idCatPadre,
                                     ColorHexa = "White",
                                     ImageIcon = imagen,
@@ -443,8 +443,8 @@ namespace ZendaRa.Controllers
                             imagen = "presupuesto";
                             Pres.Add(new ItemsArbolSync
                             {
-                                Id = idPadre,
-                                ItemName = idItem,
+                                Id = idPresupuesto,
+                                ItemName = nombrePresupuesto,
                                 Padre = idCatPadre,
                                 Cumplimiento = cumplimiento + "%",
                                 ColorHexa = color,

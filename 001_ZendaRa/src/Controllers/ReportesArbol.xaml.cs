@@ -290,7 +290,7 @@ namespace ZendaRa.Controllers
                 string WebServer = null;
                 string Directorio = null;
 
-                string UrlCuboAspecto;
+                string urlReporte;
 
                 if (Prueba)
                 {
@@ -308,9 +308,9 @@ namespace ZendaRa.Controllers
                 // RPT_HECHONET "1" selects the viewer page that also receives the current user
                 // name. Other reports use the list page with the close button hidden.
                 if (object.Equals(selectedItem.RPT_HECHONET, "1"))
-                    UrlCuboAspecto = (WebServer + "/" + Directorio + "/Reportes/wfrmReporteVista.aspx?Modal=1&IDMODELO=" + selectedItem.Modelo + "&IDREPORTE=" + selectedItem.Id + "&USUARIO=" + UsuarioActual + "&APP=1");
+                    urlReporte = (WebServer + "/" + Directorio + "/Reportes/wfrmReporteVista.aspx?Modal=1&IDMODELO=" + selectedItem.Modelo + "&IDREPORTE=" + selectedItem.Id + "&USUARIO=" + UsuarioActual + "&APP=1");
                 else
-                    UrlCuboAspecto = (WebServer + "/" + Directorio + "/Reportes/wFrmReportListA.aspx?Modal=1&IdModelo=" + selectedItem.Modelo + "&IdReporte=" + selectedItem.Id + "&BotonCerrar=0");
+                    urlReporte = (WebServer + "/" + Directorio + "/Reportes/wFrmReportListA.aspx?Modal=1&IdModelo=" + selectedItem.Modelo + "&IdReporte=" + selectedItem.Id + "&BotonCerrar=0");
 
                 var info = new InfoNavegacion
                 {
@@ -321,7 +321,7 @@ namespace ZendaRa.Controllers
                     IdGrupo = IdGrupo,
                     IdUsuario = IdUsuario,
                     Administrador = Administrador,
-                    URL = UrlCuboAspecto
+                    URL = urlReporte
                 };
 
                 // The subscription is dropped at the start of Conexion, so each reload fires once

@@ -200,11 +200,11 @@ namespace ZendaRa.Controllers
                 {
                     // The popup header takes the name, role and current image of the tapped row,
                     // so the photo is shown once it has been downloaded.
-                    var menu = new ResponsableInfoContacto();
-                    menu.LblTitle.Text = objeto.RESPONSABLE;
-                    menu.LblRol.Text = objeto.ROL;
-                    menu.XfImage.Source = objeto.Imagen;
-                    await Navigation.PushPopupAsync(menu);
+                    var popupContacto = new ResponsableInfoContacto();
+                    popupContacto.LblTitle.Text = objeto.RESPONSABLE;
+                    popupContacto.LblRol.Text = objeto.ROL;
+                    popupContacto.XfImage.Source = objeto.Imagen;
+                    await Navigation.PushPopupAsync(popupContacto);
                 }
             }
         }
@@ -229,8 +229,8 @@ namespace ZendaRa.Controllers
                 // IdModelo.
                 string Administrador = null;
 
-                int Tempace = OrganizacionesArbolSync.Modelos.Count;
-                for (int p = 0; p < Tempace; p++)
+                int cantidadModelos = OrganizacionesArbolSync.Modelos.Count;
+                for (int p = 0; p < cantidadModelos; p++)
                 {
                     // The model Id is compared after dropping its first character and its leading
                     // zeros, so an Id of "X0042" matches an IdModelo of "42". If several models

@@ -116,8 +116,8 @@ namespace ZendaRa.Controllers
                     new KeyValuePair<string, string>("v_l_IdModelo", IdModelo)
                 });
                 ConexionWebService conexionWS = new ConexionWebService();
-                var roles2 = await conexionWS.ObtieneDatos(url, datos, "Roles");
-                var res = JsonConvert.DeserializeObject<RolesResponsableRootObject>(roles2);
+                var respuesta = await conexionWS.ObtieneDatos(url, datos, "Roles");
+                var res = JsonConvert.DeserializeObject<RolesResponsableRootObject>(respuesta);
                 var tamaño = res.data.Table.Count;
                 for (int i = 0; i < tamaño; i++)
                 {
@@ -174,8 +174,8 @@ namespace ZendaRa.Controllers
                 // its previous value.
                 if (Equals(res.data.Table1.Count, 0))
                 {
-                    var scanPage = new PopUps.MensajeNotificacion("W", "No hay datos de cumplimiento relacionados al responsable seleccionado.");
-                    await Navigation.PushPopupAsync(scanPage);
+                    var notificacion = new PopUps.MensajeNotificacion("W", "No hay datos de cumplimiento relacionados al responsable seleccionado.");
+                    await Navigation.PushPopupAsync(notificacion);
                     return;
                 }
 
@@ -389,14 +389,14 @@ namespace ZendaRa.Controllers
             // Without the reset, returning from the detail page would add the overdue count again.
             ActAtrasadas = 0;
             // This cast requires the page's Parent to be ResponsablesFichaTabs. Any other parent
-            // makes ctexto null, and the next line throws.
-            var ctexto = (this.Parent as ResponsablesFichaTabs);
-            IdModelo = ctexto.IdModelo;
-            IdResponsable = ctexto.IdResponsable;
-            IdModeloSeleccionado = ctexto.IdModeloSeleccionado;
-            IdUsuario = ctexto.IdUsuario;
-            IdGrupo = ctexto.IdGrupo;
-            Administrador = ctexto.Administrador;
+            // makes fichaTabs null, and the next line throws.
+            var fichaTabs = (this.Parent as ResponsablesFichaTabs);
+            IdModelo = fichaTabs.IdModelo;
+            IdResponsable = fichaTabs.IdResponsable;
+            IdModeloSeleccionado = fichaTabs.IdModeloSeleccionado;
+            IdUsuario = fichaTabs.IdUsuario;
+            IdGrupo = fichaTabs.IdGrupo;
+            Administrador = fichaTabs.Administrador;
 
             // All three loads run on thread-pool threads, so each one marshals its UI updates back
             // through Device.BeginInvokeOnMainThread or InvokeOnMainThreadAsync.
@@ -413,8 +413,8 @@ namespace ZendaRa.Controllers
             }
             catch (Exception ex)
             {
-                var scanPage = new PopUps.MensajeNotificacion("E", $"Error: {ex}");
-                await Navigation.PushPopupAsync(scanPage);
+                var notificacion = new PopUps.MensajeNotificacion("E", $"Error: {ex}");
+                await Navigation.PushPopupAsync(notificacion);
 
             }
             // Grouping by model and then by reference is set on the list's DataSource here, and it

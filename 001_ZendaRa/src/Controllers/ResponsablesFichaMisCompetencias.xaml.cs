@@ -246,7 +246,7 @@ namespace ZendaRa.Controllers
                             // (shown as 3.3) give a gap of 0.7.
                             double valor = Math.Round(res.data.Competencias[i].VALOREVALUACIONESCALA, 1);
                             double meta = Math.Round(res.data.Competencias[i].EscalaMeta, 1);
-                            double indicador = meta - valor;
+                            double brecha = meta - valor;
                             string nom = res.data.Competencias[i].NOMBRECOMP;
                             string nombrecompre = nom;
                             // Names over 20 characters are cut to 17 characters plus "...", so the
@@ -259,9 +259,9 @@ namespace ZendaRa.Controllers
                             }
                             // A score above the goal gives a negative difference, which is set to
                             // 0 so the gap never goes below zero.
-                            if(indicador < 0)
+                            if(brecha < 0)
                             {
-                                indicador = 0;
+                                brecha = 0;
                             }
                             comp.Add(new ResponsablesMisCompetenciasViewModel
                             {
@@ -288,7 +288,7 @@ namespace ZendaRa.Controllers
                                 ColorHexa = "#FFFFFF",
                                 IconSource = "competencias.png",
                                 IconoGrupo = "Modelos.png",
-                                Brecha = indicador,
+                                Brecha = brecha,
                                 CompetDelPuesto = res.data.Competencias[i].CompetDelPuesto,
                                 NombreCompRecortado = nombrecompre,
                                 COLORESCALA1 = G000_COLORESCALA1,

@@ -72,7 +72,7 @@ namespace ZendaRa.Controllers
                     // Ids are compared as strings, so both sides go through ToString before
                     // matching.
                     string IDCompetencia = rootObject.data.Table[i].G011_IDCOMPETENCIA.ToString();
-                    double nivelbre = 0;
+                    double nivelBrecha = 0;
                     double valor = 0;
                     string iconoeval = null;
                     // The current level comes from ResponsablesFichaMisCompetencias.comp, which
@@ -86,10 +86,10 @@ namespace ZendaRa.Controllers
                             // The gap is the required level minus the current level, never below
                             // zero. For example, required 4 and current 2 gives 2, while required
                             // 3 and current 5 gives 0 rather than -2.
-                            nivelbre = rootObject.data.Table[i].G011_IDNIVEL - competencia.VALOREVALUACIONESCALA;
-                            if (nivelbre < 0)
+                            nivelBrecha = rootObject.data.Table[i].G011_IDNIVEL - competencia.VALOREVALUACIONESCALA;
+                            if (nivelBrecha < 0)
                             {
-                                nivelbre = 0;
+                                nivelBrecha = 0;
                             }
                             valor = competencia.VALOREVALUACIONESCALA;
                             // The "Claro" theme gets "evaluacioncompleta" and every other theme
@@ -121,7 +121,7 @@ namespace ZendaRa.Controllers
                         NIVEL = rootObject.data.Table[i].NIVEL,
                         COLOR = "#" + rootObject.data.Table[i].COLOR,
                         IDNIVELACTUAL = rootObject.data.Table[i].IDNIVELACTUAL,
-                        NIVELBRECHA = nivelbre,
+                        NIVELBRECHA = nivelBrecha,
                         ValorCompetencia = valor,
                         IconoEvaluado = iconoeval
                     });

@@ -112,11 +112,11 @@ namespace ZendaRa.Controllers
 
                 for (int i = 0; i < cantidad; i++)
                 {
-                    string Comentario;
+                    string colorComentarios;
                     // The comment icon is tinted Transparent when a period has no comments, which
                     // hides it, and white when it has some; Handle_ItemTapped uses the same test
                     // to decide whether a tap opens anything.
-                    if (string.IsNullOrWhiteSpace(Result.data.Periodos[i].COMENTARIOS)) { Comentario = "Transparent"; } else { Comentario = "#FFFFFF"; }
+                    if (string.IsNullOrWhiteSpace(Result.data.Periodos[i].COMENTARIOS)) { colorComentarios = "Transparent"; } else { colorComentarios = "#FFFFFF"; }
 
                     per.Add(new ResponsablesFichaCompetenciasPeriodosViewModel()
                     {
@@ -130,7 +130,7 @@ namespace ZendaRa.Controllers
                         CUMP_PROMESCALA = Result.data.Periodos[i].CUMP_PROMESCALA,
                         COMENTARIOS = Result.data.Periodos[i].COMENTARIOS,
                         ColorHexa = "#FFFFFF",
-                        ColorComentarios = Comentario,
+                        ColorComentarios = colorComentarios,
                         IconSource = "competencias.png",
                         COLORESCALA1 = ResponsablesFichaMisCompetencias.G000_COLORESCALA1,
                         COLORESCALA2 = ResponsablesFichaMisCompetencias.G000_COLORESCALA2,

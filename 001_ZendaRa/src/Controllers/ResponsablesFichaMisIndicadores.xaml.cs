@@ -344,23 +344,23 @@ namespace ZendaRa.Controllers
 
                     // The list is bound to a name-sorted copy; grouping by MODELONAME and sorting
                     // by NOMBRE are also applied by the DataSource descriptors set in OnAppearing.
-                    ObservableCollection<ResponsablesMisIndicadoresViewModel> willagrupar =
+                    ObservableCollection<ResponsablesMisIndicadoresViewModel> indOrdenados =
                     new ObservableCollection<ResponsablesMisIndicadoresViewModel>(ind.OrderBy(i => i.NOMBRE));
 
-                    listaIndicadores.ItemsSource = willagrupar;
+                    listaIndicadores.ItemsSource = indOrdenados;
 
                     // After returning from the details page, the previously tapped indicator is
                     // selected again and scrolled into view; the row index comes from
                     // DisplayItems, so it accounts for group headers and the current filter.
                     if (!string.IsNullOrEmpty(idSeleccionado))
                     {
-                        foreach (ResponsablesMisIndicadoresViewModel objeto in willagrupar)
+                        foreach (ResponsablesMisIndicadoresViewModel objeto in indOrdenados)
                         {
                             if (object.Equals(objeto.IDINDICADOR.ToString(), idSeleccionado))
                             {
-                                int obj = listaIndicadores.DataSource.DisplayItems.IndexOf(objeto);
+                                int indice = listaIndicadores.DataSource.DisplayItems.IndexOf(objeto);
                                 listaIndicadores.CurrentItem = objeto;
-                                listaIndicadores.LayoutManager.ScrollToRowIndex(obj, true);
+                                listaIndicadores.LayoutManager.ScrollToRowIndex(indice, true);
                             }
                         }
                     }

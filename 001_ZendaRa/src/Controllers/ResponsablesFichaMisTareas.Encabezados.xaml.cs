@@ -4,7 +4,7 @@ namespace ZendaRa.Controllers
 {
     public partial class ResponsablesFichaMisTareas : ContentPage
     {
-        private sealed partial class sc
+        private sealed partial class PlantillaEncabezadoGrupo
         {
             internal object[] parentValues;
 

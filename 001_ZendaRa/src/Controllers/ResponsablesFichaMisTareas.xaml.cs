@@ -37,7 +37,7 @@ namespace ZendaRa.Controllers
         {
             InitializeComponent();
             listaTareas.ItemTemplate = CrearPlantillaTarea();
-            listaTareas.GroupHeaderTemplate = new DataTemplate(new sc { parentValues = new object[] { this } }.LoadDataTemplate);
+            listaTareas.GroupHeaderTemplate = new DataTemplate(new PlantillaEncabezadoGrupo { parentValues = new object[] { this } }.LoadDataTemplate);
             IdModelo = info.IdModelo;
             IdResponsable = info.IdResponsable;
             IdModeloSeleccionado = info.IdModeloSeleccionado;
@@ -286,16 +286,16 @@ namespace ZendaRa.Controllers
                         var Mostrar = "false";
                         var ColorTexto = (Color)GetResourceValue("PrimaryTextColor");
 
-                        DateTime fecha1 = res.data.Tareas[j].FechaInicial;
-                        DateTime fecha2 = res.data.Tareas[j].FechaFinal;
-                        DateTime fecha3 = DateTime.Now;
-                        string Fechas = string.Format("{0:dd/MM/yyyy}", fecha1) + " - " + string.Format("{0:dd/MM/yyyy}", fecha2);
+                        DateTime fechaInicial = res.data.Tareas[j].FechaInicial;
+                        DateTime fechaFinal = res.data.Tareas[j].FechaFinal;
+                        DateTime fechaActual = DateTime.Now;
+                        string Fechas = string.Format("{0:dd/MM/yyyy}", fechaInicial) + " - " + string.Format("{0:dd/MM/yyyy}", fechaFinal);
 
                         // Days past the end date, measured from the current local time. For a task
                         // ending 10/03 at midnight, viewed on 12/03 at 06:00, Atraso is about
                         // 2.25; viewed on the end date itself, any time after midnight already
                         // gives a positive value.
-                        double Atraso = (fecha3 - fecha2).TotalDays;
+                        double Atraso = (fechaActual - fechaFinal).TotalDays;
 
                         // A task counts as overdue only if its end date has passed and it is below
                         // 100% complete; finished tasks past their end date stay in normal colour

@@ -341,18 +341,18 @@ namespace ZendaRa.Controllers
                 });
                 ConexionWebService cs = new ConexionWebService();
                 TablerosData data = JsonConvert.DeserializeObject<Model.TablerosData>(await cs.ObtieneDatos(path, content, "Tableros"));
-                int countSistemas = data.data.Tableros.Count;
+                int cantidadTableros = data.data.Tableros.Count;
                 // With no dashboards the notice is shown and the page is popped; the code below
                 // then runs on an empty list and binds an empty tree.
-                if (object.Equals(countSistemas, 0))
+                if (object.Equals(cantidadTableros, 0))
                 {
                     MensajeNotificacion info = new MensajeNotificacion("W", "No hay tableros asociados al modelo seleccionado.");
                     await Navigation.PushPopupAsync(info, true);
                     await Navigation.PopAsync();
                 }
-                for (int i = 0; i < countSistemas; i++)
+                for (int i = 0; i < cantidadTableros; i++)
                 {
-                    string ImgNo = "folder_cerrado";
+                    string icono = "folder_cerrado";
                     string tipo = data.data.Tableros[i].TIPO;
                     string countHijos = data.data.Tableros[i].CountCatHijos;
                     string countTableros = data.data.Tableros[i].CountTableroHijos;
@@ -360,7 +360,7 @@ namespace ZendaRa.Controllers
                     // icon.
                     if (!object.Equals(countHijos, "0") || !object.Equals(countTableros, "0"))
                     {
-                        ImgNo = "folder_hijos";
+                        icono = "folder_hijos";
                     }
                     if (object.Equals(tipo, "0") || object.Equals(data.data.Tableros[i].IDPADRE, "C0"))
                     {
@@ -368,23 +368,23 @@ namespace ZendaRa.Controllers
                         {
                             if (object.Equals(tipo, "1"))
                             {
-                                ImgNo = "dashboard";
-                                CatPadre.Add(new ItemsArbolSync() { Modelo = data.data.Tableros[i].MODELO, Id = data.data.Tableros[i].ID, Padre = data.data.Tableros[i].IDPADRE, ItemName = data.data.Tableros[i].NODO, Tipo = data.data.Tableros[i].TIPO, CountCatHijos = data.data.Tableros[i].CountCatHijos, CountTableroHijos = data.data.Tableros[i].CountTableroHijos, ImageIcon = ImgNo, ColorHexa = "White" });
+                                icono = "dashboard";
+                                CatPadre.Add(new ItemsArbolSync() { Modelo = data.data.Tableros[i].MODELO, Id = data.data.Tableros[i].ID, Padre = data.data.Tableros[i].IDPADRE, ItemName = data.data.Tableros[i].NODO, Tipo = data.data.Tableros[i].TIPO, CountCatHijos = data.data.Tableros[i].CountCatHijos, CountTableroHijos = data.data.Tableros[i].CountTableroHijos, ImageIcon = icono, ColorHexa = "White" });
                             }
                             else
                             {
-                                CatPadre.Add(new ItemsArbolSync() { Modelo = data.data.Tableros[i].MODELO, Id = data.data.Tableros[i].ID, Padre = data.data.Tableros[i].IDPADRE, ItemName = data.data.Tableros[i].NODO, Tipo = data.data.Tableros[i].TIPO, CountCatHijos = data.data.Tableros[i].CountCatHijos, CountTableroHijos = data.data.Tableros[i].CountTableroHijos, ImageIcon = ImgNo, ColorHexa = "White" });
+                                CatPadre.Add(new ItemsArbolSync() { Modelo = data.data.Tableros[i].MODELO, Id = data.data.Tableros[i].ID, Padre = data.data.Tableros[i].IDPADRE, ItemName = data.data.Tableros[i].NODO, Tipo = data.data.Tableros[i].TIPO, CountCatHijos = data.data.Tableros[i].CountCatHijos, CountTableroHijos = data.data.Tableros[i].CountTableroHijos, ImageIcon = icono, ColorHexa = "White" });
                             }
                         }
                         else
                         {
-                            CatHijas.Add(new ItemsArbolSync() { Modelo = data.data.Tableros[i].MODELO, Id = data.data.Tableros[i].ID, Padre = data.data.Tableros[i].IDPADRE, ItemName = data.data.Tableros[i].NODO, Tipo = data.data.Tableros[i].TIPO, CountCatHijos = data.data.Tableros[i].CountCatHijos, CountTableroHijos = data.data.Tableros[i].CountTableroHijos, ImageIcon = ImgNo, ColorHexa = "White" });
+                            CatHijas.Add(new ItemsArbolSync() { Modelo = data.data.Tableros[i].MODELO, Id = data.data.Tableros[i].ID, Padre = data.data.Tableros[i].IDPADRE, ItemName = data.data.Tableros[i].NODO, Tipo = data.data.Tableros[i].TIPO, CountCatHijos = data.data.Tableros[i].CountCatHijos, CountTableroHijos = data.data.Tableros[i].CountTableroHijos, ImageIcon = icono, ColorHexa = "White" });
                         }
                     }
                     if(object.Equals(tipo, "1"))
                     {
-                        ImgNo = "dashboard";
-                        Tab.Add(new ItemsArbolSync() { Modelo = data.data.Tableros[i].MODELO, Id = data.data.Tableros[i].ID, Padre = data.data.Tableros[i].IDPADRE, ItemName = data.data.Tableros[i].NODO, Tipo = data.data.Tableros[i].TIPO, CountCatHijos = data.data.Tableros[i].CountCatHijos, CountTableroHijos = data.data.Tableros[i].CountTableroHijos, ImageIcon = ImgNo, ColorHexa = "White" });
+                        icono = "dashboard";
+                        Tab.Add(new ItemsArbolSync() { Modelo = data.data.Tableros[i].MODELO, Id = data.data.Tableros[i].ID, Padre = data.data.Tableros[i].IDPADRE, ItemName = data.data.Tableros[i].NODO, Tipo = data.data.Tableros[i].TIPO, CountCatHijos = data.data.Tableros[i].CountCatHijos, CountTableroHijos = data.data.Tableros[i].CountTableroHijos, ImageIcon = icono, ColorHexa = "White" });
                     }
                 }
                 #endregion
