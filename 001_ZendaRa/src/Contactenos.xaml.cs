@@ -37,7 +37,7 @@ namespace ZendaRa
 			// Disabled so a second tap can't start another send while this one runs. Every exit
 			// path turns it back on.
 			sfCorreo.IsEnabled = false;
-			var token = "^(?(\")(\".+?(?<!\\\\)\"@)|(([0-9a-z]((\\.(?!\\.))|[-!#\\$%&'\\*\\+/=\\?\\^`\\{\\}\\|~\\w])*)(?<=[0-9a-z])@))(?(\\[)(\\[(\\d{1,3}\\.){3}\\d{1,3}\\])|(([0-9a-z][-\\w]*[0-9a-z]*\\.)+[a-z0-9][\\-a-z0-9]{0,22}[a-z0-9]))$";
+			var patronCorreo = "^(?(\")(\".+?(?<!\\\\)\"@)|(([0-9a-z]((\\.(?!\\.))|[-!#\\$%&'\\*\\+/=\\?\\^`\\{\\}\\|~\\w])*)(?<=[0-9a-z])@))(?(\\[)(\\[(\\d{1,3}\\.){3}\\d{1,3}\\])|(([0-9a-z][-\\w]*[0-9a-z]*\\.)+[a-z0-9][\\-a-z0-9]{0,22}[a-z0-9]))$";
 			var esNombreVacio = false;
 			var esCorreoVacio = false;
 
@@ -55,7 +55,7 @@ namespace ZendaRa
 
 			// Null or blank is checked first so ToLower never runs on null. The address is
 			// lowercased before matching because the pattern lists only lowercase letters.
-			if (string.IsNullOrWhiteSpace(Correo.Text) || !Regex.IsMatch(Correo.Text.ToLower(), token))
+			if (string.IsNullOrWhiteSpace(Correo.Text) || !Regex.IsMatch(Correo.Text.ToLower(), patronCorreo))
 			{
 				MensajeCorreo.IsVisible = true;
 				esCorreoVacio = true;
@@ -91,22 +91,22 @@ namespace ZendaRa
 					body = body + "\nInstitución: " + Empresa.Text;
 					body = body + "\nPaís: " + Pais.Text;
 					body = body + "\nMensaje: " + MensajeAEnviar.Text;
-					var VarMsg = new MailMessage();
-					var VarSmtp = new SmtpClient("mail.empresa.example");
+					var mensajeCorreo = new MailMessage();
+					var clienteSmtp = new SmtpClient("mail.empresa.example");
 					// Uses the same lowercased address that passed the pattern check. If
 					// MailAddress rejects it, the catch below reports the failure.
-					VarMsg.From = new MailAddress(Correo.Text.ToLower());
-					VarMsg.To.Add("mobile@empresa.example");
-					VarMsg.Subject = "Enviado desde Contáctenos de ZendaRa";
-					VarMsg.Body = body;
-					VarSmtp.Port = 587;
-					VarSmtp.Host = "mail.empresa.example";
-					VarSmtp.EnableSsl = true;
-					VarSmtp.UseDefaultCredentials = false;
-					VarSmtp.Credentials = new NetworkCredential("mobile@empresa.example", "SMTP_PASSWORD");
+					mensajeCorreo.From = new MailAddress(Correo.Text.ToLower());
+					mensajeCorreo.To.Add("mobile@empresa.example");
+					mensajeCorreo.Subject = "Enviado desde Contáctenos de ZendaRa";
+					mensajeCorreo.Body = body;
+					clienteSmtp.Port = 587;
+					clienteSmtp.Host = "mail.empresa.example";
+					clienteSmtp.EnableSsl = true;
+					clienteSmtp.UseDefaultCredentials = false;
+					clienteSmtp.Credentials = new NetworkCredential("mobile@empresa.example", "SMTP_PASSWORD");
 					// Any connection, authentication or send error goes to the catch, which keeps
 					// the form filled so the user can retry.
-					VarSmtp.Send(VarMsg);
+					clienteSmtp.Send(mensajeCorreo);
 					MensajeNombre.IsVisible = false;
 					MensajeCorreo.IsVisible = false;
 					var mensajeNotificacion = new MensajeNotificacion("S", "Mensaje enviado con éxito.");

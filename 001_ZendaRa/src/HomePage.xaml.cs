@@ -82,8 +82,8 @@ namespace ZendaRa
                             new KeyValuePair<string, string>("v_l_Aplicacion", "1")
                         });
                         var url = "/wswelretro/wswelretro.asmx/LoginApp";
-                        ConexionWebService eest = new ConexionWebService();
-                        string response = await eest.ObtieneDatos(url, parametros, "Inicio de Sesión");
+                        ConexionWebService conexionWebService = new ConexionWebService();
+                        string response = await conexionWebService.ObtieneDatos(url, parametros, "Inicio de Sesión");
 
                         // A blank response or one carrying a task-cancellation text means the
                         // service call did not complete. In that case the page is only restored,

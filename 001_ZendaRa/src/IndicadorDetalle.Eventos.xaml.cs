@@ -87,20 +87,20 @@ namespace ZendaRa
             Mensaje.IsVisible = false;
             // The context and permissions are read from the parent tabs every time the page
             // appears, so this page must be hosted inside TabsDinamicos.
-            TabsDinamicos a = Parent as TabsDinamicos;
-            TipoObjeto = a.TipoObjeto;
-            IdModelo = a.IdModelo;
-            IdReferencia = a.IdReferencia;
-            IdReferencia2 = a.IdReferencia2;
-            IdModeloSeleccionado = a.IdModeloSeleccionado;
-            Administrador = a.Administrador;
-            Propuesto = a.Propuesto;
-            PermiteEditar = a.PermiteEditar;
-            PermiteConsultar = a.PermiteConsultar;
-            PermiteBorrar = a.PermiteBorrar;
-            PermiteCrear = a.PermiteCrear;
-            IdGrupo = a.IdGrupo;
-            FichaResponsable = a.FichaResponsables;
+            TabsDinamicos tabsPadre = Parent as TabsDinamicos;
+            TipoObjeto = tabsPadre.TipoObjeto;
+            IdModelo = tabsPadre.IdModelo;
+            IdReferencia = tabsPadre.IdReferencia;
+            IdReferencia2 = tabsPadre.IdReferencia2;
+            IdModeloSeleccionado = tabsPadre.IdModeloSeleccionado;
+            Administrador = tabsPadre.Administrador;
+            Propuesto = tabsPadre.Propuesto;
+            PermiteEditar = tabsPadre.PermiteEditar;
+            PermiteConsultar = tabsPadre.PermiteConsultar;
+            PermiteBorrar = tabsPadre.PermiteBorrar;
+            PermiteCrear = tabsPadre.PermiteCrear;
+            IdGrupo = tabsPadre.IdGrupo;
+            FichaResponsable = tabsPadre.FichaResponsables;
             shimmer.IsActive = true;
             Detalle();//Datos genéricos del indicador
             base.OnAppearing();

@@ -88,7 +88,7 @@ namespace ZendaRa
                 var solicitud = "/wswelretro/wswelretro.asmx/Obtiene_FichaObjeto_App";
 
                 //Datos
-                var userCredentials2 = new FormUrlEncodedContent(new[]
+                var parametros = new FormUrlEncodedContent(new[]
                 {
                     new KeyValuePair<string, string>("v_l_IdModelo", IdModelo),
                     new KeyValuePair<string, string>("v_l_IdObjetivo", IdReferencia),
@@ -98,9 +98,9 @@ namespace ZendaRa
                 });
 
                 //Gauge
-                var conexion2 = new ConexionWebService();
-                var response2 = await conexion2.ObtieneDatos(solicitud, userCredentials2, "Objetos");
-                var res = JsonConvert.DeserializeObject<ObjetivosRootObject>(response2);
+                var conexion = new ConexionWebService();
+                var respuesta = await conexion.ObtieneDatos(solicitud, parametros, "Objetos");
+                var res = JsonConvert.DeserializeObject<ObjetivosRootObject>(respuesta);
                 // Only the first returned object is shown. If the list is empty, this throws and
                 // the catch shows the retry option.
                 decimal DecimalCump = res.data.Objetos[0].CUMPLIMIENTO;
@@ -200,12 +200,12 @@ namespace ZendaRa
             try
             {
                 var solicitud = "/wswelretro/wswelretro.asmx/Obtiene_ParametrosDescripcionEtiquetas_App";
-                var userCredentials = new FormUrlEncodedContent(new[]
+                var parametros = new FormUrlEncodedContent(new[]
                 {
                     new KeyValuePair<string, string>("v_l_IdModelo", IdModelo),
                 });
                 var conexion = new ConexionWebService();
-                var response = await conexion.ObtieneDatos(solicitud, userCredentials, "Descripción");
+                var response = await conexion.ObtieneDatos(solicitud, parametros, "Descripción");
                 DescripcionModelRoot data = JsonConvert.DeserializeObject<DescripcionModelRoot>(response);
                 string res = data.data.Pp_s_CaptionObjetivo;
                 if (!string.IsNullOrEmpty(res))
@@ -250,8 +250,8 @@ namespace ZendaRa
             if (searchBar == null || searchBar.Text == null)
                 return true;
 
-            var tareasCalidades = (obj as IndicadoresViewModel);
-            if (tareasCalidades.NOMBREIND.ToLower().Contains(searchBar.Text.ToLower()))
+            var indicador = (obj as IndicadoresViewModel);
+            if (indicador.NOMBREIND.ToLower().Contains(searchBar.Text.ToLower()))
                 return true;
             else
                 return false;

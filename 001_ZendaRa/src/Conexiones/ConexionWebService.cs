@@ -52,13 +52,13 @@ namespace ZendaRa.Conexiones
                     string Uri = Conexion + "/" + Directorio + MetodoWS;
 
                     // Respuesta de la Conexión
-                    var httpReponse = await httpClient.PostAsync(Uri, Formcontent);
+                    var httpResponse = await httpClient.PostAsync(Uri, Formcontent);
 
                     // Lanza un error si la respuesta no se completo con un 200
-                    httpReponse.EnsureSuccessStatusCode();
+                    httpResponse.EnsureSuccessStatusCode();
 
                     // Se obtiene la respuestan
-                    var Response = await httpReponse.Content.ReadAsStringAsync();
+                    var Response = await httpResponse.Content.ReadAsStringAsync();
 
                     //Retorno de Respuesta     
                     return Response;

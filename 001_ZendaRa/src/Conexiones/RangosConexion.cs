@@ -56,9 +56,9 @@ namespace ZendaRa.Conexiones
 
                 // A null or error-text response makes deserialization or this access throw, which
                 // ends in the resource-colour fallback.
-                int Tot1 = ListaRangos.data.Rangos.Count;
+                int totalRangos = ListaRangos.data.Rangos.Count;
 
-                for (int i = 0; i < Tot1; i++)
+                for (int i = 0; i < totalRangos; i++)
                 {
                     rangos.Add(new RangosViewModel()
                     {
@@ -78,9 +78,9 @@ namespace ZendaRa.Conexiones
                 double MenorMayor = Cumplimiento;
                 Color retorno = Color.FromHex("808080");
 
-                foreach (RangosViewModel cuss in rangos)
+                foreach (RangosViewModel rango in rangos)
                 {
-                    switch (cuss.RELACION)
+                    switch (rango.RELACION)
                     {
                         //Si es Menor que "<"
                         case "<":
@@ -89,20 +89,20 @@ namespace ZendaRa.Conexiones
                             // larger than the best upper bound so far, or when nothing has matched
                             // yet. For example, with value 70 and ranges <80 and <90, <80 is kept
                             // whatever their order.
-                            if (Cumplimiento < cuss.FRONTERA && (cuss.FRONTERA <= MenorMayor || retorno == Color.FromHex("808080")))
+                            if (Cumplimiento < rango.FRONTERA && (rango.FRONTERA <= MenorMayor || retorno == Color.FromHex("808080")))
                             {
-                                retorno = Color.FromHex(cuss.COLORHEXA);
-                                MenorMayor = cuss.FRONTERA;
+                                retorno = Color.FromHex(rango.COLORHEXA);
+                                MenorMayor = rango.FRONTERA;
                             }
                             break;
 
                         //Si es Menor igual que "<="
                         case "<=":
 
-                            if (Cumplimiento <= cuss.FRONTERA && (cuss.FRONTERA <= MenorMayor || retorno == Color.FromHex("808080")))
+                            if (Cumplimiento <= rango.FRONTERA && (rango.FRONTERA <= MenorMayor || retorno == Color.FromHex("808080")))
                             {
-                                retorno = Color.FromHex(cuss.COLORHEXA);
-                                MenorMayor = cuss.FRONTERA;
+                                retorno = Color.FromHex(rango.COLORHEXA);
+                                MenorMayor = rango.FRONTERA;
                             }
                             break;
 
@@ -111,9 +111,9 @@ namespace ZendaRa.Conexiones
 
                             // An exact match overrides any earlier colour but does not update
                             // either bound, so a later range can still replace it.
-                            if (Cumplimiento == cuss.FRONTERA)
+                            if (Cumplimiento == rango.FRONTERA)
                             {
-                                retorno = Color.FromHex(cuss.COLORHEXA);
+                                retorno = Color.FromHex(rango.COLORHEXA);
                             }
                             break;
 
@@ -122,20 +122,20 @@ namespace ZendaRa.Conexiones
 
                             // For ">" the largest bound below the value wins; for example, value
                             // 70 with >50 and >60 gives the >60 colour.
-                            if (Cumplimiento > cuss.FRONTERA && (cuss.FRONTERA > MayorMenor || retorno == Color.FromHex("808080")))
+                            if (Cumplimiento > rango.FRONTERA && (rango.FRONTERA > MayorMenor || retorno == Color.FromHex("808080")))
                             {
-                                retorno = Color.FromHex(cuss.COLORHEXA);
-                                MayorMenor = cuss.FRONTERA;
+                                retorno = Color.FromHex(rango.COLORHEXA);
+                                MayorMenor = rango.FRONTERA;
                             }
                             break;
 
                         //Si es Mayor igual que ">="
                         case ">=":
 
-                            if (Cumplimiento >= cuss.FRONTERA && (cuss.FRONTERA >= MayorMenor || retorno == Color.FromHex("808080")))
+                            if (Cumplimiento >= rango.FRONTERA && (rango.FRONTERA >= MayorMenor || retorno == Color.FromHex("808080")))
                             {
-                                retorno = Color.FromHex(cuss.COLORHEXA);
-                                MayorMenor = cuss.FRONTERA;
+                                retorno = Color.FromHex(rango.COLORHEXA);
+                                MayorMenor = rango.FRONTERA;
                             }
 
                             break;

@@ -52,11 +52,10 @@ namespace ZendaRa.Conexiones
                     var httpResponse = await httpClient.PostAsync(Uri, EncodedContent);
 
                     // Obtiene el contenido de la respuesta
-                    var jsonResponse = await httpResponse.Content.ReadAsStringAsync();
+                    var respuestaXml = await httpResponse.Content.ReadAsStringAsync();
 
-                    // The reply is parsed as XML despite the variable name; content that is not
-                    // XML throws and ends in the error popup.
-                    var parsedDoc = XElement.Parse(jsonResponse);
+                    // Content that is not XML throws and ends in the error popup.
+                    var parsedDoc = XElement.Parse(respuestaXml);
 
                     return parsedDoc.Value;
                    

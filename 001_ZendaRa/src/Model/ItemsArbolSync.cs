@@ -113,7 +113,7 @@ namespace ZendaRa.Model
         /// </summary>
         ObservableCollection<ItemsArbolSync> subFiles;
         bool matchingSearch;
-        string fileName;
+        string itemName;
         string _id;
         ImageSource imageIcon;
    
@@ -121,7 +121,7 @@ namespace ZendaRa.Model
         #endregion
 
 
-        #region getterbsetter
+        #region Propiedades
 
         /// <summary>
         ///SubFiles
@@ -172,11 +172,11 @@ namespace ZendaRa.Model
         {
             get
             {
-                return fileName;
+                return itemName;
             }
             set
             {
-                fileName = value;
+                itemName = value;
                 RaisedOnPropertyChanged("ItemName");
             }
         }

@@ -54,8 +54,8 @@ namespace ZendaRa.PopUps
             //Llamada al webservices, se incluye la subprocedimiento a llamar y los parametros
             var response = await conexion.ObtieneDatos(RequestUri, contentPost, "Cambio de Contraseña");
             //Extracción del contenido
-            var doc1 = XElement.Parse(response);
-            var Respuesta = doc1.Value;
+            var documento = XElement.Parse(response);
+            var Respuesta = documento.Value;
             if (string.IsNullOrEmpty(Respuesta))
             {
                 MensajeNotificacion mostrarMensaje = new MensajeNotificacion("S", "Contraseña modificada con éxito");

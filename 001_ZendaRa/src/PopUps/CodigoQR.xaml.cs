@@ -11,7 +11,7 @@ namespace ZendaRa.PopUps
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CodigoQR : PopupPage
     {
-        #region wi_Variables
+        #region Variables
         /// <summary>
         /// These values are static, so opening another instance of this popup overwrites them for
         /// every instance.

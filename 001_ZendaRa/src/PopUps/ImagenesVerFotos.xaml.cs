@@ -317,7 +317,7 @@ namespace ZendaRa.PopUps
 
             var Icono = Controllers.Imagenes.imagenes[appIndex].Icono;
             var nombreImagen = Controllers.Imagenes.imagenes[appIndex].Name;
-            var latitudMetada = Controllers.Imagenes.imagenes[appIndex].Latitud;
+            var latitudMetadata = Controllers.Imagenes.imagenes[appIndex].Latitud;
             var longitudMetadata = Controllers.Imagenes.imagenes[appIndex].Longitud;
             var IdSeleccionado = Controllers.Imagenes.imagenes[appIndex].Id;
             var fechaMetadata = Controllers.Imagenes.imagenes[appIndex].MetaFecha;
@@ -326,7 +326,7 @@ namespace ZendaRa.PopUps
             var UltimaModificacionHora = Controllers.Imagenes.imagenes[appIndex].TimeHora;
             var timestamp = Controllers.Imagenes.imagenes[appIndex].TimeStamp;
             string fechaUltimaMod, fechaImagen;
-            bool MapaNoDisponible;
+            bool MapaDisponible;
             String fuente = "Cámara";
 
             // The source label is taken from the icon file name: "galeria" means gallery, "logo"
@@ -341,18 +341,17 @@ namespace ZendaRa.PopUps
             }
 
             // Coordinates that read as zero ("0" from the server, "0.0000" after an upload) are
-            // treated as unknown. Despite its name, MapaNoDisponible is true when the map can be
-            // shown, and it is passed straight into MapaVisible.
-            if (double.Parse(longitudMetadata, CultureInfo.InvariantCulture) == 0 && double.Parse(latitudMetada, CultureInfo.InvariantCulture) == 0)
+            // treated as unknown. MapaDisponible is passed straight into MapaVisible.
+            if (double.Parse(longitudMetadata, CultureInfo.InvariantCulture) == 0 && double.Parse(latitudMetadata, CultureInfo.InvariantCulture) == 0)
             {
-                MapaNoDisponible = false;
-                latitudMetada = "No disponible";
+                MapaDisponible = false;
+                latitudMetadata = "No disponible";
                 longitudMetadata = "No disponible";
 
             }
             else
             {
-                MapaNoDisponible = true;
+                MapaDisponible = true;
             }
 
             // Years 1900 or 0001 mark a missing capture date.
@@ -373,9 +372,9 @@ namespace ZendaRa.PopUps
                 Titulo = nombreImagen,
                 Fecha = fechaImagen,
                 Subida = fechaUltimaMod,
-                Latitud = latitudMetada,
+                Latitud = latitudMetadata,
                 Longitud = longitudMetadata,
-                MapaVisible = MapaNoDisponible,
+                MapaVisible = MapaDisponible,
                 Tipo = fuente,
             };
 

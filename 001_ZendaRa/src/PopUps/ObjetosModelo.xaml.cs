@@ -338,8 +338,8 @@ namespace ZendaRa.PopUps
                     new KeyValuePair<string, string>("v_s_UsuarioRel", Usuario)
                 });
 
-                var Conexion = new ConexionWebService();
-                string data = await Conexion.ObtieneDatos(URL_WebService, Parameters, "Organizaciones y Modelos");
+                var conexionWebService = new ConexionWebService();
+                string data = await conexionWebService.ObtieneDatos(URL_WebService, Parameters, "Organizaciones y Modelos");
                 OrgModDatos datos = JsonConvert.DeserializeObject<OrgModDatos>(data);
 
                 // Counts come from the entry whose Id, after dropping its first character and
@@ -394,8 +394,8 @@ namespace ZendaRa.PopUps
                     new KeyValuePair<string, string>("v_b_ObtieneImagen", "false"),
                 });
 
-                var Conexion = new ConexionWebService();
-                string data = await Conexion.ObtieneDatos(URL_WebService, Parameters, "Panel de Responsable");
+                var conexionWebService = new ConexionWebService();
+                string data = await conexionWebService.ObtieneDatos(URL_WebService, Parameters, "Panel de Responsable");
                 ResponsablesFichaRootObject datos = JsonConvert.DeserializeObject<ResponsablesFichaRootObject>(data);
 
 

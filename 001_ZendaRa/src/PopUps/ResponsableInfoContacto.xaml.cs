@@ -44,12 +44,12 @@ namespace ZendaRa.PopUps
             if ( object.Equals(current.TipoContacto, "correo")){
 
                 // The three fields are joined with no separator between them.
-                string cuerpo = current.Objeto + current.NombreObjeto + current.Cumplimiento;
-                string tituloEmail = "\nEnviado desde ZendaRa";
+                string asunto = current.Objeto + current.NombreObjeto + current.Cumplimiento;
+                string cuerpo = "\nEnviado desde ZendaRa";
                 var email = CrossMessaging.Current.EmailMessenger;
                 if (email.CanSendEmail)
                 {
-                    email.SendEmail(current.Encabezado, cuerpo, tituloEmail);
+                    email.SendEmail(current.Encabezado, asunto, cuerpo);
                 }
                 else {
                     MensajeNotificacion popup = new MensajeNotificacion("W", "No es posible enviar correos desde su dispositivo.");

@@ -173,18 +173,18 @@ namespace ZendaRa.PopUps
                         if (days > 0 && ModelObj.data.Tareas[i].Cumplimiento < 100)
                         {
 
-                            bool agregar;
+                            bool tareaPadre;
 
                             // TareaPadre is true for every task whose TIPOTAREA is not the string
                             // "0", including a null TIPOTAREA; it is passed on unchanged to the
                             // detail screen.
                             if (object.Equals(ModelObj.data.Tareas[i].TIPOTAREA, "0"))
                             {                                                             
-                                agregar = false;                                                        
+                                tareaPadre = false;                                                        
                             }
                             else
                             {
-                                agregar = true;
+                                tareaPadre = true;
                             }
 
                             cont++;
@@ -198,7 +198,7 @@ namespace ZendaRa.PopUps
                                 NombreObjeto = ModelObj.data.Tareas[i].Tarea,
                                 Cumplimiento = ModelObj.data.Tareas[i].Cumplimiento,
                                 PorcCumplimiento = ModelObj.data.Tareas[i].PorcCumplimiento,
-                                TareaPadre = agregar,
+                                TareaPadre = tareaPadre,
                                 IdGrupo = IdGrupo,
                                 COLOR = ModelObj.data.Tareas[i].COLOR,
                                 IconSource = "tareas.png",

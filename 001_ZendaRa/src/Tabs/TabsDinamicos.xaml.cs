@@ -113,14 +113,14 @@ namespace ZendaRa.Tabs
                         // Every type other than 5 and 20 asks the service whether the item is
                         // proposed; types 5 and 20 take the value already carried in info instead.
                         tasks.Add(Task.Run(ValidarPropuesto));
-                        var t3 = Task.WhenAll(tasks);
+                        var verificaciones = Task.WhenAll(tasks);
                         try
                         {
                             // The constructor blocks here until every started permission and
                             // proposal check has finished, so the Permite flags and Propuesto hold
                             // their service results before they are copied into info and the tabs
                             // are built.
-                            t3.Wait();
+                            verificaciones.Wait();
                         }
                         catch (Exception) { }
                         break;
@@ -333,8 +333,8 @@ namespace ZendaRa.Tabs
 
             var content = new StringContent(parameters, null, "application/x-www-form-urlencoded");
 
-            var v = new VerificarDatos();
-            var result = await v.VerificaDatosWS(path, content, "Validar propuesto");
+            var verificarDatos = new VerificarDatos();
+            var result = await verificarDatos.VerificaDatosWS(path, content, "Validar propuesto");
             // The service reply must be text that Convert.ToBoolean accepts, such as "true" or
             // "False"; any other text throws and ends the task with an error.
             Propuesto = Convert.ToBoolean(result);
@@ -361,8 +361,8 @@ namespace ZendaRa.Tabs
             );
 
             var content = new StringContent(parameters, null, "application/x-www-form-urlencoded");
-            var v = new VerificarDatos();
-            var result = await v.VerificaDatosWS(path, content, "Verificación de Permisos");
+            var verificarDatos = new VerificarDatos();
+            var result = await verificarDatos.VerificaDatosWS(path, content, "Verificación de Permisos");
             PermiteEditar = Convert.ToBoolean(result);
         }
 
@@ -387,8 +387,8 @@ namespace ZendaRa.Tabs
             );
 
             var content = new StringContent(parameters, null, "application/x-www-form-urlencoded");
-            var v = new VerificarDatos();
-            var result = await v.VerificaDatosWS(path, content, "Verificación de Permisos");
+            var verificarDatos = new VerificarDatos();
+            var result = await verificarDatos.VerificaDatosWS(path, content, "Verificación de Permisos");
             PermiteConsultar = Convert.ToBoolean(result);
         }
 
@@ -413,8 +413,8 @@ namespace ZendaRa.Tabs
             );
 
             var content = new StringContent(parameters, null, "application/x-www-form-urlencoded");
-            var v = new VerificarDatos();
-            var result = await v.VerificaDatosWS(path, content, "Verificación de Permisos");
+            var verificarDatos = new VerificarDatos();
+            var result = await verificarDatos.VerificaDatosWS(path, content, "Verificación de Permisos");
             PermiteBorrar = Convert.ToBoolean(result);
         }
 
@@ -439,8 +439,8 @@ namespace ZendaRa.Tabs
             );
 
             var content = new StringContent(parameters, null, "application/x-www-form-urlencoded");
-            var v = new VerificarDatos();
-            var result = await v.VerificaDatosWS(path, content, "Verificación de Permisos");
+            var verificarDatos = new VerificarDatos();
+            var result = await verificarDatos.VerificaDatosWS(path, content, "Verificación de Permisos");
             PermiteCrear = Convert.ToBoolean(result);
         }
 
@@ -462,8 +462,8 @@ namespace ZendaRa.Tabs
             );
 
             var content = new StringContent(parameters, null, "application/x-www-form-urlencoded");
-            var v = new VerificarDatos();
-            var result = await v.VerificaDatosWS(path, content, "Verificación de Permisos");
+            var verificarDatos = new VerificarDatos();
+            var result = await verificarDatos.VerificaDatosWS(path, content, "Verificación de Permisos");
             var delimiters = new[] { ',', ';', '\t' };
             // The reply may be separated by commas, semicolons or tabs; the first entry is
             // compared with "ET=1" and the second with "EA=1", so their order in the reply

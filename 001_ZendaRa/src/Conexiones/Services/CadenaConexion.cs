@@ -13,22 +13,22 @@ namespace ZendaRa.Conexiones.Services
         public GraphQLHttpClient ConexionServicio()
         {
 
-            string UsuarioServidor;
+            string Servidor;
             // The settings live in Preferences (App moves them out of Application.Properties at
             // start), as ConexionWebService reads them: the demo server's address carries its
             // scheme, the configured one takes TipoConexionApp.
             if (Preferences.Get("ConexionPrueba", false))
             {
                 // TRUE (B)
-                UsuarioServidor = Preferences.Get("Server2", null);
+                Servidor = Preferences.Get("Server2", null);
             }
             else
             {
                 // FALSE (A)
-                UsuarioServidor = Preferences.Get("TipoConexionApp", null) + Preferences.Get("Server", null);
+                Servidor = Preferences.Get("TipoConexionApp", null) + Preferences.Get("Server", null);
             }
 
-            var URIServicio = UsuarioServidor + ":5000/graphql";
+            var URIServicio = Servidor + ":5000/graphql";
             return new GraphQLHttpClient(new GraphQLHttpClientOptions { EndPoint = new Uri(URIServicio) }, new NewtonsoftJsonSerializer());
         }
     }
