@@ -474,9 +474,7 @@ namespace ZendaRa.Controllers
 
         private void btnAceptarFecha_Clicked(object sender, EventArgs e)
         {
-            var cultureinfo = new CultureInfo("en-US", false);
             CultureInfo culture = CultureInfo.InvariantCulture;
-            cultureinfo.DateTimeFormat.ShortDatePattern = "dd/MM/yyyy";
             // The date is written back as "dd/MM/yyyy" with the invariant culture so the separator
             // is always "/", the same format ParseExact reads.
             camp[itemIndex].Valor = dtFecha.ToString("dd/MM/yyyy", culture);

@@ -43,8 +43,6 @@ namespace ZendaRa.Controllers
         {
             InitializeComponent();
 
-            // The neutral culture list is built but not used in what is shown.
-            System.Collections.Generic.List<CultureInfo> culturas = System.Globalization.CultureInfo.GetCultures(CultureTypes.NeutralCultures).ToList();
             idiomaApp = Preferences.Get("IdiomaApp", 0);
             comboBoxIdioma.SelectedIndex = idiomaApp;
 

@@ -290,20 +290,17 @@ namespace ZendaRa.Controllers
                     var conexionPrueba = Preferences.Get("ConexionPrueba", false);
                     string server = null;
                     string Directory = null;
-                    string UserName = null;
 
                     if (conexionPrueba)
                     {
                         server = Preferences.Get("Server2", null);
                         Directory = Preferences.Get("Directory2", null);
-                        UserName = Preferences.Get("User2", null);
 
                     }
                     else
                     {
                         server = Preferences.Get("TipoConexionApp", null) + Preferences.Get("Server", null);
                         Directory = Preferences.Get("Directory", null);
-                        UserName = Preferences.Get("UserName", null);
                     }
 
                     string URL;
@@ -556,7 +553,6 @@ namespace ZendaRa.Controllers
             // The preference is read once, so a change takes effect only when a new page is
             // created.
             cargarNiveles = Preferences.Get("CargarNiveles", false);
-            TipoObjeto = "cubo";
             IdModelo = info.IdModelo;
             IdModeloSeleccionado = info.IdModeloSeleccionado;
             TipoObjeto = info.TipoObjeto;

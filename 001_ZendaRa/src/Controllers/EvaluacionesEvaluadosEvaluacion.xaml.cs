@@ -377,13 +377,13 @@ namespace ZendaRa.Controllers
                 // name "Observaciones" replaces an animation that is still running instead of
                 // stacking a second one.
                 new Animation(d => Observaciones.HeightRequest = d, 0, 200).Commit(Observaciones, "Observaciones", 16, 250);
-                btnGrafico.Source = (FileImageSource)"expandir_btn.png";
+                btnGrafico.Source = "expandir_btn.png";
                 Expandido = true;
             }
             else
             {
                 new Animation(d => Observaciones.HeightRequest = d, 200, 0).Commit(Observaciones, "Observaciones", 16, 250);
-                btnGrafico.Source = (FileImageSource)"colapsar_btn.png";
+                btnGrafico.Source = "colapsar_btn.png";
                 Expandido = false;
             }
         }

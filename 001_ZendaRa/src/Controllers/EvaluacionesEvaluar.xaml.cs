@@ -171,7 +171,7 @@ namespace ZendaRa.Controllers
                             VerCheck = VerCheck,
                             listaItemsRating = listaItemsRating,
                             TamañoItemRating = TamañoItemRating
-                        }); ;
+                        });
                     }
 
                     // The list, the indicators and the buttons are changed on the UI thread
@@ -223,24 +223,12 @@ namespace ZendaRa.Controllers
 
         /// <summary>
         /// Builds the rating glyphs into listaItemsRating for one row. Image sources come from the
-        /// rating_sel_* fields, so Conexion must set the theme names before calling this. item1
-        /// (rating_sel_0) is built but never added, so the first visible glyph uses rating_sel_1.
+        /// rating_sel_* fields, so Conexion must set the theme names before calling this. The first
+        /// visible glyph uses rating_sel_1.
         /// Fewer than 5 scales gives 4 items; 5 or more gives 5 items.
         /// </summary>
         private async Task generarItemsEscala(int itemsMostrar)
         {
-            SfRatingItem item1 = new SfRatingItem()
-            {
-                SelectedView = new Image()
-                {
-                    Source = rating_sel_0,
-                },
-                UnSelectedView = new Image()
-                {
-                    Source = rating_unsel,
-                },
-            };
-
             SfRatingItem item2 = new SfRatingItem()
             {
                 SelectedView = new Image()

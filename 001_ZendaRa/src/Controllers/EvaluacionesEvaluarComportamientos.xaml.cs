@@ -59,8 +59,6 @@ namespace ZendaRa.Controllers
             {
                 competencias = new ObservableCollection<EvaluacionesCompetenciasEvaluadoComportamientosViewModel>();
 
-                DateTimeFormatInfo dtfi = new CultureInfo("en-US", false).DateTimeFormat;
-
                 string url = "/wswelretro/wswelretro.asmx/EvalComp_Obtiene_Conductas_Competencias_Evaluado_App";
                 var content = new FormUrlEncodedContent(new[]
                 {
@@ -124,8 +122,7 @@ namespace ZendaRa.Controllers
                             habilitado = false;
                         }
                         bool okcheck = false;
-                        string iconsource = "competencias.png";
-                        iconsource = "conductas.png";
+                        string iconsource = "conductas.png";
                         competencias.Add(new EvaluacionesCompetenciasEvaluadoComportamientosViewModel
                         {
                             NUMROW = objresult.data.Table[i].NUMROW,

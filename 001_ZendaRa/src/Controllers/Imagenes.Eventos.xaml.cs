@@ -105,7 +105,6 @@ namespace ZendaRa.Controllers
         }
         async void OpcionMenuSeleccionada(string Valor)
         {
-            int Seleccionados = listaImagenes.SelectedItems.Count();
             int TotalImagenes = imagenes.Count();
             // The menu handler unsubscribes first, so one message from OpcionesImagenes runs
             // exactly one option even if the menu is opened again.
@@ -157,7 +156,6 @@ namespace ZendaRa.Controllers
         async void btnSeleccionar_Clicked(object sender, EventArgs e)
         {
             int Totales = imagenes.Count();
-            int Seleccionados = listaImagenes.SelectedItems.Count();
             if (Totales == 0)
             {
                 MensajeNotificacion mensaje = new MensajeNotificacion("W", "No hay imágenes para seleccionar.");

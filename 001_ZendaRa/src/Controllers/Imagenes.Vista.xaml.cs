@@ -91,7 +91,7 @@ namespace ZendaRa.Controllers
             Grid.SetRow(listaImagenes, 0);
             listaImagenes.ItemSpacing = new Thickness(3);
             listaImagenes.ItemTapped += Ver_Detalle;
-            listaImagenes.ItemSize = (double)new OnPlatform<double>
+            listaImagenes.ItemSize = new OnPlatform<double>
             {
                 Android = new OnIdiom<double> { Phone = 150, Tablet = 150 },
                 iOS = new OnIdiom<double> { Phone = 150, Tablet = 170 }

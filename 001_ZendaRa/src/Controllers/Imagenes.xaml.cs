@@ -441,7 +441,6 @@ namespace ZendaRa.Controllers
                 string stringBase64 = Convert.ToBase64String(imageAsBytes);
                 var Metodo = "/wswelretro/wswelretro.asmx/ModificarImagen_App";
 
-                var iLenImagen = imageAsBytes.ToString();
                 // The "s" sortable format matches the v_s_FormatoFecha value sent with the
                 // request.
                 var FechaImag = FechaImagen.ToString("s");

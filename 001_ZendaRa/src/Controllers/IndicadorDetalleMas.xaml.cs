@@ -124,9 +124,6 @@ namespace ZendaRa.Controllers
             PermiteCrear = parent.PermiteCrear;
             PermiteEditar = parent.PermiteEditar;
             IdModeloSeleccionado = parent.IdModeloSeleccionado;
-            // TipoRelacion2 is assigned twice from the same source; the second assignment has no
-            // further effect.
-            TipoRelacion2 = parent.TipoRelacion2;
             NombreObjeto = parent.NombreObjeto;
             IdGrupo = parent.IdGrupo;
             Administrador = parent.Administrador;

@@ -15,8 +15,7 @@ namespace ZendaRa.Controllers
         /// </summary>
         object GetResourceValue(string keyName)
         {
-            object obj = new object();
-            Application.Current.Resources.TryGetValue(keyName, out obj);
+            Application.Current.Resources.TryGetValue(keyName, out object obj);
             return obj;
         }
 

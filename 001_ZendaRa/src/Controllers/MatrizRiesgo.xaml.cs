@@ -34,7 +34,6 @@ namespace ZendaRa.Controllers
             // int.Parse throws if IdModelo is not numeric, and that would stop the page from being
             // built.
             IdModelo = int.Parse(info.IdModelo);
-            var nombreModelo = info.NombreObjeto;
             SeleccionPicker.SelectedIndexChanged += SeleccionPicker_SelectedIndexChanged;
             dataGrid.AutoGenerateColumns = true;
             dataGrid.ColumnSizer = ColumnSizer.Star;
@@ -515,7 +514,6 @@ namespace ZendaRa.Controllers
                     if (item.Key.ToString().Contains(riesgoname))
                     {
                         string valor = item.Value.ToString();
-                        int totalLen = valor.Length;
                         int posdeguion = valor.IndexOf("-");
                         // The stored value has the form "idprobabilidad-idseveridad". For example,
                         // "12-7" gives 12 and 7.

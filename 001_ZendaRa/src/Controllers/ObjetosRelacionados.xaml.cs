@@ -328,7 +328,6 @@ namespace ZendaRa.Controllers
                         string direccionRelacion = datos.data.Objetos[i].DIRECCIONRELACION.ToString();
                         string flecha = "flecha_derecha"; //Usar posicion_icono como dicador de circlepositionbox
                                                           //Para representar la flecha
-                        string nombreModelo = datos.data.Objetos[i].NOMBRE_MODELO;
                         string idModeloVinculado = datos.data.Objetos[i].IDMODELO_VINCULADO.ToString();
                         string posicionIcono = "1";
 

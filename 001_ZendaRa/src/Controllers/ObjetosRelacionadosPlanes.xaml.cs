@@ -308,7 +308,6 @@ namespace ZendaRa.Controllers
                         var x = "Modelos";
                         var direccionRelacion = objetosRelacionadosModelRoot.data.Planes[i].DIRECCIONRELACION.ToString();
                         var flechaDireccion = "flecha_derecha";
-                        var nombreModeloVinculado = objetosRelacionadosModelRoot.data.Planes[i].NOMBRE_MODELO;
                         var idModeloVinculado = objetosRelacionadosModelRoot.data.Planes[i].IDMODELO_VINCULADO.ToString();
                         var posicionIcono = "1";
 

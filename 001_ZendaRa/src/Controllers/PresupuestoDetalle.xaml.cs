@@ -69,9 +69,7 @@ namespace ZendaRa.Controllers
 
                 string res = await cwb.ObtieneDatos(ruta, content, "Presupuestos");
 
-                PresupuestosRootObject presupuestos = new PresupuestosRootObject();
-
-                presupuestos = JsonConvert.DeserializeObject<PresupuestosRootObject>(res);
+                PresupuestosRootObject presupuestos = JsonConvert.DeserializeObject<PresupuestosRootObject>(res);
 
                 detallePres = new ObservableCollection<PresupuestosViewModel>();
 
@@ -166,9 +164,7 @@ namespace ZendaRa.Controllers
 
                 string res = await cwb.ObtieneDatos(ruta, content, "Cuentas Presupuestarias");
 
-                PresupuestosCuentasRootObject presupuestoCuenta = new PresupuestosCuentasRootObject();
-
-                presupuestoCuenta = JsonConvert.DeserializeObject<PresupuestosCuentasRootObject>(res);
+                PresupuestosCuentasRootObject presupuestoCuenta = JsonConvert.DeserializeObject<PresupuestosCuentasRootObject>(res);
 
                 // The shared static collection is replaced on every load, so a retry never appends
                 // to rows from an earlier attempt.

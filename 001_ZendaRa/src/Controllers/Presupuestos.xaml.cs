@@ -148,7 +148,7 @@ namespace ZendaRa.Controllers
                         // Cumplimiento is shown as the decimal's default ToString, so 87.5 becomes
                         // "87.5%" and 100 becomes "100%". The decimal separator follows the
                         // current culture.
-                        decimal vCumplimiento = @rowObject.data.Presupuestos[i].Cumplimiento;
+                        decimal vCumplimiento = rowObject.data.Presupuestos[i].Cumplimiento;
                         pres.Add(new PresupuestosViewModel
                         {
                             IdPresupuesto = rowObject.data.Presupuestos[i].IdPresupuesto,

@@ -901,10 +901,10 @@ namespace ZendaRa.Controllers
                 // This page must be hosted directly in a TabsDinamicos. Any other parent makes the
                 // cast throw, and the catch below shows the error popup and the retry button.
                 TabsDinamicos Tabs = ((TabsDinamicos)Parent);
-                TipoObjeto = Tabs.TipoObjeto as string;
-                IdModelo = Tabs.IdModelo as string;
-                IdReferencia = Tabs.IdReferencia as string;
-                IdReferencia2 = Tabs.IdReferencia2 as string;
+                TipoObjeto = Tabs.TipoObjeto;
+                IdModelo = Tabs.IdModelo;
+                IdReferencia = Tabs.IdReferencia;
+                IdReferencia2 = Tabs.IdReferencia2;
                 idGrupo = Tabs.IdGrupo;
                 Administrador = Tabs.Administrador;
 

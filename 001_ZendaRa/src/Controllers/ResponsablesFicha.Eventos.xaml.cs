@@ -42,8 +42,6 @@ namespace ZendaRa.Controllers
                 IdResponsable = masterPage.IdResponsable;
                 IdModeloSeleccionado = masterPage.IdModeloSeleccionado;
 
-                List<Task> Tareas = new List<Task>();
-
                 // The four loaders run one after another on the thread pool, each starting only
                 // after the previous one finishes, so the controls appear only once all four have
                 // completed.

@@ -101,7 +101,6 @@ namespace ZendaRa.Controllers
                     int retrasos = 0;
                     for (int i = 0; i < CountActividades; i++)
                     {
-                        var iniciafecha = Objetos.data.Actividades[i].FechaInicial;
                         var terminafecha = Objetos.data.Actividades[i].FechaFinal;
                         // An activity counts as overdue once its end date is in the past and it is
                         // below 100 percent. Example: it ended yesterday at 80 percent, so it
@@ -118,7 +117,6 @@ namespace ZendaRa.Controllers
                     int retrasos = 0;
                     for (int i = 0; i < CountTareas; i++)
                     {
-                        var iniciafecha = Objetos.data.Tareas[i].FechaInicial;
                         var terminafecha = Objetos.data.Tareas[i].FechaFinal;
                         // Tasks use the same overdue rule as activities: end date passed and
                         // compliance below 100.
@@ -168,7 +166,6 @@ namespace ZendaRa.Controllers
                 // The collection is replaced before the request, so if the request fails, rangos
                 // is empty rather than holding the previous model's ranges.
                 rangos = new ObservableCollection<RangosViewModel>();
-                var httpClient = new HttpClient();
                 string getURL = ("/wswelretro/wswelretro.asmx/Obtiene_Rangos_App");
                 FormUrlEncodedContent Parametros = new FormUrlEncodedContent(new[]
                 {

@@ -52,7 +52,6 @@ namespace ZendaRa.Controllers
                 {
                     for (int i = 0; i < cantidad; i++)
                     {
-                        var fecha_inicial = listaobjetos.data.Tareas[i].FechaInicial;
                         var fecha_final = listaobjetos.data.Tareas[i].FechaFinal;
                         // A task counts as overdue only when its end date has passed and its
                         // completion is below 100. A task ending yesterday at 50 counts; one

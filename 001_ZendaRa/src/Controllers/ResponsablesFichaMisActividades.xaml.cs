@@ -149,10 +149,9 @@ namespace ZendaRa.Controllers
             // cumplimiento has been assigned from the compliance data.
             var color = await Rangos.ObtieneRangos(IdModelo, "1", IdModelo, cumplimiento);
 
-            var a = color;
             Device.BeginInvokeOnMainThread(() =>
             {
-                BarPointer.Color = a;
+                BarPointer.Color = color;
                 BarPointer.Value = cumplimiento;
             });
         }

@@ -58,7 +58,7 @@ namespace ZendaRa.Controllers
             {
                 compxpuesto = new ObservableCollection<ResponsablesCompetenciasBrechaViewModel>();
                 ConexionWebService conexionWebService = new ConexionWebService();
-                string method = $"/wswelretro/wswelretro.asmx/Obtiene_CompetenciasXPuesto_App";
+                string method = "/wswelretro/wswelretro.asmx/Obtiene_CompetenciasXPuesto_App";
                 var content = new FormUrlEncodedContent(new[]
                  {
                     new KeyValuePair<string, string>("v_l_IdModelo", IdModelo),

@@ -437,11 +437,10 @@ namespace ZendaRa.Controllers
             // The returned colour is applied on the main thread together with the value, keeping
             // pointer colour and position consistent.
             var result = await conexion.ObtieneRangos(IdModelo, "1", IdModelo, cumplimiento);
-            var Color = result;
 
             Device.BeginInvokeOnMainThread(() =>
             {
-                BarPointer.Color = Color;
+                BarPointer.Color = result;
                 BarPointer.Value = cumplimiento;
             });
 
