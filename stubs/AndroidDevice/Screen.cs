@@ -127,7 +127,7 @@ namespace AndroidDevice
             {
                 case FileImageSource f: return f.File;
                 case UriImageSource u: return u.Uri?.Segments.LastOrDefault();
-                case FontImageSource g: return "icon";
+                case FontImageSource _: return "icon";
                 case null: return "no image";
             }
             return "image";

@@ -11,7 +11,7 @@ namespace Servers
     public sealed partial class ServerStandIn
     {
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
-        long stampCounter = DateTime.UtcNow.Ticks / 10000000;
+        long stampCounter = DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond;
 
         string Call(string method, Form f)
         {

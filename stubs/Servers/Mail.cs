@@ -40,9 +40,9 @@ namespace Servers
 
         sealed class MailStore : MessageStore
         {
-            readonly ServerStandIn s;
+            readonly ServerStandIn server;
 
-            public MailStore(ServerStandIn s) => this.s = s;
+            public MailStore(ServerStandIn server) => this.server = server;
 
             public override Task<SmtpResponse> SaveAsync(ISessionContext context, IMessageTransaction transaction, ReadOnlySequence<byte> buffer, CancellationToken token)
             {
@@ -61,9 +61,9 @@ namespace Servers
                     body = QuotedPrintable(body);
                 }
                 var mail = new Mail(transaction.From.AsAddress(), string.Join(", ", transaction.To.Select(t => t.AsAddress())), Words(H("Subject")), body.TrimEnd('\n'));
-                lock (s.mails)
+                lock (server.mails)
                 {
-                    s.mails.Add(mail);
+                    server.mails.Add(mail);
                 }
                 Console.WriteLine("[mail] from " + mail.From + " to " + mail.To + ": " + mail.Subject + "\n" + mail.Body);
                 return Task.FromResult(SmtpResponse.Ok);

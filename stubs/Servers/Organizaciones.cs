@@ -19,7 +19,7 @@ namespace Servers
                     continue;
                 }
                 var rol = T("roles", modelo).FirstOrDefault(x => S(x, "id") == S(a, "rol"));
-                var d = new Dictionary<string, object>
+                list.Add(new Dictionary<string, object>
                 {
                     ["RES_IDRESPONSABLE"] = S(r, "id"), ["RSP_IDROL"] = S(a, "rol"), ["RESPONSABLE"] = S(r, "nombre"),
                     ["TELEFONOS"] = string.Join(", ", r["telefonos"].Select(t => "(" + S(t, "CodArea") + ") " + S(t, "Telefono"))),
@@ -27,8 +27,7 @@ namespace Servers
                     ["CUMPLIMIENTO"] = Dec2(CumplimientoDe(modelo, tipo, referencia)), ["COMENTARIOS"] = S(a, "comentarios"), ["UNIDADTIEMPO"] = S(a, "unidad"),
                     ["FECHAINICIAL"] = a["ini"] ?? "0001-01-01T00:00:00", ["FECHAFINAL"] = a["fin"] ?? "0001-01-01T00:00:00",
                     ["MOD_OPERACION"] = 0, ["ID_V"] = int.Parse(S(r, "id")), ["RSP_IDPADRE"] = 0
-                };
-                list.Add(d);
+                });
             }
             return list;
         }

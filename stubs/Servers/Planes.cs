@@ -6,7 +6,7 @@ namespace Servers
 {
     public sealed partial class ServerStandIn
     {
-        const string Tareas18 = "Nombre CambiaCumplimiento FechaIniReal FechaFinReal FechaIniEstimada FechaFinEstimada Peso Presupuestado Ejecutado Hito Predecesoras Recursos Estados Presupuestos CamposAdicionales Notas Catalogos Padre";
+        const string CamposSeguridadTareas = "Nombre CambiaCumplimiento FechaIniReal FechaFinReal FechaIniEstimada FechaFinEstimada Peso Presupuestado Ejecutado Hito Predecesoras Recursos Estados Presupuestos CamposAdicionales Notas Catalogos Padre";
 
         object PlanFila(string m, JObject p)
         {
@@ -49,7 +49,7 @@ namespace Servers
             return J(new { Planes = rows, ResponsablesPlanes = rs.Count == 0 ? null : rs, TelefonosPlanes = Tels(m, "4", r) });
         }
 
-        static string Dias(double d) => Math.Max(0, Math.Round(d)).ToString("0", CultureInfo.InvariantCulture) + ".00";
+        static string Dias(double d) => Math.Max(0, Math.Round(d)).ToString("0", Inv) + ".00";
 
         string Obtiene_TareasPlanes_App(Form f)
         {
@@ -90,7 +90,7 @@ namespace Servers
                 }
                 var s = T("seguridadTareas").Where(x => S(x, "grupo") == grupo && (x["tarea"] == null || S(x, "tarea") == id)).OrderBy(x => x["tarea"] == null).FirstOrDefault();
                 var d = new Dictionary<string, object> { ["ID_PLAN"] = int.Parse(plan), ["ID_TAREA"] = int.Parse(id), ["ID_GRUPO"] = int.Parse(grupo) };
-                var names = Tareas18.Split(' ');
+                var names = CamposSeguridadTareas.Split(' ');
                 for (int i = 0; i < names.Length; i++)
                 {
                     d[names[i]] = s != null && S(s, "flags")[i] == '1';

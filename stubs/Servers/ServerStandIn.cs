@@ -149,7 +149,7 @@ namespace Servers
     // The form fields of one request (application/x-www-form-urlencoded, any size).
     public sealed class Form
     {
-        readonly Dictionary<string, string> v = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        readonly Dictionary<string, string> values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public Form(string body)
         {
@@ -157,13 +157,13 @@ namespace Servers
             {
                 var i = p.IndexOf('=');
                 string k = i < 0 ? p : p.Substring(0, i), x = i < 0 ? "" : p.Substring(i + 1);
-                v[Un(k)] = Un(x);
+                values[Unescape(k)] = Unescape(x);
             }
         }
 
-        static string Un(string s) => Uri.UnescapeDataString(s.Replace('+', ' '));
+        static string Unescape(string s) => Uri.UnescapeDataString(s.Replace('+', ' '));
 
-        public string this[string key] => v.TryGetValue(key, out var x) ? x : "";
+        public string this[string key] => values.TryGetValue(key, out var x) ? x : "";
 
         // Ids: "" counts as "0".
         public string Id(string key)

@@ -193,7 +193,7 @@ namespace Syncfusion.ListView.XForms
             foreach (var item in DataSource.DisplayItems)
             {
                 View view;
-                if (item is GroupResult group)
+                if (item is GroupResult)
                 {
                     view = Row(item, GroupHeaderTemplate, ItemType.GroupHeader);
                     if (column > 0)

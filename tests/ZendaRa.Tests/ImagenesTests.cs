@@ -16,7 +16,7 @@ namespace ZendaRa.Tests
 
         string Archivo(string nombre) => Path.Combine(Servidor.FilesDirectory, nombre);
 
-        List<JObject> Del(string rel, string id) =>
+        List<JObject> ImagenesDe(string rel, string id) =>
             Servidor.Store["imagenes"].Cast<JObject>().Where(i => (string)i["rel"] == rel && (string)i["ref"] == id).ToList();
 
         JObject Imagen(string nombre) => Servidor.Store["imagenes"].Cast<JObject>().Single(i => (string)i["nombre"] == nombre);
@@ -109,7 +109,7 @@ namespace ZendaRa.Tests
             Assert.Equal(new[] { "No cuenta con permisos para agregar nuevas imágenes.", "No cuenta con permisos para eliminar imágenes.",
                 "No cuenta con permisos para editar las imágenes.", "No cuenta con permisos para eliminar imágenes." }, avisos);
             Assert.Null(t.Alert);
-            Assert.Equal(2, Del("2", "2").Count);
+            Assert.Equal(2, ImagenesDe("2", "2").Count);
         }
 
         [Fact]
@@ -145,7 +145,7 @@ namespace ZendaRa.Tests
             Assert.Equal(new[] { "No hay cámara disponible.", "No fue posible obtener su posición.", "Hubo un problema al subir la imagen al servidor. La imagen fue guardada en la galería.",
                 "No se pudo establecer conexión con el servidor, para eliminar la imagen." }, avisos);
             EnOrden(t.Screen(), "Vitrina de productos", "Feria comercial");
-            Assert.Equal(2, Del("2", "2").Count);
+            Assert.Equal(2, ImagenesDe("2", "2").Count);
         }
 
         [Fact]
@@ -244,7 +244,7 @@ namespace ZendaRa.Tests
             Assert.Contains("¿Seguro que desea borrar las 2 imágenes seleccionadas?", t.Alert);
             t.Answer("Borrar");
             Assert.Contains("No hay imágenes asociadas", t.Screen());
-            Assert.Empty(Del("2", "2"));
+            Assert.Empty(ImagenesDe("2", "2"));
         }
 
         [Fact]
@@ -254,11 +254,11 @@ namespace ZendaRa.Tests
             t.Tap("Vitrina de productos");
             t.Tap("borrar.png");
             t.Answer("Cancelar");
-            Assert.Equal(2, Del("2", "2").Count);
+            Assert.Equal(2, ImagenesDe("2", "2").Count);
             t.Tap("borrar.png");
             t.Answer("Borrar");
             EnOrden(t.Screen(), "Feria comercial | ", "1 / 1");
-            Assert.Equal(new[] { "Feria comercial" }, Del("2", "2").Select(i => (string)i["nombre"]));
+            Assert.Equal(new[] { "Feria comercial" }, ImagenesDe("2", "2").Select(i => (string)i["nombre"]));
         }
 
         [Fact]

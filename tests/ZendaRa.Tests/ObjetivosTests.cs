@@ -123,7 +123,7 @@ namespace ZendaRa.Tests
             Assert.Contains("Ingresos por ventas", t.Screen());
             t.Back();
 
-            ((JArray)Servidor.Store["asignaciones"]).Where(a => (string)a["resp"] == "10").ToList().ForEach(a => a.Remove());
+            Servidor.Store["asignaciones"].Where(a => (string)a["resp"] == "10").ToList().ForEach(a => a.Remove());
             t.Tap("Gestión Operativa");
             t.Tap("Mis Pendientes");
             t.Run(() => Preferences.Set("idModeloDefecto", "0"));

@@ -23,7 +23,7 @@ namespace ZendaRa.Tests
             return pantalla;
         }
 
-        // The toasts close themselves before the device is idle again: keeps their texts as they open.
+        // The responsable's panel of "Plan Estratégico 2026".
         Phone Panel()
         {
             var t = IniciaConSesion("responsable");

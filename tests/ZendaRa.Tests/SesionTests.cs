@@ -14,7 +14,7 @@ namespace ZendaRa.Tests
 
         string Licencia => (string)Servidor.Store["licencia"];
 
-        string Clave(int usuario) => (string)Servidor.Store["usuarios"][usuario]["password"];
+        string Clave(int indice) => (string)Servidor.Store["usuarios"][indice]["password"];
 
         // Starts the app and keeps the text of every notice it shows (each closes by itself after 5 s).
         Phone Abre()

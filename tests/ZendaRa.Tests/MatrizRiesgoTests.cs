@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ZendaRa.Tests
 {
-    public class EvaluacionesTests : Arranque
+    public class MatrizRiesgoTests : Arranque
     {
         // The matrix's rows as the screen reads them: each probability followed by its three counts.
         static string Fila(Phone telefono, string probabilidad)
