@@ -31,12 +31,10 @@ namespace ZendaRa.Controllers
     {
         async void Ver_Detalle(object sender, ItemTappedEventArgs e)
         {
-            // The LoadMore row carries no image, so it is ignored.
-            if (e.ItemType != ItemType.LoadMore)
+            // The LoadMore row and the date group headers carry no image, so they are ignored.
+            if (e.ItemType != ItemType.LoadMore && e.ItemType != ItemType.GroupHeader)
             {
                 var ImagenSeleccionada = e.ItemData as ImagenesViewModel;
-                if (ImagenSeleccionada == null)
-                    return;
                 if (ImagenSeleccionada.ImagenCargada)
                 {
                     // In multiple selection mode a tap toggles the selection instead of opening
