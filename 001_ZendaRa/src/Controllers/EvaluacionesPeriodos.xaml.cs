@@ -513,7 +513,7 @@ namespace ZendaRa.Controllers
                 {
                     controles.IsVisible = false;
                     ActIndicador.IsVisible = true;
-                    await Task.WhenAny(t);
+                    await t;
                 }
                 controles.IsVisible = true;
                 ActIndicador.IsVisible = false;
