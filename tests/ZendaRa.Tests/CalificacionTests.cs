@@ -189,6 +189,8 @@ namespace ZendaRa.Tests
         {
             var t = Evaluados();
             t.Tap("Carlos Méndez Vargas");
+            t.Tap("Competencias generales");
+            Assert.Empty(t.Crashes);
             t.Tap("Liderazgo");
             var pantalla = t.Screen();
             Assert.Contains("Comportamientos asociados", pantalla);

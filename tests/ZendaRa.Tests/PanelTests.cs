@@ -99,6 +99,10 @@ namespace ZendaRa.Tests
             foreach (var texto in new[] { "Liderazgo | 100% | 4 | 3.5 / 5", "Orientación al cliente | 80% | 4 | 4 / 5", "RadarSeries", "Trabajo en equipo: 4.5" })
                 Assert.Contains(texto, pantalla);
             Assert.All(t.Get(() => ResponsablesFichaMisCompetencias.comp.ToList()), c => Assert.Equal(("#E53935", "5"), (c.COLORESCALA1, c.ESCALASMOSTRAR)));
+            // The model's group header is no competency: tapping or holding it does nothing.
+            t.Tap(11);
+            t.Hold(11);
+            Assert.Empty(t.Crashes);
             t.Hold(12);
             Assert.Contains("Guía al equipo hacia los objetivos y lo motiva.", t.Screen());
         }

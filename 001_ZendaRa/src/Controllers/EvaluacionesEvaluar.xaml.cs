@@ -363,7 +363,7 @@ namespace ZendaRa.Controllers
         /// </summary>
         private async void listaCompetencias_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
         {
-            if (e.ItemType != Syncfusion.ListView.XForms.ItemType.LoadMore)
+            if (e.ItemType != Syncfusion.ListView.XForms.ItemType.LoadMore && e.ItemType != Syncfusion.ListView.XForms.ItemType.GroupHeader)
             {
                 var item = e.ItemData as EvaluacionesCompetenciasEvaluadoViewModel;
                 idSeleccionado = item.NUMROW.ToString();

@@ -57,7 +57,7 @@ namespace ZendaRa.Controllers
 
         private async void Handle_ItemTapped(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
         {
-            if (e.ItemType != ItemType.LoadMore)
+            if (e.ItemType != ItemType.LoadMore && e.ItemType != ItemType.GroupHeader)
             {
                 ResponsablesMisCompetenciasViewModel item = e.ItemData as ResponsablesMisCompetenciasViewModel;
                 idSeleccionado = item.G088_IDCOMPETENCIA.ToString();
@@ -94,7 +94,7 @@ namespace ZendaRa.Controllers
 
         private async void listaCompetencias_ItemHolding(object sender, ItemHoldingEventArgs e)
         {
-            if (e.ItemType != ItemType.LoadMore)
+            if (e.ItemType != ItemType.LoadMore && e.ItemType != ItemType.GroupHeader)
             {
                 ResponsablesMisCompetenciasViewModel item = e.ItemData as ResponsablesMisCompetenciasViewModel;
                 VerDescripcion descripcion = new PopUps.VerDescripcion();
