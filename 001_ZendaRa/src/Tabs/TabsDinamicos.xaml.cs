@@ -98,8 +98,8 @@ namespace ZendaRa.Tabs
                     PermiteEditar = true;
                     PermisosPeriodos = "ET=1;EA=1;EVR=1;EVM=1;EVP=1;ERNG=1;EOBS=1;ECOM=1;EPS=1;";
                 }
-                // Types 5 and 20 copy Propuesto from info; type 5 waits for its period check, so
-                // the flags handed to its tabs below are the check's, type 20 does not wait.
+                // Types 5 and 20 copy Propuesto from info and wait for their permission checks, so
+                // the flags handed to their tabs below are the checks'.
                 switch (TipoObjeto)
                 {
                     case "5":
@@ -108,6 +108,7 @@ namespace ZendaRa.Tabs
                         break;
                     case "20":
                         Propuesto = info.Propuesto;
+                        try { Task.WhenAll(tasks).Wait(); } catch (Exception) { }
                         break;
                     default:
                         // Every type other than 5 and 20 asks the service whether the item is
