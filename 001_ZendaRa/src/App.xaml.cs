@@ -23,9 +23,18 @@ namespace ZendaRa
                     Preferences.Set("UserName", Userx.ToString());                    
                 }
 
+                // The password is kept in the secure storage, not in the preferences; one that an
+                // earlier version left in the preferences is moved there.
+                var claveGuardada = Preferences.Get("Password", null);
+                if (claveGuardada != null)
+                {
+                    SecureStorage.SetAsync("Password", claveGuardada).Wait();
+                    Preferences.Remove("Password");
+                }
+
                 if (Current.Properties.TryGetValue("Password", out PassWordx))
                 {
-                    Preferences.Set("Password", PassWordx.ToString());                    
+                    SecureStorage.SetAsync("Password", PassWordx.ToString()).Wait();
                 }
 
                 if (Current.Properties.TryGetValue("TipoConexionApp", out Tipoconexionx))

@@ -72,7 +72,7 @@ namespace ZendaRa
 
             // A null default leaves an entry empty when nothing has been saved under that key.
             User.Text = Preferences.Get("UserName", null);
-            Password.Text = Preferences.Get("Password", null);
+            Password.Text = SecureStorage.GetAsync("Password").Result;
             Server.Text = Preferences.Get("Server", null);
             Directory.Text = Preferences.Get("Directory", null);
             Subject.Text = Preferences.Get("Subject", null);

@@ -69,7 +69,7 @@ namespace ZendaRa
                     try
                     {
                         var User = Preferences.Get("UserName", null);
-                        var Password = Preferences.Get("Password", null);
+                        var Password = await SecureStorage.GetAsync("Password");
                         // The flag must be cleared before signing in. MostrarFichaResponsable
                         // reads it to choose between "User2" and "UserName", so a stale true value
                         // from an earlier demo login would query the panel for the demo user.

@@ -24,6 +24,8 @@ namespace Xamarin.Essentials
         public static void Set(string key, int value) => Write(key, value);
         public static void Set(string key, double value) => Write(key, value);
 
+        public static void Remove(string key) => Write(key, null);
+
         static T Read<T>(string key, T defaultValue)
         {
             lock (locker)

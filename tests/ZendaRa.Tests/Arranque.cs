@@ -42,7 +42,7 @@ namespace ZendaRa.Tests
         {
             var u = Servidor.Store["usuarios"].First(x => (string)x["login"] == usuario);
             Preferences.Set("UserName", usuario);
-            Preferences.Set("Password", (string)u["password"]);
+            SecureStorage.SetAsync("Password", (string)u["password"]).Wait();
             Preferences.Set("TipoConexionApp", "http://");
             Preferences.Set("Server", "127.0.0.1");
             Preferences.Set("Directory", "ZendaRa");

@@ -36,10 +36,12 @@ namespace ZendaRa.Tests
         public void Ingresar_ConLaClaveErradaDaElErrorYConLaCorrectaElAvisoDeLicencia()
         {
             Configura();
+            // Where an earlier version kept the password in the preferences, the app moves it to the secure storage.
+            Preferences.Set("Password", "otra");
             var t = Abre();
-            t.Run(() => Preferences.Set("Password", "otra"));
+            Assert.Null(Preferences.Get("Password", null));
             t.Tap("Ingresar");
-            t.Run(() => Preferences.Set("Password", "admin123"));
+            t.Run(() => SecureStorage.SetAsync("Password", "admin123"));
             t.Tap("Ingresar");
             Assert.Equal(new[] { "Usuario o contraseña incorrectos.", Licencia }, avisos);
             Assert.IsType<HomePage>(t.CurrentPage);
@@ -87,7 +89,8 @@ namespace ZendaRa.Tests
             t.Type(7, "resp123");
             t.Tap(2);
             Assert.Equal(new[] { "Verificando los datos.", "Configuración\nOcurrió un problema procesando los datos.", "Verificando los datos.", "Usuario o contraseña incorrectos.", "Verificando los datos.", Licencia }, avisos);
-            Assert.Equal("responsable resp123 http:// 127.0.0.1 ZendaRa", string.Join(" ", new[] { "UserName", "Password", "TipoConexionApp", "Server", "Directory" }.Select(k => Preferences.Get(k, ""))));
+            Assert.Equal("responsable http:// 127.0.0.1 ZendaRa", string.Join(" ", new[] { "UserName", "TipoConexionApp", "Server", "Directory" }.Select(k => Preferences.Get(k, ""))));
+            Assert.Equal(("resp123", null), (SecureStorage.GetAsync("Password").Result, Preferences.Get("Password", null)));
         }
 
         [Fact]
@@ -102,6 +105,7 @@ namespace ZendaRa.Tests
             t.Type(3, "nueva1");
             t.Tap("Aceptar");
             Assert.Equal("nueva1", Clave(0));
+            Assert.Equal(("nueva1", null), (SecureStorage.GetAsync("Password").Result, Preferences.Get("Password", null)));
             Assert.Equal(new[] { "Contraseña modificada con éxito", Licencia }, avisos.Skip(avisos.Count - 2));
             Assert.False(Preferences.Get("SesionActiva", true));
 

@@ -60,7 +60,7 @@ namespace ZendaRa.PopUps
             {
                 MensajeNotificacion mostrarMensaje = new MensajeNotificacion("S", "Contraseña modificada con éxito");
                 await Navigation.PushPopupAsync(mostrarMensaje);
-                Preferences.Set("Password", ContrasennaNueva.Text);
+                await SecureStorage.SetAsync("Password", ContrasennaNueva.Text);
                 // The licence answer of the sign-in that opened this popup still holds: without a
                 // licence no session is opened.
                 if (!string.IsNullOrWhiteSpace(Licencia))

@@ -57,7 +57,7 @@ namespace ZendaRa.Tabs
                 await Navigation.PushPopupAsync(mensaje);
 
                 Preferences.Set("UserName", config.usuario.Text.Trim());
-                Preferences.Set("Password", config.password.Text.Trim());
+                await SecureStorage.SetAsync("Password", config.password.Text.Trim());
                 Preferences.Set("TipoConexionApp", config.TipoConexion);
                 Preferences.Set("Server", config.server.Text.Trim());
                 Preferences.Set("Directory", config.directory.Text.Trim());
